@@ -1,0 +1,114 @@
+using SellaTix.Interface.SysSet;
+using SellaTix.Model.SysSet;
+using SellaTix.Utils;
+
+
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+
+namespace SellaTix.DAL.SysSet
+{
+    public class ValviLixSRoleDAL : RoleDAL
+    {
+        protected override string queryOperatorRoleNameSql
+        {
+            get
+            {
+                // Same as the other Rec-keyed variant. The {0} placeholder receives the parameter
+                // names, and OperID here is employee.Rec.
+                return @"
+                                            WITH Opers AS(SELECT DISTINCT oper.Rec AS OperID FROM Plu_SS_Oper_Role operRole
+                                            INNER JOIN  (SELECT e.TypeId AS OperatorID,e.Rec FROM [dbo].[employee] e 
+                                            INNER JOIN dbo.loginuser b ON e.typeid = b.etypeid AND e.deleted = 0) oper ON oper.OperatorID = operRole.OperID
+                                            WHERE oper.Rec IN ({0}))
+                                            SELECT Opers.OperID, 
+		                                           STUFF((SELECT ',' + r.RoleName FROM Plu_SS_Role r INNER JOIN Plu_SS_Oper_Role o ON r.RoleID = o.RoleID
+                                                           INNER JOIN  (SELECT e.Rec,e.TypeId AS OperatorID,e.FullName AS OperatorName, e.UserCode AS OperatorCode FROM [dbo].[employee] e 
+                                                           INNER JOIN dbo.loginuser b ON e.typeid = b.etypeid AND e.deleted = 0) oper ON oper.OperatorID = o.OperID
+				                                           WHERE oper.Rec = Opers.OperID
+				                                           ORDER BY r.RoleName FOR XML PATH('')),1,1,'') OperRoleName
+                                            FROM Opers";
+            }
+        }
+
+        /// <summary>
+        /// 查询角色成员的SQL
+        /// </summary>
+        protected override string queryOperatorSql
+        {
+            get
+            {
+                // Members of @RoleID are limited to employees with a login who are not deleted,
+                // returning Rec as OperID and ordered by operator code.
+                return @"
+                                            SELECT operRole.RoleID, oper.Rec AS OperID, oper.OperatorCode, oper.OperatorName,
+		                                            STUFF((SELECT ',' + r.RoleName FROM Plu_SS_Role r INNER JOIN Plu_SS_Oper_Role o ON r.RoleID = o.RoleID
+                                                    WHERE o.OperID = operRole.OperID
+                                                    ORDER BY r.RoleName FOR XML PATH('')),1,1,'') OperRoleName
+                                            FROM Plu_SS_Oper_Role operRole
+                                            INNER JOIN  (SELECT e.Rec,e.TypeId AS OperatorID,e.FullName AS OperatorName, e.UserCode AS OperatorCode FROM [dbo].[employee] e 
+                                            INNER JOIN dbo.loginuser b ON e.typeid = b.etypeid AND e.deleted = 0) oper ON oper.OperatorID = operRole.OperID
+                                            WHERE operRole.RoleID = @RoleID 
+                                            ORDER BY oper.OperatorCode";
+            }
+        }
+
+        public ValviLixSRoleDAL() { }
+        public ValviLixSRoleDAL(Carpa.Web.Script.DbHelper db) : base(db) { }
+
+        public override System.Data.DataTable QueryListData(RoleQueryParams queryParams)
+        {
+            // Ignores queryParams and lists every role. OperName joins the member names, and this
+            // join has no login or deleted filter.
+            string sql = @"SELECT r.RoleID, r.RoleName, r.Describe, r.Stt,
+                                           STUFF((SELECT ',' + e.FullName FROM employee e 
+                                                    INNER JOIN Plu_SS_Oper_Role o ON e.TypeId = o.OperID 
+                                                    WHERE o.RoleID = r.RoleID 
+                                                    ORDER BY e.FullName FOR XML PATH('')),1,1,'') OperName
+                                    FROM Plu_SS_Role r ORDER BY r.RoleName";
+            DataTable dt = Db.ExecuteSQL(sql);
+            // Converts the Stt column into an image column for display.
+            SetImage(dt, "Stt");
+            return dt;
+        }
+        /// <summary>
+        /// 获取操作员的ID
+        /// </summary>
+        public override void GetOperatorID(List<RoleOperatorModel> operators)
+        {
+            // A null or empty list ends here, which avoids running the query with an empty IN
+            // list.
+            if (operators == null || !operators.Any()) return;
+
+            // When an item has no ErpID, its OperID becomes the lookup key.
+            operators.Where(a=>a.ErpID==null).ToList().ForEach(a => a.ErpID = a.OperID);
+
+            string queryOperIDSql = @" SELECT e.TypeId AS OperatorCode,e.Rec AS OperID FROM [dbo].[employee] e WHERE e.Rec IN ({0}) ";
+            List<string> paramNames = new List<string>();
+            int recCount = 0;
+            // Each key is bound as @Rec0, @Rec1, and so on, and added to the shared Db before the
+            // single query runs.
+            foreach (var oper in operators.Where(a => a.ErpID != null))
+            {
+                string paramName = "@Rec" + recCount;
+                Db.AddParameter(paramName, oper.ErpID);
+                paramNames.Add(paramName);
+                recCount++;
+            }
+
+            // Looks the keys up by employee.Rec. TypeId returns as OperatorCode.
+            List<RoleOperatorModel> operatorList = Db.ExecuteSQL(string.Format(queryOperIDSql, string.Join(",", paramNames))).DataTableToList<RoleOperatorModel>();
+
+            foreach (var item in operators)
+            {
+                // A matched item's OperID is replaced with the TypeId. Unmatched items keep their
+                // existing OperID.
+                if (operatorList != null && operatorList.Any(a => a.OperID == item.ErpID))
+                {
+                    item.OperID = operatorList?.FirstOrDefault(a => a.OperID == item.ErpID)?.OperatorCode ?? string.Empty;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using SellaTix.Interface;
+using SellaTix.Interface.TCBase;
+using StructureMap;
+namespace SellaTix.DAL.TCBase
+{
+    [Pluggable("CaiMaoNet")]
+    public class CaimaoNetTCBTypeDAL : CaimaoTCBTypeDAL
+    {
+    }
+}

@@ -1,0 +1,45 @@
+using Carpa.Web.Ajax;
+using Carpa.Web.Script;
+using SellaTix.BLL;
+using SellaTix.BLL.SysSet;
+using SellaTix.Interface;
+using SellaTix.Model.Enumeration;
+using SellaTix.Model.Model;
+using SellaTix.PageBase;
+using SellaTix.BLL.BOS.QQD.QQDSSO;
+using SellaTix.Model;
+using SellaTix.Utils;
+using System.Web;
+using System.Web.UI;
+using SellaTix.Model.Base.Goods;
+namespace SellaTix.Base.Goods
+{
+    public partial class QqdGoodsSync : GoodsSync
+    {
+        private Interface.IGoodsDownloadBLL downGoodsBll = (Interface.IGoodsDownloadBLL)BusinessManager.CreateInstall<GoodsDownloadModel>(BusinessType.GoodsDownload);
+
+        public override void Initialize()
+        {
+            base.Initialize();
+            // The goods sync feature needs combined mode and the matching user permission.
+            Context["ShowGoodsSync"] = SysConfig.ConfigData.CombineQqd == 1 && LimitBLL.GetLimit(JurID.千岂对接物品同步);
+            // Goods download also needs its own permission, and it is off for the apparel, 彩贸 and
+            // 千方分销 editions.
+            Context["ShowGoodsDown"] = SysConfig.ConfigData.CombineQqd == 1
+                                    && LimitBLL.GetLimit(JurID.千岂对接物品下载) 
+                                    && (DefaultSetting.Product != ERPProduct.服装鞋版 && DefaultSetting.Product != ERPProduct.服装网版 
+                                            && DefaultSetting.Product != ERPProduct.彩贸版 && DefaultSetting.Product != ERPProduct.彩贸网版)
+                                    && DefaultSetting.Product != ERPProduct.千方分销;
+        }
+
+        [WebMethod]
+        public ResultData Download(int isOk)
+        {
+            ResultData data = new ResultData();
+
+            data = downGoodsBll.Download(isOk);
+
+            return data;
+        }
+    }
+}

@@ -1,0 +1,70 @@
+using System.Collections.Generic;
+using SellaTix.Model.ViewModel;
+using SellaTix.BLL;
+using SellaTix.PageBase;
+using Carpa.Web.Script;
+using SellaTix.Model;
+using SellaTix.Model.Model;
+using Carpa.Web.Ajax;
+using SellaTix.Utils;
+using SellaTix.BLL.SysSet;
+using SellaTix.Model.SysSet;
+using SellaTix.Model.Enumeration;
+
+namespace SellaTix.SysSet
+{
+    public class RoleManage : GridPageParent<RoleQueryParams>
+    {
+        public override BusinessType GetBusinessType()
+        {
+            return BusinessType.Role;
+        }
+
+        public override void Initialize()
+        {
+            base.Initialize();
+            BindLimit();
+        }
+
+        public override RoleQueryParams GetQueryParams()
+        {
+            RoleQueryParams args = base.GetQueryParams();
+            args.MenuID = MenuID.RoleEdit;
+            args.UserID = SessionManager.UserID;
+            return args;
+        }
+
+        /// <summary>
+        /// 绑定权限
+        /// </summary>
+        private void BindLimit()
+        {
+            Dictionary<JurID, bool> dic = LimitBLL.GetLimits(MenuID.RoleEdit);
+            IHashObject hoTemp = new HashObject();
+            foreach (KeyValuePair<JurID, bool> kv in dic)
+            {
+                string key = kv.Key.ToString();
+                this.Context[key] = kv.Value;
+                hoTemp[key] = this.Context[key];
+            }
+            this.Context["Limits"] = hoTemp;
+            bool isShowHandle = false;
+            dic.TryGetValue(JurID.P_RoleList_1104_1_4, out isShowHandle);
+            Context["IsShowHandle"] = true;//判断列表是否显示状态这一列
+        }
+
+        [WebMethod]
+        public ResultData Delete(string pagerId, RoleModel data)
+        {
+            ResultData result = null;
+            return result = new RoleBLL().Delete(data);
+        }
+
+        [WebMethod]
+        public ResultData ChangeStt(RoleModel data)
+        {
+            data.IsUpdateStt = true;
+            return new RoleBLL().Save(data);
+        }
+    }
+}

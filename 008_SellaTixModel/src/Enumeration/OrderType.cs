@@ -1,0 +1,39 @@
+namespace SellaTix.Model.Enumeration
+{
+    /// <summary>
+    /// All is 0 and works as the no-filter choice. The other values are implicit, so reordering the
+    /// members changes their numbers.
+    /// </summary>
+    public enum OrderType
+    {
+        /// <summary>
+        /// 全部
+        /// </summary>
+        [Model.EnumDescription("全部")]
+        All,
+
+        /// <summary>
+        /// 已发货（正向订单）
+        /// </summary>
+        [Model.EnumDescription("已发货")]
+        Delivered,
+
+        /// <summary>
+        /// 换货
+        /// </summary>
+        [Model.EnumDescription("换货")]
+        Exchange,
+
+        /// <summary>
+        /// 退款退货
+        /// </summary>
+        [Model.EnumDescription("退款退货")]
+        Return,
+
+        /// <summary>
+        /// 仅退款
+        /// </summary>
+        [Model.EnumDescription("仅退款")]
+        Refund
+    }
+}
