@@ -1,4 +1,4 @@
-using ConfigGuide.Entity;
+using SellaTix.Model.Enumeration;
 
 
 namespace ConfigGuide

@@ -44,7 +44,7 @@ namespace SellaTix.BLL
         public virtual IBusiness<QModel> InvokeFactory<QModel>(BusinessType type)
             where QModel : BaseQueryParams, new()
         {
-            if (type == BusinessType.Other)
+            if (type == BusinessType.None)
             {
                 throw new Exception("未实现");
             }
@@ -58,7 +58,7 @@ namespace SellaTix.BLL
         /// </summary>
         public virtual ITCBusiness InvokeTCFactory(BusinessType type)
         {
-            if (type == BusinessType.Other)
+            if (type == BusinessType.None)
             {
                 throw new Exception("未实现");
             }

@@ -42,7 +42,7 @@ namespace SellaTix.BLL
         public virtual Interface.ICompanyBindBLL<QModel> InvokeFactory<QModel>(Model.Enumeration.CompanyBindType type) where QModel : class
         {
             // NOT_IMPLEMENT is rejected before any container lookup.
-            if (type == Model.Enumeration.CompanyBindType.NOT_IMPLEMENT)
+            if (type == Model.Enumeration.CompanyBindType.None)
             {
                 throw new System.Exception("未实现");
             }

@@ -148,7 +148,7 @@ namespace SellaTix.BLL
                 }
 
                 //物流系统没开启，隐藏物流系统权限
-                if (limit.MenuID / 1000 * 1000 == (int)MenuID.StockWMS)
+                if (limit.MenuID / 1000 * 1000 == (int)MenuID.WMS)
                 {
                     if (SysSet.SysConfig.ConfigData.OpenWMS != 1)
                     {
@@ -203,7 +203,7 @@ namespace SellaTix.BLL
                 }
 
                 //未开启打印，隐藏打印客户端设置菜单
-                if (limit.MenuID / 1000 * 1000 == (int)MenuID.PrintSetting)
+                if (limit.MenuID / 1000 * 1000 == (int)MenuID.Print)
                 {
                     if (result.GetValue("IsPrint", 0) != 1)
                         continue;

@@ -342,7 +342,7 @@ namespace SellaTix.BLL
         private List<WebMenu> HandleMenu(List<WebMenu> listMenu)
         {
             //限制item权限
-            var printLimits = LimitBLL.GetLimits(MenuID.Key);
+            var printLimits = LimitBLL.GetLimits(MenuID.Print);
             listMenu.ForEach(a =>
             {
                 // 7010 and 7020 become valid if any one of the three print rights is granted, even

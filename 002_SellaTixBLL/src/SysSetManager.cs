@@ -39,7 +39,7 @@ namespace SellaTix.BLL
             where QModel : class
         {
             // Other has no registered implementation and is rejected before the lookup.
-            if (type == BusinessType.Other)
+            if (type == BusinessType.None)
             {
                 throw new Exception("未实现");
             }

@@ -104,5 +104,21 @@ namespace SellaTix.Utils
 
             return JsonConvert.SerializeObject(obj);
         }
+
+        /// <summary>
+        /// DataTable转换为指定类型的List对像, as ConvertUtils.DataTableToList.
+        /// </summary>
+        public static System.Collections.Generic.List<T> DataTableToList<T>(this System.Data.DataTable dt)
+        {
+            return ConvertUtils.DataTableToList<T>(dt);
+        }
+
+        /// <summary>
+        /// DataRow转换为指定类型对像, as ConvertUtils.DataRowToEntiy.
+        /// </summary>
+        public static T DataRowToEntiy<T>(this System.Data.DataRow dr)
+        {
+            return ConvertUtils.DataRowToEntiy<T>(dr);
+        }
     }
 }

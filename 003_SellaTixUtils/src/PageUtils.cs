@@ -10,14 +10,14 @@ namespace SellaTix.Utils
     /// <summary>
     /// 页面工具类
     /// </summary>
-    public class PageUtils
+    public static class PageUtils
     {
         /// <summary>
         /// 按钮HTML
         /// </summary>
         /// <param name="listColumn"></param>
         /// <returns></returns>
-        public static string CreateDynamicColumn(List<DynamicColumnModel> listColumn)
+        public static string CreateDynamicColumn(this List<DynamicColumnModel> listColumn)
         {
             // No columns gives an empty string rather than an empty JSON array.
             if (listColumn == null || listColumn.Count == 0)

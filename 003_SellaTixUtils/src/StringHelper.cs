@@ -1,4 +1,3 @@
-using Carpa.Utility;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -21,7 +20,7 @@ namespace SellaTix.Utils
     /// <summary>
     /// 字串工具类
     /// </summary>
-    public class StringHelper
+    public static class StringHelper
     {
         #region 字串处理和安全
         /// <summary>
@@ -66,7 +65,7 @@ namespace SellaTix.Utils
         /// <typeparam name="T"></typeparam>
         /// <param name="str"></param>
         /// <returns></returns>
-        public static T DeserializeJson<T>(string str)
+        public static T DeserializeJson<T>(this string str)
         {
             return serializer.Deserialize<T>(str);
         }
@@ -225,7 +224,7 @@ namespace SellaTix.Utils
         /// <param name="toSub"></param>
         /// <param name="length"></param>
         /// <returns></returns>
-        public static string SubString(string toSub, int length)
+        public static string SubString(this string toSub, int length)
         {
             if (string.IsNullOrEmpty(toSub))
             {

@@ -44,7 +44,7 @@ namespace SellaTix.InternalApi
             {
                 Log.InfoFormat("接收到的主体参数：{0}", postParam);
                 Log.ErrorFormat("调用接口发生错误：{0}", ex.Message);
-                var rsp = ApiUtils.CreateInfoResponse(StatusCode.ProgramError, ex.Message);
+                var rsp = ApiUtils.CreateInfoResponse(StatusCode.Program_Inner_Error, ex.Message);
                 return JsonConvert.SerializeObject(rsp);
             }
         }

@@ -17,7 +17,7 @@ namespace SellaTix.InternalApi
         /// handler registered under the method name and runs it, always returning a serialized
         /// response string instead of throwing.
         /// </summary>
-        public string Execute(NameValueCollection urlParam, string postParam, FormatType format = FormatType.Json)
+        public string Execute(NameValueCollection urlParam, string postParam, FormatType format = FormatType.JSON)
         {
             
             string result = string.Empty;
@@ -43,7 +43,7 @@ namespace SellaTix.InternalApi
                 // Known API errors keep their own error code; any other exception is reported as
                 // ProgramError with its message.
                 var rsp = ApiUtils.CreateInfoResponse(ex.ErrorCode, ex.Message);
-                return format == FormatType.Json
+                return format == FormatType.JSON
                     ? rsp.SerializeJson()
                     : rsp.SerializeXml();
             }
@@ -51,9 +51,9 @@ namespace SellaTix.InternalApi
             {
                 Log.InfoFormat("接收到的主体参数：{0}", postParam);
                 Log.ErrorFormat("调用接口发生错误：{0}", ex.Message);
-                var rsp = ApiUtils.CreateInfoResponse(StatusCode.ProgramError, ex.Message);
+                var rsp = ApiUtils.CreateInfoResponse(StatusCode.Program_Inner_Error, ex.Message);
 
-                return format == FormatType.Json
+                return format == FormatType.JSON
                     ? rsp.SerializeJson()
                     : rsp.SerializeXml();
             }

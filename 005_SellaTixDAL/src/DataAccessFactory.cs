@@ -64,7 +64,7 @@ namespace SellaTix.DAL
         {
             // NULL means no product is configured. The call fails loudly here instead of asking
             // the container for a name that is never registered.
-            if (product == ERPProduct.NULL) throw new Exception("未实现的ERP产品");
+            if (product == ERPProduct.None) throw new Exception("未实现的ERP产品");
             try
             {
                 // Implementations are registered in StructureMap under the enum member's name.

@@ -1,10 +1,7 @@
 namespace SellaTix.Model
 {
-    using Carpa.Core;
     using Carpa.Logging;
-    using Carpa.Core.Utils;
     using System.Data.Common;
-    using Carpa.DataCenter;
     using System.Runtime.CompilerServices;
     using SellaTix.Model.Model;
 
@@ -158,7 +155,8 @@ namespace SellaTix.Model
         /// 测评站资料
         /// </summary>
         [EnumDescription("Base_InspeStation")]
-        InspeStation = 29
+        InspeStation = 29,
+        EmpCat = 30
     }
 
     /// <summary>
@@ -287,6 +285,11 @@ namespace SellaTix.Model
         /// "OTHERS" does not mean Other.
         /// </summary>
         [EnumDescription("其他", "OTHERS", 1)]
-        Other = 999
+        Other = 999,
+        WeiXin = 1001,
+        FZ = 1002,
+        ShopBusiness = 1003,
+        Retail = 1004,
+        KDTEshop = 1005
     }
 }

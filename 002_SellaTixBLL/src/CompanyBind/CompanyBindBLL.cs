@@ -31,7 +31,7 @@ namespace SellaTix.BLL.CompanyBind
         { 
             ResultData re = new ResultData();
 
-            if (DefaultSetting.Product == ERPProduct.LORVEVIA ||
+            if (DefaultSetting.Product == ERPProduct.LorveVia ||
                DefaultSetting.Product == ERPProduct.FZHH)
             {
                 return LorveViaSave(param);
@@ -250,7 +250,7 @@ namespace SellaTix.BLL.CompanyBind
         public ResultData CancelLock(string companyName)
         {
             ResultData re = new ResultData();
-            if (DefaultSetting.Product == ERPProduct.LORVEVIA ||
+            if (DefaultSetting.Product == ERPProduct.LorveVia ||
               DefaultSetting.Product == ERPProduct.FZHH)
             {
                 return LorveViaCancelLock(companyName);
@@ -526,7 +526,7 @@ namespace SellaTix.BLL.CompanyBind
             IHashObject data = new HashObject();
             CreateDbHelper(db =>
             {
-                if (DefaultSetting.Product == ERPProduct.LORVEVIA ||
+                if (DefaultSetting.Product == ERPProduct.LorveVia ||
                DefaultSetting.Product == ERPProduct.FZHH)
                 {
                     data = DAL.GetCompanyInfo();

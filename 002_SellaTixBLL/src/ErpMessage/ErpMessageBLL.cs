@@ -27,7 +27,6 @@ using SellaTix.Model.Response.Operator;
 using SellaTix.Model.Utils;
 using SellaTix.Utils;
 using Newtonsoft.Json;
-using IDbContext = SellaTix.Model.Interface.IDbContext;
 using SellaTix.BLL.Order;
 
 namespace SellaTix.BLL.ErpMessage

@@ -4,7 +4,6 @@ using SellaTix.Model.ERP;
 using SellaTix.Model.Import;
 using SellaTix.Model.IM;
 using SellaTix.Model.Enumeration;
-using SellaTix.Model.Interface;
 using SellaTix.Model.Model;
 using SellaTix.Model.ExpressPrint;
 using Carpa.Web.Script;
@@ -66,13 +65,13 @@ namespace SellaTix.BLL.ExpressPrint
             // If the edition matches none of the branches below, this empty table is returned with
             // only the LogisticsAction column added.
             DataTable dt = new DataTable();
-            if (DefaultSetting.Product == ERPProduct.HHCLOUD || DefaultSetting.Product == ERPProduct.HH)
+            if (DefaultSetting.Product == ERPProduct.HHCLOUD || DefaultSetting.Product == ERPProduct.LorveVia)
             {
                 dt = DAL.QueryHHListData(queryParams);
             }
 
 
-            if (DefaultSetting.Product == ERPProduct.FX)
+            if (DefaultSetting.Product == ERPProduct.FenXiao)
             {
                 dt = DAL.QueryFXListData(queryParams, AnalyzeAddress);
             }
@@ -88,7 +87,7 @@ namespace SellaTix.BLL.ExpressPrint
             }
 
 
-            if (DefaultSetting.Product == ERPProduct.CM || DefaultSetting.Product == ERPProduct.SPCM)
+            if (DefaultSetting.Product == ERPProduct.CaiMao || DefaultSetting.Product == ERPProduct.SPCM)
             {
                 dt = DAL.QueryCMListData(queryParams, SysConfig.ConfigData, AnalyzeAddress);
             }
@@ -146,7 +145,7 @@ namespace SellaTix.BLL.ExpressPrint
             DataTable dt = new DataTable();
             CreateDbHelper(db =>
             {
-                if (DefaultSetting.Product == ERPProduct.HHCLOUD || DefaultSetting.Product == ERPProduct.HH)
+                if (DefaultSetting.Product == ERPProduct.HHCLOUD || DefaultSetting.Product == ERPProduct.LorveVia)
                 {
                     DataTable data = new DataTable();
                     data = DAL.QueryHHDetail(vchcode, vchType, draft, kTypeID);
@@ -195,7 +194,7 @@ namespace SellaTix.BLL.ExpressPrint
                     }
                     dt = data;
                 }
-                if (DefaultSetting.Product == ERPProduct.FX)
+                if (DefaultSetting.Product == ERPProduct.FenXiao)
                 {
                     dt = DAL.QueryFXDetail(vchcode, vchType);
                 }
@@ -207,7 +206,7 @@ namespace SellaTix.BLL.ExpressPrint
                 {
                     dt = DAL.QueryFZSDetail(vchcode, vchType, draft, kTypeID);
                 }
-                if (DefaultSetting.Product == ERPProduct.CM || DefaultSetting.Product == ERPProduct.SPCM)
+                if (DefaultSetting.Product == ERPProduct.CaiMao || DefaultSetting.Product == ERPProduct.SPCM)
                 {
                     dt = DAL.QueryCMDetail(vchcode, vchType, draft, kTypeID);
                 }

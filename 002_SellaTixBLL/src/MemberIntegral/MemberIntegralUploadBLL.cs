@@ -77,7 +77,7 @@ using System.Linq;
                                 AccountType = 3,
                                 EShopID = eshopId,
                                 Points = (int)item["Points"].ToDecimal(),
-                                EShopType = EShopType.有赞,
+                                EShopType = EShopType.Youzan,
                                 Reason = "【全渠道积分处理】"
                             };
                             var json = StringHelper.SerializeJson(entity);
@@ -103,7 +103,7 @@ using System.Linq;
                                     {
                                         CustomerPointsIncreaseParam model = new CustomerPointsIncreaseParam()
                                         {
-                                            EShopType = EShopType.有赞,
+                                            EShopType = EShopType.Youzan,
                                             AccountID = upitem["HolderTel"].ToString(),
                                             AccountType = 3,
                                             Points = Convert.ToInt32(Math.Round(Convert.ToDouble(upitem["acpe"]), MidpointRounding.AwayFromZero)),
@@ -221,7 +221,7 @@ using System.Linq;
             {
                 CustomerPointsIncreaseParam request = new CustomerPointsIncreaseParam()
                 {
-                    EShopType = EShopType.有赞,
+                    EShopType = EShopType.Youzan,
                     AccountID = dr["HolderTel"].ToString(),
                     AccountType = 3,
                     Points = Convert.ToInt32(Math.Round(Convert.ToDouble(dr["acpe"]), MidpointRounding.AwayFromZero)),

@@ -41,7 +41,7 @@ namespace SellaTix.BLL.Order
         {
             // Only the HH_ERP and EShop products are handled; for any other product result.Data is
             // left as the caller set it.
-            if (DefaultSetting.Product == ERPProduct.HH_ERP)
+            if (DefaultSetting.Product == ERPProduct.HHOnline)
             {
                 result.Data = DAL.GetAliOrderManageList(queryParams);
             }
@@ -65,7 +65,7 @@ namespace SellaTix.BLL.Order
             {
                 // The read runs inside CreateDbHelper; if the product is neither HH_ERP nor EShop
                 // the empty HashObject is returned.
-                if (DefaultSetting.Product == ERPProduct.HH_ERP)
+                if (DefaultSetting.Product == ERPProduct.HHOnline)
                 {
                     writeData = DAL.GetDetailDataHH(vchcode);
                 }
@@ -87,7 +87,7 @@ namespace SellaTix.BLL.Order
             // Starts as an empty table so that, for a product with no branch below, the caller
             // iterates zero rows instead of hitting null.
             var dt = new DataTable();
-            if (DefaultSetting.Product == ERPProduct.HH_ERP)
+            if (DefaultSetting.Product == ERPProduct.HHOnline)
             {
                 dt = DAL.GetSaleOrderHH(erpIds);
             }
@@ -106,7 +106,7 @@ namespace SellaTix.BLL.Order
         public DataTable GetLatestedSaleOrderDetails(List<string> erpIds)
         {
             var dt = new DataTable();
-            if (DefaultSetting.Product == ERPProduct.HH_ERP)
+            if (DefaultSetting.Product == ERPProduct.HHOnline)
             {
                 dt = DAL.GetSaleOrderDetailHH(erpIds);
             }
@@ -191,7 +191,7 @@ namespace SellaTix.BLL.Order
         /// <param name="orderId">标准版预定单id</param>
         public void UploadAliPreOrderId(string preOrderCode, int status, string orderId)
         {
-            if (DefaultSetting.Product == ERPProduct.HH_ERP)
+            if (DefaultSetting.Product == ERPProduct.HHOnline)
             {
                 DAL.UploadAliPreOrderIdHH(preOrderCode, status, orderId);
             }
@@ -207,7 +207,7 @@ namespace SellaTix.BLL.Order
         /// <param name="preOrder">订单状态</param>
         public void UploadAliPreOrder(HashObject preOrder)
         {
-            if (DefaultSetting.Product == ERPProduct.HH_ERP)
+            if (DefaultSetting.Product == ERPProduct.HHOnline)
             {
                 DAL.UploadAliPreOrderHH(preOrder);
             }

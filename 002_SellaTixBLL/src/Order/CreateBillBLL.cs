@@ -171,7 +171,7 @@ namespace SellaTix.BLL.Order
             switch (orderType)
             {
                 case (int)OrderType.Sale:
-                    goPost = ((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.Post);
+                    goPost = ((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.SaleBillPost);
                     // SaleBillType 1 creates sales-order bills. Any other value creates sales
                     // bills.
                     if(SysConfig.ConfigData.SaleBillType == 1)
@@ -185,11 +185,11 @@ namespace SellaTix.BLL.Order
                     break;
                 case (int)OrderType.SaleBack:
                 case (int)OrderType.SaleReject:
-                    goPost = ((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.RefundPost);
+                    goPost = ((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.RefundBillPost);
                     postBills = CreateSaleBackBill(data, billIDs, goPost);
                     break;
                 case (int)OrderType.Expense:
-                    goPost = ((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.ExpensePost);
+                    goPost = ((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.RefundFeeBillPost);
                     postBills = CreateExpenseBill(data, billIDs, goPost);
                     break;
             }
@@ -762,7 +762,7 @@ namespace SellaTix.BLL.Order
         {
             if (orderType == (int)OrderType.Sale)
             {
-                if (((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.Gather))
+                if (((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.BillReport))
                 {
                     List<GatherBillInfo> bills = new List<GatherBillInfo>();
                     this.CreateDbHelper(db =>
@@ -794,7 +794,7 @@ namespace SellaTix.BLL.Order
                         }
                     }
                 }
-                else if (((SysSetModel)SysConfig.ConfigData).AutoSplit == 1 && ((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.Post))
+                else if (((SysSetModel)SysConfig.ConfigData).AutoSplit == 1 && ((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.SaleBillPost))
                 {
                     // When posting is on and AutoSplit is 1, each order gets its own CreateBill
                     // call. Because CreateBill then posts on the same thread, each order is posted
@@ -822,7 +822,7 @@ namespace SellaTix.BLL.Order
                             group c by c.OrderType;
                 foreach (var item in types)
                 {
-                    if (((SysSetModel)SysConfig.ConfigData).AutoSplit == 1 && ((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.RefundPost))
+                    if (((SysSetModel)SysConfig.ConfigData).AutoSplit == 1 && ((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.RefundBillPost))
                     {
                         foreach (long id in item.Select(b => b.BillID).ToList())
                         {

@@ -26,11 +26,11 @@ namespace SellaTix.BLL.Order
             // Whether the list shows orders depends on the SaleBillType setting being 1.
             param.IsOrder = SysConfig.ConfigData.SaleBillType == 1;
             // The list query is chosen per product. Products not named here use the FX query.
-            if (DefaultSetting.Product == ERPProduct.HH || DefaultSetting.Product == ERPProduct.HH_HaiWai)
+            if (DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.HH_HaiWai)
             {
                 result.Data = DAL.GetEShopOrderManageList(param);
             }
-            else if (DefaultSetting.Product == ERPProduct.FZS || DefaultSetting.Product == ERPProduct.FZMY)
+            else if (DefaultSetting.Product == ERPProduct.ValviLixS || DefaultSetting.Product == ERPProduct.ValviLixMuYing)
             {
                 result.Data = DAL.GetFZSEShopOrderManageList(param);
             }
@@ -38,7 +38,7 @@ namespace SellaTix.BLL.Order
             {
                 result.Data = DAL.GetCMEShopOrderManageList(param);
             }
-            else if (DefaultSetting.Product == ERPProduct.QF)
+            else if (DefaultSetting.Product == ERPProduct.QianFang)
             {
                 result.Data = DAL.GetQFEShopOrderManageList(param);
             }
@@ -76,11 +76,11 @@ namespace SellaTix.BLL.Order
                 // onto what the DAL returns.
                 re = DAL.GetBuyerInfo(billID);
                 // The detail query follows the same product split as QueryListData.
-                if (DefaultSetting.Product == ERPProduct.HH || DefaultSetting.Product == ERPProduct.HH_HaiWai)
+                if (DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.HH_HaiWai)
                 {
                     re["Details"] = DAL.GetDetailDataHH(billID);
                 }
-                else if (DefaultSetting.Product == ERPProduct.FZS || DefaultSetting.Product == ERPProduct.FZMY)
+                else if (DefaultSetting.Product == ERPProduct.ValviLixS || DefaultSetting.Product == ERPProduct.ValviLixMuYing)
                 {
                     re["Details"] = DAL.GetDetailDataFZS(billID);
                 }
@@ -88,7 +88,7 @@ namespace SellaTix.BLL.Order
                 {
                     re["Details"] = DAL.GetDetailDataCM(billID);
                 }
-                else if (DefaultSetting.Product == ERPProduct.QF)
+                else if (DefaultSetting.Product == ERPProduct.QianFang)
                 {
                     re["Details"] = DAL.GetDetailDataQF(billID);
                 }
@@ -192,7 +192,7 @@ namespace SellaTix.BLL.Order
             long supplierID = Convert.ToInt64(dt.Rows[0][1]);
             BillCreateModel param = new BillCreateModel()
             {
-                GoPost = SysConfig.ConfigData.BillCreateHandleWay.Contains(BillCreateHandleWay.HANDLE_WITH_POST),
+                GoPost = SysConfig.ConfigData.BillCreateHandleWay.Contains(BillCreateHandleWay.GoPost),
                 BillIDs = localBillID,
             };
             //出库

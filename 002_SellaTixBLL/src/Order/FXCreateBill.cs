@@ -107,7 +107,7 @@ namespace SellaTix.BLL.Order
             DAL.SysConfig = SysConfig.ConfigData;
 
             //赠品单价是否为空
-            bool giftNoPrice = ((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.GiftSingleIsNull);
+            bool giftNoPrice = ((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.NonPriceAsGift);
 
             CreateDbHelper(db =>
             {
@@ -172,7 +172,7 @@ namespace SellaTix.BLL.Order
             DAL.SysConfig = SysConfig.ConfigData;
 
             //赠品单价是否为空
-            bool giftNoPrice = ((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.GiftSingleIsNull);
+            bool giftNoPrice = ((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.NonPriceAsGift);
 
             CreateDbHelper(db =>
             {
@@ -232,13 +232,13 @@ namespace SellaTix.BLL.Order
         /// </summary>
         public ResultData CreateSaleOrderBill(BillCreateModel createModel)
         {
-            FXBillType billType = FXBillType.SaleOrderBill;
+            FXBillType billType = FXBillType.SaleOrder;
             ResultData result = new ResultData();
 
             DAL.SysConfig = SysConfig.ConfigData;
 
             //赠品单价是否为空
-            bool giftNoPrice = ((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.GiftSingleIsNull);
+            bool giftNoPrice = ((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.NonPriceAsGift);
 
             // Filled by SaveOrderAccount through ref. It stays null if that call never runs, so no
             // receipt bill is raised in that case.

@@ -34,7 +34,7 @@ namespace SellaTix.BLL.Order
             // statistics.
             param.IsOrder = SysConfig.ConfigData.SaleBillType == 1;
             // Products with no explicit branch fall through to the FX query.
-            if (DefaultSetting.Product == ERPProduct.HH_ERP || DefaultSetting.Product == ERPProduct.EShopII)
+            if (DefaultSetting.Product == ERPProduct.HHOnline || DefaultSetting.Product == ERPProduct.EShopII)
             {
                 result.Data = DAL.GetEShopOrderManageList(param);
             }

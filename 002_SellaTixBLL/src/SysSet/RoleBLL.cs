@@ -212,7 +212,7 @@ namespace SellaTix.BLL.SysSet
             // IsSuccess left at its default and Data unset.
             ResultData result = new ResultData();
             //查询权限
-            if (!LimitBLL.GetJurTypeLimits(queryParams.MenuID).ContainsKey(JurType.QueryData))
+            if (!LimitBLL.GetJurTypeLimits(queryParams.MenuID).ContainsKey(JurType.View))
             {
                 return result;
             }
@@ -246,7 +246,7 @@ namespace SellaTix.BLL.SysSet
                     // Each row gets its own list; without role-edit permission the column is built
                     // from an empty list.
                     List<DynamicColumnModel> statusData = new List<DynamicColumnModel>();
-                    if (jurLimit[JurID.角色修改])
+                    if (jurLimit[JurID.Sys_Role])
                     {
                         statusData.Add(new DynamicColumnModel { Title = "操作权限" });
                         statusData.Add(new DynamicColumnModel { Title = "修改" });

@@ -49,7 +49,7 @@ namespace SellaTix.BLL.TCBase
                 {
                     re.Data = DAL.GetFenXiaoWhsList(queryParams, SessionManager.UserID, db);
                 }
-                else if (DefaultSetting.Product == ERPProduct.FZNet)
+                else if (DefaultSetting.Product == ERPProduct.ValviLixNet)
                 {
                     re.Data = DAL.GetValviLixNetWhsList(queryParams, SessionManager.UserID, db);
                 }
@@ -143,7 +143,7 @@ namespace SellaTix.BLL.TCBase
                 {
                     dt = DAL.GetFenXiaoWhsList(queryParams, SessionManager.UserID, db);
                 }
-                else if (DefaultSetting.Product == ERPProduct.FZNet || DefaultSetting.Product == ERPProduct.ValviLixS)
+                else if (DefaultSetting.Product == ERPProduct.ValviLixNet || DefaultSetting.Product == ERPProduct.ValviLixS)
                 {
                     dt = DAL.GetValviLixNetWhsList(queryParams, SessionManager.UserID, db);
                 }

@@ -105,7 +105,7 @@ namespace ApiTest
             IDictionary<string, string> dictionary = new Dictionary<string, string>();
 
             if (param == null || param.Count <= 0)
-                throw new SellaTix.Model.ApiException(SellaTix.Model.Enumeration.StatusCode.ParameterError, "Missing required arguments");
+                throw new SellaTix.Model.ApiException(SellaTix.Model.Enumeration.StatusCode.Missing_Required_Arguments, "Missing required arguments");
 
             if (param.Count > 0)
             {
@@ -131,7 +131,7 @@ namespace ApiTest
             NameValueCollection param = HttpUtility.ParseQueryString(paramString, Encoding.Default);
 
             if (param == null || param.Count <= 0)
-                throw new SellaTix.Model.ApiException(SellaTix.Model.Enumeration.StatusCode.ParameterError, "Missing required arguments");
+                throw new SellaTix.Model.ApiException(SellaTix.Model.Enumeration.StatusCode.Missing_Required_Arguments, "Missing required arguments");
 
             if (param.Count > 0)
             {

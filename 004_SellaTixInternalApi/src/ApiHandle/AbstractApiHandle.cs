@@ -53,7 +53,7 @@ namespace SellaTix.InternalApi.ApiHandle
             }
             catch (System.Exception ex)
             {
-                result = JsonConvert.SerializeObject(ApiUtils.CreateInfoResponse(StatusCode.ProgramError, ex.Message));
+                result = JsonConvert.SerializeObject(ApiUtils.CreateInfoResponse(StatusCode.Program_Inner_Error, ex.Message));
                 _logGroup.Error(ex, "内部接口崩溃，接口名：{0}，入参：{1}，出参：{2}", MethodName, Param, result);
             }
             return result;
@@ -66,28 +66,28 @@ namespace SellaTix.InternalApi.ApiHandle
         {
             if (string.IsNullOrEmpty(ApiParam.AppKey))
             {
-                throw new ApiException(StatusCode.ParameterNullError, string.Format(MISSING, "appKey"));
+                throw new ApiException(StatusCode.Required_Arguments_Empty, string.Format(MISSING, "appKey"));
             }
             if (string.IsNullOrEmpty(ApiParam.Token))
             {
-                throw new ApiException(StatusCode.ParameterNullError, string.Format(MISSING, "token"));
+                throw new ApiException(StatusCode.Required_Arguments_Empty, string.Format(MISSING, "token"));
             }
 
             CompanyInfo info=null;
             try {
                 info = BLL.LoginHelper.GetCompanyInfo(true);
             }
-            catch { throw new ApiException(StatusCode.IllegalId, string.Format(MISMATCH, "未绑定")); }
+            catch { throw new ApiException(StatusCode.Invalid_CompanyInfo, string.Format(MISMATCH, "未绑定")); }
             
             // Both appKey and token must equal the bound company's AppKey and AppSecret exactly,
             // which is case-sensitive.
             if (ApiParam.AppKey != info.AppKey)
             {
-                throw new ApiException(StatusCode.IllegalId, string.Format(MISMATCH, "appKey"));
+                throw new ApiException(StatusCode.Invalid_CompanyInfo, string.Format(MISMATCH, "appKey"));
             }
             if (ApiParam.Token != info.AppSecret)
             {
-                throw new ApiException(StatusCode.IllegalId, string.Format(MISMATCH, "token"));
+                throw new ApiException(StatusCode.Invalid_CompanyInfo, string.Format(MISMATCH, "token"));
             }
 
             ApiUtils.CheckParam(ApiParam);
@@ -100,7 +100,7 @@ namespace SellaTix.InternalApi.ApiHandle
                 // time; e.g. with 10, a 09:50 to 10:10 timestamp passes at 10:00.
                 if (time < now.AddMinutes(-DefaultSetting.ValidTimeSpan) || time > now.AddMinutes(DefaultSetting.ValidTimeSpan))
                 {
-                    throw new ApiException(StatusCode.TimeStampError, "业务同步中心时间与服务器不一致");
+                    throw new ApiException(StatusCode.Invalid_TimeStamp, "业务同步中心时间与服务器不一致");
                 }
 
             string clientSign = ApiParam.Sign;
@@ -109,7 +109,7 @@ namespace SellaTix.InternalApi.ApiHandle
             keyUp.Remove("sign");
             if (!CryptoUtils.CreateSign(keyUp, ApiParam.Token).Equals(clientSign))
             {
-                throw new ApiException(StatusCode.SignError, string.Format(INVALID, "sign"));
+                throw new ApiException(StatusCode.Invalid_Sign, string.Format(INVALID, "sign"));
             }
         }
     }

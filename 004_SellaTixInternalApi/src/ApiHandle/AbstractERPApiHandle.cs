@@ -53,7 +53,7 @@ namespace SellaTix.InternalApi.ApiHandle
             {
                 // Timestamp errors are only logged when the product is not Licsense流量控制; other API
                 // errors are never logged here.
-                if (product != (int)ProductFormType.Licsense流量控制 && ex.ErrorCode == (int)StatusCode.TimeStampError)
+                if (product != (int)ProductFormType.Licsense流量控制 && ex.ErrorCode == (int)StatusCode.Invalid_TimeStamp)
                 {
                     Log.InfoFormat("接收到的主体参数：{0}", bodyParam);
                     Log.ErrorFormat(string.Format("接口系统错误：{0}{1}", ex.Message, appKeyStr));
@@ -66,9 +66,9 @@ namespace SellaTix.InternalApi.ApiHandle
                 Log.ErrorFormat(string.Format("接口系统错误：{0}{1}", ex.Message, appKeyStr));
                 // Unexpected exceptions return a generic message so internal details stay out of
                 // the response.
-                result = ApiUtils.CreateInfoResponse(StatusCode.ProgramError, string.Format("程序内部错误"));
+                result = ApiUtils.CreateInfoResponse(StatusCode.Program_Inner_Error, string.Format("程序内部错误"));
             }
-            if (Format != FormatType.Json)
+            if (Format != FormatType.JSON)
             {
                 return result.SerializeXml();
             }
@@ -81,18 +81,18 @@ namespace SellaTix.InternalApi.ApiHandle
         {
             if (!UrlParam.ContainsKey("app_key"))
             {
-                throw new ApiException(StatusCode.ParameterError, string.Format(AbstractERPApiHandle<T>.MISSING, "app_key"));
+                throw new ApiException(StatusCode.Missing_Required_Arguments, string.Format(AbstractERPApiHandle<T>.MISSING, "app_key"));
             }
             appKeyStr = UrlParam.GetValue<string>("app_key");
             if (string.IsNullOrWhiteSpace(appKeyStr))
             {
-                throw new ApiException(StatusCode.ParameterNullError, string.Format(AbstractERPApiHandle<T>.EMPTY, "app_key"));
+                throw new ApiException(StatusCode.Required_Arguments_Empty, string.Format(AbstractERPApiHandle<T>.EMPTY, "app_key"));
             }
             var info = BLL.LoginHelper.GetCompanyInfo(true);
             // Null company info or AppKey counts as a mismatch instead of throwing.
             if (info?.AppKey?.Equals(appKeyStr) != true)
             {
-                throw new ApiException(StatusCode.ParameterValueError, string.Format(AbstractERPApiHandle<T>.INVALID, "app_key"));
+                throw new ApiException(StatusCode.Invalid_Arguments, string.Format(AbstractERPApiHandle<T>.INVALID, "app_key"));
             }
 
             // The secret is kept for DoCheckSign, so DoCheckParameters must run first.
@@ -104,7 +104,7 @@ namespace SellaTix.InternalApi.ApiHandle
         {
             try
             {
-                if (Format == FormatType.Xml)
+                if (Format == FormatType.XML)
                 {
                     ApiParam = StringHelper.DeserializeXml<T>(BodyParam);
                 }
@@ -116,7 +116,7 @@ namespace SellaTix.InternalApi.ApiHandle
             catch (System.Exception)
             {
                 // Any deserialization failure maps to XmlError or JsonError depending on Format.
-                throw new ApiException(Format == FormatType.Xml ? (int)StatusCode.XmlError : (int)StatusCode.JsonError, "请求数据格式错误");
+                throw new ApiException(Format == FormatType.XML ? (int)StatusCode.Invalid_Xml : (int)StatusCode.Invalid_JsonData, "请求数据格式错误");
 
             }
         }
@@ -132,7 +132,7 @@ namespace SellaTix.InternalApi.ApiHandle
                 // CheckCommParamExists is what rejects it beforehand.
                 if (time < now.AddMinutes(-DefaultSetting.ValidTimeSpan) || time > now.AddMinutes(DefaultSetting.ValidTimeSpan))
                 {
-                    throw new ApiException(StatusCode.TimeStampError, "客户端系统时间与服务器不一致");
+                    throw new ApiException(StatusCode.Invalid_TimeStamp, "客户端系统时间与服务器不一致");
                 }
 
             sign = urlParam.GetValue<string>("sign");
@@ -145,7 +145,7 @@ namespace SellaTix.InternalApi.ApiHandle
             if (!CryptoUtils.CreateSign(urlParam, appSecret, out waitForSing, bodyParam).Equals(sign))
             {
                 Log.Info("签名错误,签名前字符串: " + waitForSing);
-                throw new ApiException(StatusCode.SignError, "签名错误");
+                throw new ApiException(StatusCode.Invalid_Sign, "签名错误");
             }
         }
 
@@ -160,11 +160,11 @@ namespace SellaTix.InternalApi.ApiHandle
             key = key.ToLower();
             if (!urlParam.ContainsKey(key))
             {
-                throw new ApiException(StatusCode.ParameterError, string.Format(AbstractERPApiHandle<T>.MISSING, key));
+                throw new ApiException(StatusCode.Missing_Required_Arguments, string.Format(AbstractERPApiHandle<T>.MISSING, key));
             }
             if (string.IsNullOrWhiteSpace(urlParam[key].ToString()))
             {
-                throw new ApiException(StatusCode.ParameterError, string.Format(AbstractERPApiHandle<T>.EMPTY, key));
+                throw new ApiException(StatusCode.Missing_Required_Arguments, string.Format(AbstractERPApiHandle<T>.EMPTY, key));
             }
             return (Tparam)GetApiParam<Tparam>(key);
         }
@@ -229,7 +229,7 @@ namespace SellaTix.InternalApi.ApiHandle
             }
             catch
             {
-                throw new ApiException(StatusCode.ParameterValueError, string.Format(AbstractERPApiHandle<T>.INVALID, key));
+                throw new ApiException(StatusCode.Invalid_Arguments, string.Format(AbstractERPApiHandle<T>.INVALID, key));
             }
         }
     }

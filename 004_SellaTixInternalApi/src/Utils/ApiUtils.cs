@@ -41,7 +41,7 @@ namespace SellaTix.InternalApi.Utils
         /// Checks in the order: missing, blank, then per-parameter value rules; the first failure
         /// throws, so only one problem is reported per request.
         /// </summary>
-        public static void CheckCommParamExists(IHashObject requestParams, FormatType format = FormatType.Json)
+        public static void CheckCommParamExists(IHashObject requestParams, FormatType format = FormatType.JSON)
         {
 
             const string MISSING = "缺少必须的参数:{0}";
@@ -51,20 +51,20 @@ namespace SellaTix.InternalApi.Utils
 
             if (requestParams == null || requestParams.Count <= 0)
             {
-                throw new ApiException(StatusCode.ParameterError, "缺少必须的参数");
+                throw new ApiException(StatusCode.Missing_Required_Arguments, "缺少必须的参数");
             }
 
             foreach (var param in ERPRequiredParamList)
             {
                 if (!requestParams.ContainsKey(param))
                 {
-                    throw new ApiException(StatusCode.ParameterError, string.Format(MISSING, param));
+                    throw new ApiException(StatusCode.Missing_Required_Arguments, string.Format(MISSING, param));
                 }
 
                 string val = requestParams.GetValue<string>(param);
                 if (string.IsNullOrWhiteSpace(val))
                 {
-                    throw new ApiException(StatusCode.ParameterNullError, string.Format(EMPTY, param));
+                    throw new ApiException(StatusCode.Required_Arguments_Empty, string.Format(EMPTY, param));
                 }
 
                 // Only the lower-cased enum names "timestamp" and "format" get extra checks;
@@ -75,7 +75,7 @@ namespace SellaTix.InternalApi.Utils
                         DateTime? time = requestParams.GetValue<DateTime?>("timestamp");
                         if (!time.HasValue)
                         {
-                            throw new ApiException(StatusCode.ParameterValueError, string.Format(INVALID, param));
+                            throw new ApiException(StatusCode.Invalid_Arguments, string.Format(INVALID, param));
                         }
                         break;
                     case "format":
@@ -85,7 +85,7 @@ namespace SellaTix.InternalApi.Utils
                             // e.g. "JSON" passes for FormatType.Json but "xml" fails there.
                             if (!val.Equals(formatStr, StringComparison.OrdinalIgnoreCase))
                             {
-                                throw new ApiException(StatusCode.ParameterValueError, string.Format(INVALID, string.Format("{0},暂只支持{1}格式数据", param, formatStr)));
+                                throw new ApiException(StatusCode.Invalid_Arguments, string.Format(INVALID, string.Format("{0},暂只支持{1}格式数据", param, formatStr)));
                             }
 
                             break;
@@ -112,7 +112,7 @@ namespace SellaTix.InternalApi.Utils
 
             if (requestParams == null)
             {
-                throw new ApiException(StatusCode.ParameterError, "缺少必须的参数");
+                throw new ApiException(StatusCode.Missing_Required_Arguments, "缺少必须的参数");
             }
 
             Type type = typeof(ApiSysParam);
@@ -122,7 +122,7 @@ namespace SellaTix.InternalApi.Utils
                 var property = type.GetProperty(param);
                 if (property == null)
                 {
-                    throw new ApiException(StatusCode.ParameterError, string.Format(MISSING, param));
+                    throw new ApiException(StatusCode.Missing_Required_Arguments, string.Format(MISSING, param));
                 }
 
                 // Null property values become an empty string so they fail the blank check rather
@@ -131,7 +131,7 @@ namespace SellaTix.InternalApi.Utils
 
                 if (string.IsNullOrWhiteSpace(val))
                 {
-                    throw new ApiException(StatusCode.ParameterNullError, string.Format(EMPTY, param));
+                    throw new ApiException(StatusCode.Required_Arguments_Empty, string.Format(EMPTY, param));
                 }
                 if (param == "TimeStamp")
                 {
@@ -143,7 +143,7 @@ namespace SellaTix.InternalApi.Utils
                     }
                     catch
                     {
-                        throw new ApiException(StatusCode.ParameterValueError, string.Format(INVALID, param));
+                        throw new ApiException(StatusCode.Invalid_Arguments, string.Format(INVALID, param));
                     }
                 }
 
@@ -163,9 +163,9 @@ namespace SellaTix.InternalApi.Utils
             ApiName api;
             // Dots map to underscores, so "a.b" matches enum member a_b, ignoring case. A numeric
             // string also parses successfully as an enum value.
-            if (!Enum.TryParse(method.ToString().Replace(".", "_"), true, out api) || api == ApiName.UnKnow)
+            if (!Enum.TryParse(method.ToString().Replace(".", "_"), true, out api) || api == ApiName.None)
             {
-                throw new ApiException(StatusCode.ParameterValueError, string.Format("不支持的方法：{0}", method));
+                throw new ApiException(StatusCode.Invalid_Arguments, string.Format("不支持的方法：{0}", method));
             }
             return api;
         }
@@ -173,7 +173,7 @@ namespace SellaTix.InternalApi.Utils
 
         internal static ApiResponse CreateSuceessInfoResponse(string msg)
         {
-            return CreateInfoResponse(StatusCode.Success, msg);
+            return CreateInfoResponse(StatusCode.Suceessed, msg);
         }
         public static ApiResponse CreateInfoResponse(StatusCode statusCode, string msg)
         {
@@ -199,7 +199,7 @@ namespace SellaTix.InternalApi.Utils
             string requestStr = string.Empty;
             if (HttpContext.Current.Request.InputStream.Length > 1024 * 1024)
             {
-                throw new ApiException(StatusCode.TooLarge, string.Format("流量大于1MB"));
+                throw new ApiException(StatusCode.Too_Many_Elements, string.Format("流量大于1MB"));
             }
             using (var reader = new System.IO.StreamReader(HttpContext.Current.Request.InputStream, System.Text.Encoding.UTF8))
             {
@@ -280,7 +280,7 @@ namespace SellaTix.InternalApi.Utils
                 var desc = Attribute.GetCustomAttribute(pi, typeof(DescriptionAttribute)) as DescriptionAttribute;
                 // The error message uses the Description attribute when present, otherwise the
                 // property name.
-                throw new ApiException(StatusCode.ParameterValueError, attr.FormatErrorMessage((desc != null ? desc.Description : pi.Name)));
+                throw new ApiException(StatusCode.Invalid_Arguments, attr.FormatErrorMessage((desc != null ? desc.Description : pi.Name)));
             }
         }
 
@@ -293,7 +293,7 @@ namespace SellaTix.InternalApi.Utils
                 var desc = Attribute.GetCustomAttribute(pi, typeof(DescriptionAttribute)) as DescriptionAttribute;
                 // The formatted message is formatted again with the value, so a Valid message can
                 // hold a second placeholder for the rejected value.
-                throw new ApiException(StatusCode.ParameterValueError, string.Format(attr.FormatErrorMessage((desc != null ? desc.Description : pi.Name)), value.ToString()));
+                throw new ApiException(StatusCode.Invalid_Arguments, string.Format(attr.FormatErrorMessage((desc != null ? desc.Description : pi.Name)), value.ToString()));
             }
         }
     }

@@ -53,7 +53,7 @@ namespace SellaTix.DAL.Order
 
             // This call registers its filter parameters on Db as a side effect. It must therefore
             // run on the same Db, and before the query executes.
-            string whereSql = GetWhereSql(queryParams, ERPProduct.HH);
+            string whereSql = GetWhereSql(queryParams, ERPProduct.LorveVia);
 
             // An empty or non-matching sort expression falls back to the sale number, so
             // ROW_NUMBER always has an ORDER BY.

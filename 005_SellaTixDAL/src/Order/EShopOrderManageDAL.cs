@@ -120,7 +120,7 @@ namespace SellaTix.DAL.Order
             )
             SELECT data.*,  0 Mult FROM PageData data");
 
-            var where = GetWhereSql(queryParams, ERPProduct.FZS);
+            var where = GetWhereSql(queryParams, ERPProduct.ValviLixS);
 
             // A missing order field, or one that fails the pattern check, falls back to BillID.
             // This also overwrites OrderField on the caller's model.
@@ -172,7 +172,7 @@ namespace SellaTix.DAL.Order
             )
             SELECT data.*,  0 Mult FROM PageData data");
 
-            var where = GetWhereSql(queryParams, ERPProduct.CM);
+            var where = GetWhereSql(queryParams, ERPProduct.CaiMao);
 
             if (string.IsNullOrEmpty(queryParams.OrderField) || !IsSafeOrderField(queryParams.OrderField))
             {
@@ -263,7 +263,7 @@ namespace SellaTix.DAL.Order
             )
             SELECT data.*,  0 Mult FROM PageData data");
 
-            var where = GetWhereSql(queryParams, ERPProduct.FX);
+            var where = GetWhereSql(queryParams, ERPProduct.FenXiao);
 
             if (string.IsNullOrEmpty(queryParams.OrderField) || !IsSafeOrderField(queryParams.OrderField))
             {
@@ -313,7 +313,7 @@ namespace SellaTix.DAL.Order
             )
             SELECT data.*,  0 Mult FROM PageData data");
 
-            var where = GetWhereSql(queryParams, ERPProduct.QF);
+            var where = GetWhereSql(queryParams, ERPProduct.QianFang);
 
             if (string.IsNullOrEmpty(queryParams.OrderField) || !IsSafeOrderField(queryParams.OrderField))
             {
@@ -360,7 +360,7 @@ namespace SellaTix.DAL.Order
             )
             SELECT data.*,  0 Mult FROM PageData data");
 
-            var where = GetWhereSql(queryParams, ERPProduct.HH);
+            var where = GetWhereSql(queryParams, ERPProduct.LorveVia);
 
             if (string.IsNullOrEmpty(queryParams.OrderField) || !IsSafeOrderField(queryParams.OrderField))
             {
@@ -433,7 +433,7 @@ namespace SellaTix.DAL.Order
 
                 // FX and QF expose the bill code as b.BillCode; all other editions use b.Number.
                 // The join each list query builds must match this.
-                if (product == ERPProduct.FX || product == ERPProduct.QF)
+                if (product == ERPProduct.FenXiao || product == ERPProduct.QianFang)
                 {
                     sb.AppendLine(" AND b.BillCode=@BillCode");
                 }
@@ -450,11 +450,11 @@ namespace SellaTix.DAL.Order
             // store the type ID directly.
             if (!string.IsNullOrEmpty(queryParams.ElyID))
             {
-                if (product == ERPProduct.FX)
+                if (product == ERPProduct.FenXiao)
                 {
                     sb.AppendLine(" AND bill.ElyID =(SELECT EID FROM Employee WHERE typeid= @ElyID)");
                 }
-                else if (product == ERPProduct.FZS || product == ERPProduct.CM || product == ERPProduct.CMPro)
+                else if (product == ERPProduct.ValviLixS || product == ERPProduct.CaiMao || product == ERPProduct.CMPro)
                 {
                     sb.AppendLine(" AND bill.ElyID =(SELECT Rec FROM Employee WHERE typeid= @ElyID)");
                 }

@@ -67,28 +67,28 @@ namespace SellaTix.DAL.Order
                 {
                     switch(summary)
                     {
-                        case BillCreateSummary.买家留言:
+                        case BillCreateSummary.BuyerMsg:
                             summaryFields.Add("BuyerMessage");
                             break;
-                        case BillCreateSummary.买家手机:
+                        case BillCreateSummary.ContactWay:
                             summaryFields.Add("MTel");
                             hasBuyInfoTable = true;
                             break;
-                        case BillCreateSummary.网店订单备注:
+                        case BillCreateSummary.EShopBillSummary:
                             summaryFields.Add("Remark");
                             break;
-                        case BillCreateSummary.网店订单号:
+                        case BillCreateSummary.PlateTradeNo:
                             summaryFields.Add("EShopBillCode");
                             break;
-                        case BillCreateSummary.收货地址:
+                        case BillCreateSummary.ReceiveAddress:
                             summaryFields.Add("Province+City+District+Address");
                             hasBuyInfoTable = true;
                             break;
-                        case BillCreateSummary.收货人:
+                        case BillCreateSummary.ReceiveName:
                             summaryFields.Add("Receiver");
                             hasBuyInfoTable = true;
                             break;
-                        case BillCreateSummary.物流公司单号:
+                        case BillCreateSummary.DingDingTMSDeliverNo:
                             summaryFields.Add("DDTMSDeliveryCode");
                             hasBuyInfoTable = true;
                             break;
@@ -147,7 +147,7 @@ namespace SellaTix.DAL.Order
             Db.AddParameter("@OperatorID", operatorID);
             // The exchange-order type looks up its default account under the key "36_client"
             // rather than its number.
-            var billTypeName = billType == FXBillType.更换订单 ? "36_client" : ((int)billType).ToString();
+            var billTypeName = billType == FXBillType.ExpenseBill ? "36_client" : ((int)billType).ToString();
             // The script's only result set is the new identity. A value of 0 or less means nothing
             // was inserted, and the relation rows are skipped.
             long billNumberID = Convert.ToInt64(Db.ExecuteFirstRowSQL(string.Format(sql, summarySql, billCodeSql, tableNameAlisa, updateBillNumberSql, string.Join(",", billIDs.ToArray()), billTypeName))[0]);
@@ -227,28 +227,28 @@ namespace SellaTix.DAL.Order
                 {
                     switch (summary)
                     {
-                        case BillCreateSummary.买家留言:
+                        case BillCreateSummary.BuyerMsg:
                             summaryFields.Add("BuyerMessage");
                             break;
-                        case BillCreateSummary.买家手机:
+                        case BillCreateSummary.ContactWay:
                             summaryFields.Add("MTel");
                             hasBuyInfoTable = true;
                             break;
-                        case BillCreateSummary.网店订单备注:
+                        case BillCreateSummary.EShopBillSummary:
                             summaryFields.Add("Remark");
                             break;
-                        case BillCreateSummary.网店订单号:
+                        case BillCreateSummary.PlateTradeNo:
                             summaryFields.Add("EShopBillCode");
                             break;
-                        case BillCreateSummary.收货地址:
+                        case BillCreateSummary.ReceiveAddress:
                             summaryFields.Add("Province+City+District+Address");
                             hasBuyInfoTable = true;
                             break;
-                        case BillCreateSummary.收货人:
+                        case BillCreateSummary.ReceiveName:
                             summaryFields.Add("Receiver");
                             hasBuyInfoTable = true;
                             break;
-                        case BillCreateSummary.物流公司单号:
+                        case BillCreateSummary.DingDingTMSDeliverNo:
                             summaryFields.Add("DDTMSDeliveryCode");
                             hasBuyInfoTable = true;
                             break;

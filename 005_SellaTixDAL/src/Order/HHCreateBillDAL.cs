@@ -95,38 +95,38 @@ namespace SellaTix.DAL.Order
                 var needJoin = false;
                 foreach (var item in createSummarys)
                 {
-                    if (item == BillCreateSummary.LeaveMessage)
+                    if (item == BillCreateSummary.BuyerMsg)
                         way.Add("BuyerMessage");
-                    else if (item == BillCreateSummary.MobileNumber)
+                    else if (item == BillCreateSummary.ContactWay)
                     {
                         way.Add("MTel");
                         needJoin = true;
                     }
-                    else if (item == BillCreateSummary.Memo)
+                    else if (item == BillCreateSummary.EShopBillSummary)
                         way.Add("Remark");
-                    else if (item == BillCreateSummary.OrderCode)
+                    else if (item == BillCreateSummary.PlateTradeNo)
                         way.Add("EShopBillCode");
-                    else if (item == BillCreateSummary.ShipAddress)
+                    else if (item == BillCreateSummary.ReceiveAddress)
                     {
                         way.Add("Province+City+District+Address");
                         needJoin = true;
                     }
-                    else if (item == BillCreateSummary.ShipName)
+                    else if (item == BillCreateSummary.ReceiveName)
                     {
                         way.Add("Receiver");
                         needJoin = true;
                     }
-                    else if (item == BillCreateSummary.LogisticsCode)
+                    else if (item == BillCreateSummary.LogisticNo)
                     {
                         way.Add("LogisticsCode");
                         needJoin = true;
                     }
-                    else if (item == BillCreateSummary.LogisticsName)
+                    else if (item == BillCreateSummary.LogisticCompany)
                     {
                         way.Add("LogisticsName");
                         needJoin = true;
                     }
-                    else if (item == BillCreateSummary.DDTMSDeliveryCode)
+                    else if (item == BillCreateSummary.DingDingTMSDeliverNo)
                     {
                         way.Add("DDTMSDeliveryCode");
                         needJoin = true;
@@ -220,38 +220,38 @@ namespace SellaTix.DAL.Order
                 var needJoin = false;
                 foreach (var item in createSummarys)
                 {
-                    if (item == BillCreateSummary.LeaveMessage)
+                    if (item == BillCreateSummary.BuyerMsg)
                         way.Add("BuyerMessage");
-                    else if (item == BillCreateSummary.MobileNumber)
+                    else if (item == BillCreateSummary.ContactWay)
                     {
                         way.Add("MTel");
                         needJoin = true;
                     }
-                    else if (item == BillCreateSummary.Memo)
+                    else if (item == BillCreateSummary.EShopBillSummary)
                         way.Add("Remark");
-                    else if (item == BillCreateSummary.OrderCode)
+                    else if (item == BillCreateSummary.PlateTradeNo)
                         way.Add("EShopBillCode");
-                    else if (item == BillCreateSummary.ShipAddress)
+                    else if (item == BillCreateSummary.ReceiveAddress)
                     {
                         way.Add("Province+City+District+Address");
                         needJoin = true;
                     }
-                    else if (item == BillCreateSummary.ShipName)
+                    else if (item == BillCreateSummary.ReceiveName)
                     {
                         way.Add("Receiver");
                         needJoin = true;
                     }
-                    else if (item == BillCreateSummary.LogisticsCode)
+                    else if (item == BillCreateSummary.LogisticNo)
                     {
                         way.Add("LogisticsCode");
                         needJoin = true;
                     }
-                    else if (item == BillCreateSummary.LogisticsName)
+                    else if (item == BillCreateSummary.LogisticCompany)
                     {
                         way.Add("LogisticsName");
                         needJoin = true;
                     }
-                    else if (item == BillCreateSummary.DDTMSDeliveryCode)
+                    else if (item == BillCreateSummary.DingDingTMSDeliverNo)
                     {
                         way.Add("DDTMSDeliveryCode");
                         needJoin = true;

@@ -103,44 +103,44 @@ namespace SellaTix.DAL.Order
                 {
                     switch (summary)
                     {
-                        case BillCreateSummary.留言1:
+                        case BillCreateSummary.BuyerMsg:
                             list2.Add("BuyerMessage");
                             break;
 
-                        case BillCreateSummary.收货人手机:
+                        case BillCreateSummary.ContactWay:
                             list2.Add("MTel");
                             flag = true;
                             break;
 
-                        case BillCreateSummary.备注:
+                        case BillCreateSummary.EShopBillSummary:
                             list2.Add("Remark");
                             break;
 
-                        case BillCreateSummary.订单号:
+                        case BillCreateSummary.PlateTradeNo:
                             list2.Add("EShopBillCode");
                             break;
 
-                        case BillCreateSummary.收货地址:
+                        case BillCreateSummary.ReceiveAddress:
                             list2.Add("Province+City+District+Address");
                             flag = true;
                             break;
 
-                        case BillCreateSummary.收货人:
+                        case BillCreateSummary.ReceiveName:
                             list2.Add("Receiver");
                             flag = true;
                             break;
 
-                        case BillCreateSummary.快递单号:
+                        case BillCreateSummary.LogisticNo:
                             list2.Add("LogisticsCode");
                             flag = true;
                             break;
 
-                        case BillCreateSummary.快递公司:
+                        case BillCreateSummary.LogisticCompany:
                             list2.Add("LogisticsName");
                             flag = true;
                             break;
 
-                        case BillCreateSummary.大头订单号:
+                        case BillCreateSummary.DingDingTMSDeliverNo:
                             list2.Add("DDTMSDeliveryCode");
                             flag = true;
                             break;

@@ -684,7 +684,7 @@ namespace SellaTix.DAL.SysSet
             //商品库存同步方式为“自动”时写入ERP；商品库存同步方式为“手动”，删除ERP中商品库存实时更新的设置
             if (model.StockType == 2)
             {
-                Db.AddParameter("@ERP_Name", StockSyncWay.InfoUpdate.GetFieldExtend());
+                Db.AddParameter("@ERP_Name", StockSyncWay.StockRealTimeUpdate.GetFieldExtend());
                 Db.ExecuteNonQuerySQL("DELETE FROM WdShopBaseInfo WHERE Field=@ERP_Name");
             }
         }
@@ -871,7 +871,7 @@ namespace SellaTix.DAL.SysSet
             //商品库存同步方式为“自动”时写入ERP；商品库存同步方式为“手动”，删除ERP中商品库存实时更新的设置
             if (model.StockType == 2)
             {
-                Db.AddParameter("@ERPName", StockSyncWay.InfoUpdate.GetFieldAssist());
+                Db.AddParameter("@ERPName", StockSyncWay.StockRealTimeUpdate.GetFieldAssist());
                 Db.ExecuteNonQuerySQL("DELETE FROM ERPConfig WHERE ERP_Name=@ERPName");
             }
         }

@@ -31,7 +31,7 @@ namespace SellaTix.CompanyBind
         /// <summary>
         /// Each page instance gets its own API-type bind handler from the factory.
         /// </summary>
-        private ICompanyBindBLL<Model.Entity.CompanyBind.CompanyBindModel> bll = CompanyBindManage.CreateInstall<Model.Entity.CompanyBind.CompanyBindModel>(CompanyBindType.CompanyBindApi);
+        private ICompanyBindBLL<Model.Entity.CompanyBind.CompanyBindModel> bll = CompanyBindManage.CreateInstall<Model.Entity.CompanyBind.CompanyBindModel>(CompanyBindType.CompanyBind);
 
         /// <summary>
         /// The session must be writable because saving the bind can change session state.

@@ -32,7 +32,7 @@ namespace SellaTix.ExpressPrint
         {
             base.GetLimit();
             Context["Print_CustomSender"] = LimitBLL.GetLimit(JurID.Print_Set);
-            Context["Print_LogistModify"] = LimitBLL.GetLimit(JurID.Print_Modify_SendInfo);
+            Context["Print_LogistModify"] = LimitBLL.GetLimit(JurID.Print_LogistModify);
 
         }
 
@@ -291,7 +291,7 @@ namespace SellaTix.ExpressPrint
 
         protected override MenuID GetMenuID()
         {
-            return MenuID.ExpressPrint_Menu;
+            return MenuID.CustomPrint;
         }
     }
 }

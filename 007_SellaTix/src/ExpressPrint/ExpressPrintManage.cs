@@ -27,13 +27,13 @@ namespace SellaTix.ExpressPrint
     {
         public override BusinessType GetBusinessType()
         {
-            return BusinessType.ExpressPrint;
+            return BusinessType.ExpressPrintManage;
         }
 
         protected override void GetLimit()
         {
             base.GetLimit();
-            Dictionary<JurID, bool> limitDic = LimitBLL.GetLimits(MenuID.ExpressPrint);
+            Dictionary<JurID, bool> limitDic = LimitBLL.GetLimits(MenuID.OfflinePrint);
         }
 
         public override void Initialize()
@@ -218,7 +218,7 @@ namespace SellaTix.ExpressPrint
 
         protected override MenuID GetMenuID()
         {
-            return MenuID.LogisticsManage;
+            return MenuID.OfflinePrint;
         }
     }
 }

@@ -17,7 +17,7 @@ namespace SellaTix.ExpressPrint
     {
         public override BusinessType GetBusinessType()
         {
-            return BusinessType.Receiver;
+            return BusinessType.ReceiverInfo;
         }
 
         public override void Initialize()

@@ -17,7 +17,7 @@ namespace SellaTix.ExpressPrint
     {
         public override BusinessType GetBusinessType()
         {
-            return BusinessType.Sender;
+            return BusinessType.SenderInfo;
         }
         public override void Initialize()
         {

@@ -120,7 +120,7 @@ namespace SellaTix.MemberIntegral
                 var downloadParam = new CustomerDownloadParam
                 {
                     EShopID = param.GetValue("EShopID", 0),
-                    EShopType = EShopType.YouZan,
+                    EShopType = EShopType.Youzan,
                     PageNo = param.GetValue("PageNo", 0),
                     PageSize = param.GetValue("PageSize", 0),
                     CreatedAtStart = param.GetValue<string>("StartTime"),
@@ -180,7 +180,7 @@ namespace SellaTix.MemberIntegral
                 var downloadParam = new CustomerDownloadParam
                 {
                     EShopID = param.GetValue("EShopID", 0),
-                    EShopType = EShopType.YouZan,
+                    EShopType = EShopType.Youzan,
                     PageNo = 1,
                     PageSize = 1,
                     CreatedAtStart = param.GetValue<string>("StartTime"),

@@ -33,7 +33,7 @@ namespace SellaTix.MemberIntegral
             int YouZanIndex = -1;
             for (int i = 0; i < Eshop.Rows.Count; i++)
             {
-                if (Eshop.Rows[i]["EShopType"].ToString() == EnumDescription.GetFieldDisplay(EShopType.YouZan))
+                if (Eshop.Rows[i]["EShopType"].ToString() == EnumDescription.GetFieldDisplay(EShopType.Youzan))
                 {
                     YouZanIndex = i;
                     break;

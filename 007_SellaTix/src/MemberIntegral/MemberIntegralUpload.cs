@@ -33,7 +33,7 @@ namespace SellaTix.MemberIntegral
         }
         public override BusinessType GetBusinessType()
         {
-            return BusinessType.MemberShipUpload;
+            return BusinessType.MemberIntegralUpload;
         }
         /// <summary>
         /// 全量同步

@@ -30,7 +30,7 @@ namespace SellaTix.MemberIntegral
             int YouZanIndex = -1;
             for (int i = 0; i < dt.Rows.Count; i++)
             {
-                if (dt.Rows[i]["EShopType"].ToString() == EnumDescription.GetFieldDisplay(EShopType.YouZan))
+                if (dt.Rows[i]["EShopType"].ToString() == EnumDescription.GetFieldDisplay(EShopType.Youzan))
                 {
                     // The query parameter holds the YouZan shop's EShopID, or -1 when there is no
                     // YouZan shop.
@@ -50,7 +50,7 @@ namespace SellaTix.MemberIntegral
             int YouZanIndex = -1;
             for (int i = 0; i < dt.Rows.Count; i++)
             {
-                if (dt.Rows[i]["EShopType"].ToString() == EnumDescription.GetFieldDisplay(EShopType.YouZan))
+                if (dt.Rows[i]["EShopType"].ToString() == EnumDescription.GetFieldDisplay(EShopType.Youzan))
                 {
                     // Unlike GetQueryParams, this stores the row index, not the shop ID, to select
                     // the first YouZan shop in the list.

@@ -72,7 +72,7 @@ namespace SellaTix.Order
 
         public override BusinessType GetBusinessType()
         {
-            return BusinessType.AliOrderManageModel;
+            return BusinessType.AliOrderManage;
         }
 
         /// <summary>

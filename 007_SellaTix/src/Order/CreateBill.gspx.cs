@@ -23,7 +23,7 @@ namespace SellaTix.Order
                 : 1;
             this.Context["BillGatherMax"] = 200; //一次最大200，根据反馈的情况。
 
-            var isGather = SysConfig.ConfigData.BillCreateHandleWay.Contains(Model.SysSet.BillCreateHandleWay.Gather);
+            var isGather = SysConfig.ConfigData.BillCreateHandleWay.Contains(Model.SysSet.BillCreateHandleWay.BillReport);
 
             this.Context["IsGather"] = isGather;
             if (isGather) this.ReBuildData();

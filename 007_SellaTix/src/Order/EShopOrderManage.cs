@@ -137,7 +137,7 @@ namespace SellaTix.Order
         private EShopOrderManageBLL ebll = new EShopOrderManageBLL();
         protected override MenuID GetMenuID()
         {
-            return MenuID.EShopSync;
+            return MenuID.EShop_BussSync;
         }
 
         /// <summary>

@@ -91,7 +91,7 @@ namespace SellaTix.Order
 
         public override BusinessType GetBusinessType()
         {
-            return BusinessType.OrderReconciliationModel;
+            return BusinessType.OrderReconciliation;
         }
         
         [WebMethod]
@@ -110,7 +110,7 @@ namespace SellaTix.Order
 
         protected override SellaTix.Model.Enumeration.MenuID GetMenuID()
         {
-            return MenuID.DaiZhiLiXiaoShouDan;
+            return MenuID.EShop_Recon;
         }
     }
 }

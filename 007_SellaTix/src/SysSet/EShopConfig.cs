@@ -105,7 +105,7 @@ namespace SellaTix.SysSet
             Context["BaseSyncWay"] = strBaseSync;
            
             
-            Context["IsCaimao"] = Utils.DefaultSetting.Product == ERPProduct.Caimao || Utils.DefaultSetting.Product == ERPProduct.WaiMao;
+            Context["IsCaimao"] = Utils.DefaultSetting.Product == ERPProduct.CaiMao || Utils.DefaultSetting.Product == ERPProduct.WaiMao;
             Context["IsValviLixS"] = Utils.DefaultSetting.Product == ERPProduct.Valvilix2;
             Context["IsValviLixNet"] = Utils.DefaultSetting.Product == ERPProduct.Valvilix1;
             // FenXiao uses its own upload count unit enum; every other product uses

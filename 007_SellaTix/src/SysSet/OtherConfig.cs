@@ -35,10 +35,10 @@ namespace SellaTix.SysSet
             var info = (new LoginHelper()).GetProcudtInfo();
             // BindQQD is true only when the company has an AppKey and the product type is not 2.
             Context["BindQQD"] = !string.IsNullOrEmpty(LoginHelper.GetCompanyInfo(false).AppKey) && info.GetValue("ProductType", 0) != 2;
-            Context["IsCaimao"] = Utils.DefaultSetting.Product == ERPProduct.Caimao || Utils.DefaultSetting.Product == ERPProduct.WaiMao;
+            Context["IsCaimao"] = Utils.DefaultSetting.Product == ERPProduct.CaiMao || Utils.DefaultSetting.Product == ERPProduct.WaiMao;
             Context["IsLorveVia"] = Utils.DefaultSetting.Product == ERPProduct.ScanPrint || Utils.DefaultSetting.Product == ERPProduct.SaleEcommerce;
             var IEWMSBuyerRemarks=EnumDescription.GetAllFields(typeof(WMSBuyerRemark));
-            if (Utils.DefaultSetting.Product == ERPProduct.Caimao || Utils.DefaultSetting.Product == ERPProduct.WaiMao)
+            if (Utils.DefaultSetting.Product == ERPProduct.CaiMao || Utils.DefaultSetting.Product == ERPProduct.WaiMao)
             {
                 // Caimao and WaiMao hide buyer remark option 1.
                 IEWMSBuyerRemarks = IEWMSBuyerRemarks.Where(x => x.EnumValue != 1).ToArray();

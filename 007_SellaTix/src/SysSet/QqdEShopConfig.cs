@@ -29,7 +29,7 @@ namespace SellaTix.SysSet
             // Same binding rule as OtherConfig: an AppKey is present and the product type is not
             // 2.
             Context["BindQQD"] = !string.IsNullOrEmpty(LoginHelper.GetCompanyInfo(false).AppKey) && info.GetValue("ProductType", 0) != 2;
-            Context["IsCaimao"] = Utils.DefaultSetting.Product == ERPProduct.Caimao || Utils.DefaultSetting.Product == ERPProduct.WaiMao;
+            Context["IsCaimao"] = Utils.DefaultSetting.Product == ERPProduct.CaiMao || Utils.DefaultSetting.Product == ERPProduct.WaiMao;
             // Unlike OtherConfig, no remark option is removed for Caimao or WaiMao.
             var IEWMSBuyerRemarks = EnumDescription.GetAllFields(typeof(WMSBuyerRemark));
             Context["WMSRemark"] = string.Join(",", IEWMSBuyerRemarks.Select(a => string.Format("{0}={1}", a.EnumValue, a.EnumCaption)));

@@ -17,7 +17,7 @@ namespace SellaTix.SysSet
 {
     public class RoleEdit : PageBase.PageBase<HashObject>
     {
-        protected IAction<RoleModel> bll = (IAction<RoleModel>)BusinessManager.CreateInstall<RoleQueryParams>(Model.Enumeration.BusinessType.Role);
+        protected IAction<RoleModel> bll = (IAction<RoleModel>)BusinessManager.CreateInstall<RoleQueryParams>(Model.Enumeration.BusinessType.RoleManage);
 
         public override void Initialize()
         {

@@ -17,7 +17,7 @@ namespace SellaTix.SysSet
     {
         public override BusinessType GetBusinessType()
         {
-            return BusinessType.Role;
+            return BusinessType.RoleManage;
         }
 
         public override void Initialize()
@@ -29,7 +29,7 @@ namespace SellaTix.SysSet
         public override RoleQueryParams GetQueryParams()
         {
             RoleQueryParams args = base.GetQueryParams();
-            args.MenuID = MenuID.RoleEdit;
+            args.MenuID = MenuID.Sys_Role;
             args.UserID = SessionManager.UserID;
             return args;
         }
@@ -39,7 +39,7 @@ namespace SellaTix.SysSet
         /// </summary>
         private void BindLimit()
         {
-            Dictionary<JurID, bool> dic = LimitBLL.GetLimits(MenuID.RoleEdit);
+            Dictionary<JurID, bool> dic = LimitBLL.GetLimits(MenuID.Sys_Role);
             IHashObject hoTemp = new HashObject();
             foreach (KeyValuePair<JurID, bool> kv in dic)
             {
@@ -49,7 +49,7 @@ namespace SellaTix.SysSet
             }
             this.Context["Limits"] = hoTemp;
             bool isShowHandle = false;
-            dic.TryGetValue(JurID.P_RoleList_1104_1_4, out isShowHandle);
+            dic.TryGetValue(JurID.Sys_Role, out isShowHandle);
             Context["IsShowHandle"] = true;//判断列表是否显示状态这一列
         }
 

@@ -17,7 +17,7 @@ namespace SellaTix.TCBase
             Context["ShowMut"] = this.pageParams.GetValue("ShowMut", false);
             // The generic argument ReceiverInfoQueryModel must stay paired with
             // BusinessType.Receiver.
-            Context["GridData"] = SellaTix.BLL.BusinessManager.CreateInstall<ReceiverInfoQueryModel>(BusinessType.Receiver).PageDataSource(this.GetQueryModel());
+            Context["GridData"] = SellaTix.BLL.BusinessManager.CreateInstall<ReceiverInfoQueryModel>(BusinessType.ReceiverInfo).PageDataSource(this.GetQueryModel());
         }
 
         /// <summary>

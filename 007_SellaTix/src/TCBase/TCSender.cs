@@ -16,7 +16,7 @@ namespace SellaTix.TCBase
             Context["SearchStr"] = this.pageParams.GetValue("SearchStr", string.Empty);
             Context["ShowMut"] = this.pageParams.GetValue("ShowMut", false);
             // The generic argument SenderInfoQueryModel must stay paired with BusinessType.Sender.
-            Context["GridData"] = SellaTix.BLL.BusinessManager.CreateInstall<SenderInfoQueryModel>(BusinessType.Sender).PageDataSource(this.GetQueryModel());
+            Context["GridData"] = SellaTix.BLL.BusinessManager.CreateInstall<SenderInfoQueryModel>(BusinessType.SenderInfo).PageDataSource(this.GetQueryModel());
         }
 
         /// <summary>

@@ -194,8 +194,17 @@ namespace SellaTix.Model.Enumeration
         /// <summary>
         /// 自定义模板
         /// </summary>
-        CustomPrint=7020
-
-
+        CustomPrint=7020,
+        SyncQuagou = 7021,
+        SyncOrder = 7022,
+        MemberSmsRemind = 7023,
+        MemberEditLog = 7024,
+        OrderApproval_UseFund = 7025,
+        CashierDesk = 7026,
+        Student = 7027,
+        Parent = 7028,
+        Consultant = 7029,
+        GeneralConfig = 7030,
+        Property = 7031
     }
 }

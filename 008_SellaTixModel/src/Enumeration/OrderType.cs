@@ -34,6 +34,17 @@ namespace SellaTix.Model.Enumeration
         /// 仅退款
         /// </summary>
         [Model.EnumDescription("仅退款")]
-        Refund
+        Refund,
+        Sale,
+        SaleBack,
+        SaleReject,
+        Expense,
+        XSCCD,
+        DBD,
+        CGTHD,
+        BSD,
+        DWHBD,
+        JMSHHD,
+        CJXTD
     }
 }

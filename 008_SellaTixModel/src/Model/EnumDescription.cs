@@ -192,7 +192,7 @@ namespace SellaTix.Model.Model
         /// <param name="enumAssistText"></param>
         /// <param name="enumExtendText"></param>
         /// <param name="enumRank"></param>
-        public EnumDescription(string enumDisplayText, string enumCaption, string enumAssistText, string enumExtendText, int enumRank)
+        public EnumDescription(string enumDisplayText, string enumCaption, string enumAssistText, string enumExtendText, int enumRank = 5)
         {
             // Every other overload ends here. Omitted texts become string.Empty and the rank
             // defaults to 5, except EnumDescription(int), which sets the rank only. Only the

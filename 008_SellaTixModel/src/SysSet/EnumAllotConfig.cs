@@ -11,7 +11,9 @@ namespace SellaTix.Model.SysSet
         /// 实时更新
         /// </summary>
         [EnumDescription("StockRealTimeUpdate", "库存实时更新", "PtypeStock", "InventoryRefreshIntime")]
-        StockRealTimeUpdate = 0
+        StockRealTimeUpdate = 0,
+        PushGoodsInfo = 1,
+        Auto = 2
     }
 
     /// <summary>
@@ -38,7 +40,10 @@ namespace SellaTix.Model.SysSet
         /// 商品预设价上传
         /// </summary>
         [EnumDescription("SyncGoodsPreSalePrice", "商品上传预设价")]
-        SyncGoodsPreSalePrice = 3
+        SyncGoodsPreSalePrice = 3,
+        OrderDown = 4,
+        Timing = 5,
+        AutomaticSync = 6
     }
 
     /// <summary>
@@ -75,7 +80,12 @@ namespace SellaTix.Model.SysSet
         /// 退货费用单直接过账
         /// </summary>
         [EnumDescription("RefundFeeBillPost", "退货费用单直接过账", "", "", 3)]
-        RefundFeeBillPost = 5
+        RefundFeeBillPost = 5,
+        HANDLE_WITH_POST_SELL = 6,
+        OPERATE_WITH_POST_SELL = 7,
+        EXPORT_WITH_POST_SELL = 8,
+        ReImport = 9,
+        GenerateManual = 10
     }
 
     /// <summary>
@@ -207,7 +217,9 @@ namespace SellaTix.Model.SysSet
         /// 可用库存
         /// </summary>
         [EnumDescription("EnableStock", "可用库存")]
-        EnableStock = 4
+        EnableStock = 4,
+        InAndOut = 5,
+        ActualStockVir = 6
     }
 
     /// <summary>

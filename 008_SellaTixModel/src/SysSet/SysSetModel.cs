@@ -1,4 +1,3 @@
-using SellaTix.Model.BaseInfo;
 using SellaTix.Model.Model;
 using System;
 using System.Collections.Generic;

@@ -103,7 +103,7 @@ namespace SellaTix.BLL.Base.Goods
                     gsm.UserID = SessionManager.IsLogin ? SessionManager.UserID : string.Empty;
                     // Presale upload is switched on only when brand-based sync is among the
                     // configured sync ways.
-                    gsm.IsUploadPreSale = SysConfig.ConfigData.BaseSyncWay.Exists(a => a == BaseSyncWay.按货品品牌同步);
+                    gsm.IsUploadPreSale = SysConfig.ConfigData.BaseSyncWay.Exists(a => a == BaseSyncWay.SyncGoodsPreSalePrice);
                     gsm.IsTypeId = false;
                     gsm.XiWaMaxNumber = xiwaMaxNumber;
 
@@ -431,7 +431,7 @@ namespace SellaTix.BLL.Base.Goods
             // barTypeId is sent to the query as a string.
             gsm.PTypeID = string.Join(",", syncList);
             gsm.UserID = SessionManager.IsLogin ? SessionManager.UserID : string.Empty;
-            gsm.IsUploadPreSale = SysConfig.ConfigData.BaseSyncWay.Exists(a => a == BaseSyncWay.按货品品牌同步);
+            gsm.IsUploadPreSale = SysConfig.ConfigData.BaseSyncWay.Exists(a => a == BaseSyncWay.SyncGoodsPreSalePrice);
             gsm.IsTypeId = isTypeId;
             gsm.BarTypeId = barTypeId.ToString();
             // The query runs in its own helper scope. The db argument passed in is not used here.

@@ -4,7 +4,6 @@ using SellaTix.BLL.Report;
 using SellaTix.DAL;
 using SellaTix.Model.Base.Stocks;
 using SellaTix.Model.Entity.Stocks;
-using SellaTix.Model.Interface;
 using SellaTix.Model.Model;
 using SellaTix.Model.Response;
 using SellaTix.Utils;

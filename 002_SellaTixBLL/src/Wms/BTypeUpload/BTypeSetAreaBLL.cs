@@ -55,23 +55,23 @@ namespace SellaTix.BLL.Wms.BTypeUpload
             // than the db overload, which also separates type 0 from the rest.
             if (queryParams.Type == 2)
             {
-                if(DefaultSetting.Product == Model.Enumeration.ERPProduct.FX)
+                if(DefaultSetting.Product == Model.Enumeration.ERPProduct.FenXiao)
                 {
                     queryTable = DAL.QueryFXStockListData(queryParams, null);
                 }
-                else if(DefaultSetting.Product == Model.Enumeration.ERPProduct.FZNNet)
+                else if(DefaultSetting.Product == Model.Enumeration.ERPProduct.ValviLixNet)
                 {
                     queryTable = DAL.QueryFZNNETStockListData(queryParams, null);
                 }
-                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.FZS)
+                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.ValviLixS)
                 {
                     queryTable = DAL.QueryFZSStockListData(queryParams, null);
                 }
-                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.CM || DefaultSetting.Product == Model.Enumeration.ERPProduct.CMSaas)
+                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.CaiMao || DefaultSetting.Product == Model.Enumeration.ERPProduct.CMSaas)
                 {
                     queryTable = DAL.QueryCMStockListData(queryParams, null);
                 }
-                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.QF)
+                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.QianFang)
                 {
                     queryTable = DAL.QueryQFStockListData(queryParams, null);
                 }
@@ -82,19 +82,19 @@ namespace SellaTix.BLL.Wms.BTypeUpload
             }
             else
             {
-                if (DefaultSetting.Product == Model.Enumeration.ERPProduct.FX)
+                if (DefaultSetting.Product == Model.Enumeration.ERPProduct.FenXiao)
                 {
                     queryTable = DAL.QueryFXBTypeListData(queryParams, null);
                 }
-                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.FZNNet || DefaultSetting.Product == Model.Enumeration.ERPProduct.FZS)
+                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.ValviLixNet || DefaultSetting.Product == Model.Enumeration.ERPProduct.ValviLixS)
                 {
                     queryTable = DAL.QueryFZNNETBTypeListData(queryParams, null);
                 }
-                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.CM || DefaultSetting.Product == Model.Enumeration.ERPProduct.CMSaas)
+                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.CaiMao || DefaultSetting.Product == Model.Enumeration.ERPProduct.CMSaas)
                 {
                     queryTable = DAL.QueryCMBTypeListData(queryParams, null);
                 }
-                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.QF)
+                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.QianFang)
                 {
                     queryTable = DAL.QueryQFBTypeListData(queryParams, null);
                 }
@@ -315,23 +315,23 @@ namespace SellaTix.BLL.Wms.BTypeUpload
             DataTable queryTable = new DataTable();
             if (queryParams.Type == 2)
             {
-                if (DefaultSetting.Product == Model.Enumeration.ERPProduct.FX)
+                if (DefaultSetting.Product == Model.Enumeration.ERPProduct.FenXiao)
                 {
                     queryTable = DAL.QueryFXStockListData(queryParams, db);
                 }
-                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.FZNNet )
+                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.ValviLixNet )
                 {
                     queryTable = DAL.QueryFZNNETStockListData(queryParams, db);
                 }
-                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.FZS)
+                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.ValviLixS)
                 {
                     queryTable = DAL.QueryFZSStockListData(queryParams, db);
                 }
-                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.CM || DefaultSetting.Product == Model.Enumeration.ERPProduct.CMSaas)
+                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.CaiMao || DefaultSetting.Product == Model.Enumeration.ERPProduct.CMSaas)
                 {
                     queryTable = DAL.QueryCMStockListData(queryParams, db);
                 }
-                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.QF)
+                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.QianFang)
                 {
                     queryTable = DAL.QueryQFStockListData(queryParams, db);
                 }
@@ -342,23 +342,23 @@ namespace SellaTix.BLL.Wms.BTypeUpload
             }
             else if(queryParams.Type == 0)//客戶
             {
-                if (DefaultSetting.Product == Model.Enumeration.ERPProduct.FX)
+                if (DefaultSetting.Product == Model.Enumeration.ERPProduct.FenXiao)
                 {
                     queryTable = DAL.QueryFXBTypeListData(queryParams, db);
                 }
-                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.FZNNet)
+                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.ValviLixNet)
                 {
                     queryTable = DAL.QueryFZNNETBTypeListData(queryParams, db);
                 }
-                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.FZS)
+                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.ValviLixS)
                 {
                     queryTable = DAL.QueryFZSBTypeListData(queryParams, db);
                 }
-                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.CM || DefaultSetting.Product == Model.Enumeration.ERPProduct.CMSaas)
+                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.CaiMao || DefaultSetting.Product == Model.Enumeration.ERPProduct.CMSaas)
                 {
                     queryTable = DAL.QueryCMBTypeListData(queryParams, db);
                 }
-                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.QF)
+                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.QianFang)
                 {
                     queryTable = DAL.QueryQFBTypeListData(queryParams, db);
                 }
@@ -369,23 +369,23 @@ namespace SellaTix.BLL.Wms.BTypeUpload
             }
             else //仓庫等其他
             {
-                if (DefaultSetting.Product == Model.Enumeration.ERPProduct.FX)
+                if (DefaultSetting.Product == Model.Enumeration.ERPProduct.FenXiao)
                 {
                     queryTable = DAL.QueryFXBTypeListData(queryParams, db);
                 }
-                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.FZNNet)
+                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.ValviLixNet)
                 {
                     queryTable = DAL.QueryFZNNETBranchListData(queryParams, db);
                 }
-                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.FZS)
+                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.ValviLixS)
                 {
                     queryTable = DAL.QueryFZSBTypeListData(queryParams, db);
                 }
-                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.CM || DefaultSetting.Product == Model.Enumeration.ERPProduct.CMSaas)
+                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.CaiMao || DefaultSetting.Product == Model.Enumeration.ERPProduct.CMSaas)
                 {
                     queryTable = DAL.QueryCMBTypeListData(queryParams, db);
                 }
-                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.QF)
+                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.QianFang)
                 {
                     queryTable = DAL.QueryQFBTypeListData(queryParams, db);
                 }

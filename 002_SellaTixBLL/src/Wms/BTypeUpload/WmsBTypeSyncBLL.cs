@@ -4,7 +4,6 @@ namespace SellaTix.BLL.Wms.BTypeUpload
     using SellaTix.DAL.Base.BType;
     using SellaTix.DAL.Wms.BTypeUpload;
     using SellaTix.Interface;
-    using SellaTix.Interface.Base.BType;
     using SellaTix.Model.Base.BType;
     using SellaTix.Model.Entity.BType;
     using SellaTix.Model.Entity.Wms;
@@ -26,8 +25,6 @@ namespace SellaTix.BLL.Wms.BTypeUpload
     using System.Linq;
     using Carpa.Web.Script;
     using SellaTix.BLL.Base.BType;
-    using SellaTix.Interface.Report;
-    using SellaTix.Interface.Wms.BTypeUpload;
     using SellaTix.Utils.Attribute;
 /// <summary>
 /// Business logic for pushing selected partners to the warehouse service. Partners not yet uploaded

@@ -49,11 +49,11 @@ namespace SellaTix.BLL.Wms.OrderInStock
                 // never blank.
                 queryParams.WhsErpIDList = "'00000'";
             }
-            if (DefaultSetting.Product == ERPProduct.HH || DefaultSetting.Product == ERPProduct.BC)
+            if (DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.BC)
             {
                 result.Data = this.DAL.QueryHHListData(queryParams);
             }
-            else if (DefaultSetting.Product == ERPProduct.FX)
+            else if (DefaultSetting.Product == ERPProduct.FenXiao)
             {
                 result.Data = this.DAL.QueryFXListData(queryParams);
             }
@@ -65,11 +65,11 @@ namespace SellaTix.BLL.Wms.OrderInStock
             {
                 result.Data = this.DAL.QueryFZSListData(queryParams);
             }
-            else if (DefaultSetting.Product == ERPProduct.CM || DefaultSetting.Product == ERPProduct.CMB)
+            else if (DefaultSetting.Product == ERPProduct.CaiMao || DefaultSetting.Product == ERPProduct.CMB)
             {
                 result.Data = this.DAL.QueryCMListData(queryParams);
             }
-            else if (DefaultSetting.Product == ERPProduct.QF)
+            else if (DefaultSetting.Product == ERPProduct.QianFang)
             {
                 result.Data = this.DAL.QueryQFListData(queryParams);
             }
@@ -85,7 +85,7 @@ namespace SellaTix.BLL.Wms.OrderInStock
             System.Data.DataTable dt = new DataTable();
             CreateDbHelper(db =>
             {
-                if (DefaultSetting.Product == ERPProduct.HH || DefaultSetting.Product == ERPProduct.BC)
+                if (DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.BC)
                 {
                     dt = this.DAL.QueryHHWMSDetail(inOrderCode);
                 }
@@ -97,11 +97,11 @@ namespace SellaTix.BLL.Wms.OrderInStock
                 {
                     dt = this.DAL.QueryFZSWMSDetail(inOrderCode);
                 }
-                else if (DefaultSetting.Product == ERPProduct.CM || DefaultSetting.Product == ERPProduct.CMB)
+                else if (DefaultSetting.Product == ERPProduct.CaiMao || DefaultSetting.Product == ERPProduct.CMB)
                 {
                     dt = this.DAL.QueryCMWMSDetail(inOrderCode);
                 }
-                else if (DefaultSetting.Product == ERPProduct.QF)
+                else if (DefaultSetting.Product == ERPProduct.QianFang)
                 {
                     dt = this.DAL.QueryQFWMSDetail(inOrderCode);
                 }
@@ -127,7 +127,7 @@ namespace SellaTix.BLL.Wms.OrderInStock
             System.Data.DataTable dt = new DataTable();
             CreateDbHelper(db =>
             {
-                if (DefaultSetting.Product == ERPProduct.HH || DefaultSetting.Product == ERPProduct.BC)
+                if (DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.BC)
                 {
                     dt = this.DAL.QueryHHDetail(vchcode, vchType, draft, kTypeID);
                 }
@@ -139,11 +139,11 @@ namespace SellaTix.BLL.Wms.OrderInStock
                 {
                     dt = this.DAL.QueryFZSDetail(vchcode, vchType, draft,kTypeID);
                 }
-                else if (DefaultSetting.Product == ERPProduct.CM || DefaultSetting.Product == ERPProduct.CMB)
+                else if (DefaultSetting.Product == ERPProduct.CaiMao || DefaultSetting.Product == ERPProduct.CMB)
                 {
                     dt = this.DAL.QueryCMDetail(vchcode, vchType, draft, kTypeID);
                 }
-                else if (DefaultSetting.Product == ERPProduct.QF)
+                else if (DefaultSetting.Product == ERPProduct.QianFang)
                 {
                     dt = this.DAL.QueryQFDetail(vchcode, vchType);
                 }
@@ -208,11 +208,11 @@ namespace SellaTix.BLL.Wms.OrderInStock
                 //是否允许更新WMS确认后修改入库时间
                 if (SysConfig.ConfigData.InStockUpdateDate == 1 && !String.IsNullOrEmpty(orderStatus.ConfirmTime))
                 {
-                    if (DefaultSetting.Product == ERPProduct.HH || DefaultSetting.Product == ERPProduct.BC)
+                    if (DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.BC)
                     {
                         this.DAL.WMSUpdateHHBillDate(orderStatus.ConfirmTime, orderStatus.ErpOrderCode);
                     }
-                    else if (DefaultSetting.Product == ERPProduct.FX)
+                    else if (DefaultSetting.Product == ERPProduct.FenXiao)
                     {
                         this.DAL.WMSUpdateFXBillDate(orderStatus.ConfirmTime, orderStatus.ErpOrderCode);
                     }
@@ -224,11 +224,11 @@ namespace SellaTix.BLL.Wms.OrderInStock
                     {
                         this.DAL.WMSUpdateFZSBillDate(orderStatus.ConfirmTime, orderStatus.ErpOrderCode);
                     }
-                    else if (DefaultSetting.Product == ERPProduct.CM || DefaultSetting.Product == ERPProduct.CMB)
+                    else if (DefaultSetting.Product == ERPProduct.CaiMao || DefaultSetting.Product == ERPProduct.CMB)
                     {
                         this.DAL.WMSUpdateCMBillDate(orderStatus.ConfirmTime, orderStatus.ErpOrderCode);
                     }
-                    else if (DefaultSetting.Product == ERPProduct.QF)
+                    else if (DefaultSetting.Product == ERPProduct.QianFang)
                     {
                         this.DAL.WMSUpdateQFBillDate(orderStatus.ConfirmTime, orderStatus.ErpOrderCode);
                     }
@@ -275,7 +275,7 @@ namespace SellaTix.BLL.Wms.OrderInStock
                     // ERP DetailID.
                     bool updateSkuDetail = orderStatus.DetailInfo != null &&
                                            (wmsType == WMSType.飞驰 || wmsType == WMSType.捷康 || wmsVendor == WMSVendor.贰拾叁云)
-                        && (DefaultSetting.Product == ERPProduct.HH || DefaultSetting.Product == ERPProduct.BC || DefaultSetting.Product == ERPProduct.CM || DefaultSetting.Product == ERPProduct.FX);
+                        && (DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.BC || DefaultSetting.Product == ERPProduct.CaiMao || DefaultSetting.Product == ERPProduct.FenXiao);
                     //处理确认明细中的行号问题
                     if (updateSkuDetail)
                     {
@@ -379,13 +379,13 @@ namespace SellaTix.BLL.Wms.OrderInStock
                     // WMSCode2BillReamrk. The same mapping is repeated in the posting step below
                     // and must stay in step with it.
                     string id = String.Empty;
-                    if (DefaultSetting.Product == ERPProduct.HH || DefaultSetting.Product == ERPProduct.BC
-                        || DefaultSetting.Product == ERPProduct.QF || DefaultSetting.Product == ERPProduct.FZT
+                    if (DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.BC
+                        || DefaultSetting.Product == ERPProduct.QianFang || DefaultSetting.Product == ERPProduct.FZT
                         || DefaultSetting.Product == ERPProduct.FZ)
                     {
                         id = "00000";
                     }
-                    if (DefaultSetting.Product == ERPProduct.FX || DefaultSetting.Product == ERPProduct.CM
+                    if (DefaultSetting.Product == ERPProduct.FenXiao || DefaultSetting.Product == ERPProduct.CaiMao
                         || DefaultSetting.Product == ERPProduct.CMB)
                     {
                         id = "00001";
@@ -403,13 +403,13 @@ namespace SellaTix.BLL.Wms.OrderInStock
                     if (isDetailQtyEqual)
                     {
                         string id = String.Empty;
-                        if (DefaultSetting.Product == ERPProduct.HH || DefaultSetting.Product == ERPProduct.BC
-                            || DefaultSetting.Product == ERPProduct.QF || DefaultSetting.Product == ERPProduct.FZT
+                        if (DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.BC
+                            || DefaultSetting.Product == ERPProduct.QianFang || DefaultSetting.Product == ERPProduct.FZT
                             || DefaultSetting.Product == ERPProduct.FZ)
                         {
                             id = "00000";
                         }
-                        if (DefaultSetting.Product == ERPProduct.FX || DefaultSetting.Product == ERPProduct.CM
+                        if (DefaultSetting.Product == ERPProduct.FenXiao || DefaultSetting.Product == ERPProduct.CaiMao
                             || DefaultSetting.Product == ERPProduct.CMB)
                         {
                             id = "00001";
@@ -509,8 +509,8 @@ namespace SellaTix.BLL.Wms.OrderInStock
                         VchType = Convert.ToInt32(obj["vchType"]),
                         Remark = obj["Remark"].ToString(),
                         Def1 = "0",
-                        WhsErpID = (DefaultSetting.Product == ERPProduct.HH && Convert.ToInt32(obj["WMSTypeID"]) == 5) ? obj["KTypeID"].ToString() : "",
-                        BTypeErpID = (DefaultSetting.Product == ERPProduct.HH && Convert.ToInt32(obj["WMSTypeID"]) == 5) ? obj["BTypeID"].ToString() : "",
+                        WhsErpID = (DefaultSetting.Product == ERPProduct.LorveVia && Convert.ToInt32(obj["WMSTypeID"]) == 5) ? obj["KTypeID"].ToString() : "",
+                        BTypeErpID = (DefaultSetting.Product == ERPProduct.LorveVia && Convert.ToInt32(obj["WMSTypeID"]) == 5) ? obj["BTypeID"].ToString() : "",
                         WMSToBillNoSummary = SysConfig.ConfigData.WMSToBillNoSummary,
                         Supplier = obj["Supplier"].ToString()
                     };
@@ -523,15 +523,15 @@ namespace SellaTix.BLL.Wms.OrderInStock
                         string tmp = string.Empty;
                         foreach (var item_2 in ((SysSetModel)(SysConfig.ConfigData)).InStock)
                         {
-                            if (item_2 == InStockRemark.用户备注)
+                            if (item_2 == InStockRemark.InStockElyName)
                             {
                                 tmp += obj["ElyName"].ToString() + "；";
                             }
-                            if (item_2 == InStockRemark.备注)
+                            if (item_2 == InStockRemark.InStockExplain)
                             {
                                 tmp += obj["Remark"].ToString() + "；";
                             }
-                            if (item_2 == InStockRemark.摘要)
+                            if (item_2 == InStockRemark.InStockSummary)
                             {
                                 tmp += obj["Summary"].ToString() + "；";
                             }
@@ -584,15 +584,15 @@ namespace SellaTix.BLL.Wms.OrderInStock
                             GoodsErpID = dr["Sku_ErpID"].ToString(),
                             PlanQty = dr["Qty"].ToString(),
                             Remark = dr["Comment"].ToString(),
-                            Blockno = DefaultSetting.Product == ERPProduct.HH ? dr["Blockno"].ToString() : "",
-                            ProDate = DefaultSetting.Product == ERPProduct.HH ? dr["ProDate"].ToString() : "",
-                            UsefulEndDate = (DefaultSetting.Product == ERPProduct.HH) ? dr["UsefulEndDate"].ToString() : "",
+                            Blockno = DefaultSetting.Product == ERPProduct.LorveVia ? dr["Blockno"].ToString() : "",
+                            ProDate = DefaultSetting.Product == ERPProduct.LorveVia ? dr["ProDate"].ToString() : "",
+                            UsefulEndDate = (DefaultSetting.Product == ERPProduct.LorveVia) ? dr["UsefulEndDate"].ToString() : "",
                             PTypeID = dr["GoodsErpID"].ToString(),
-                            KWTypeID = (DefaultSetting.Product == ERPProduct.BC || DefaultSetting.Product == ERPProduct.HH) ? dr["KWTypeID"].ToString() : "",
+                            KWTypeID = (DefaultSetting.Product == ERPProduct.BC || DefaultSetting.Product == ERPProduct.LorveVia) ? dr["KWTypeID"].ToString() : "",
                             ColorID = (DefaultSetting.Product == ERPProduct.FZT || DefaultSetting.Product == ERPProduct.FZ) ? dr["ColorID"].ToString() : "",
                             SizeID = (DefaultSetting.Product == ERPProduct.FZT || DefaultSetting.Product == ERPProduct.FZ) ? dr["SizeID"].ToString() : "",
-                            FXItemID = DefaultSetting.Product == ERPProduct.FX?Convert.ToInt32(dr["ItemID"]):0,
-                            IsCombined =  DefaultSetting.Product == ERPProduct.FX?Convert.ToInt32(dr["IsCombined"]):0
+                            FXItemID = DefaultSetting.Product == ERPProduct.FenXiao?Convert.ToInt32(dr["ItemID"]):0,
+                            IsCombined =  DefaultSetting.Product == ERPProduct.FenXiao?Convert.ToInt32(dr["IsCombined"]):0
                         });
                     }
                     createModel.Items = itemList;
@@ -757,8 +757,8 @@ namespace SellaTix.BLL.Wms.OrderInStock
                         VchType = Convert.ToInt32(obj["vchType"]),
                         Remark = obj["Remark"].ToString(),
                         RtwOrderType = 2,
-                        WhsErpID = (DefaultSetting.Product == ERPProduct.HH && Convert.ToInt32(obj["WMSTypeID"]) == 5) ? obj["KTypeID"].ToString() : "",
-                        BTypeErpID = (DefaultSetting.Product == ERPProduct.HH && Convert.ToInt32(obj["WMSTypeID"]) == 5) ? obj["BTypeID"].ToString() : "",
+                        WhsErpID = (DefaultSetting.Product == ERPProduct.LorveVia && Convert.ToInt32(obj["WMSTypeID"]) == 5) ? obj["KTypeID"].ToString() : "",
+                        BTypeErpID = (DefaultSetting.Product == ERPProduct.LorveVia && Convert.ToInt32(obj["WMSTypeID"]) == 5) ? obj["BTypeID"].ToString() : "",
                         WMSToBillNoSummary = SysConfig.ConfigData.WMSToBillNoSummary
                     };
                     // PreDeliveryOrderId is left empty when the row has no WMSOutOrderID.
@@ -770,15 +770,15 @@ namespace SellaTix.BLL.Wms.OrderInStock
                         string tmp = string.Empty;
                         foreach (var item_2 in ((SysSetModel)(SysConfig.ConfigData)).InStock)
                         {
-                            if (item_2 == InStockRemark.用户备注)
+                            if (item_2 == InStockRemark.InStockElyName)
                             {
                                 tmp += obj["ElyName"].ToString() + "；";
                             }
-                            if (item_2 == InStockRemark.备注)
+                            if (item_2 == InStockRemark.InStockExplain)
                             {
                                 tmp += obj["Remark"].ToString() + "；";
                             }
-                            if (item_2 == InStockRemark.摘要)
+                            if (item_2 == InStockRemark.InStockSummary)
                             {
                                 tmp += obj["Summary"].ToString() + "；";
                             }
@@ -796,15 +796,15 @@ namespace SellaTix.BLL.Wms.OrderInStock
                             ItemName = dr["SKUName"].ToString(),
                             GoodsErpID = dr["Sku_ErpID"].ToString(),
                             PlanQty = dr["Qty"].ToString(),
-                            Blockno = DefaultSetting.Product == ERPProduct.HH ? dr["Blockno"].ToString() : "",
-                            ProDate = DefaultSetting.Product == ERPProduct.HH ? dr["ProDate"].ToString() : "",
-                            UsefulEndDate = (DefaultSetting.Product == ERPProduct.HH) ? dr["UsefulEndDate"].ToString() : "",
+                            Blockno = DefaultSetting.Product == ERPProduct.LorveVia ? dr["Blockno"].ToString() : "",
+                            ProDate = DefaultSetting.Product == ERPProduct.LorveVia ? dr["ProDate"].ToString() : "",
+                            UsefulEndDate = (DefaultSetting.Product == ERPProduct.LorveVia) ? dr["UsefulEndDate"].ToString() : "",
                             PTypeID = dr["GoodsErpID"].ToString(),
-                            KWTypeID = (DefaultSetting.Product == ERPProduct.BC || DefaultSetting.Product == ERPProduct.HH) ? dr["KWTypeID"].ToString() : "",
+                            KWTypeID = (DefaultSetting.Product == ERPProduct.BC || DefaultSetting.Product == ERPProduct.LorveVia) ? dr["KWTypeID"].ToString() : "",
                             ColorID = (DefaultSetting.Product == ERPProduct.FZT || DefaultSetting.Product == ERPProduct.FZ) ? dr["ColorID"].ToString() : "",
                             SizeID = (DefaultSetting.Product == ERPProduct.FZT || DefaultSetting.Product == ERPProduct.FZ) ? dr["SizeID"].ToString() : "",
-                            FXItemID = DefaultSetting.Product == ERPProduct.FX ? Convert.ToInt32(dr["ItemID"]) : 0,
-                            IsCombined = DefaultSetting.Product == ERPProduct.FX ? Convert.ToInt32(dr["IsCombined"]) : 0
+                            FXItemID = DefaultSetting.Product == ERPProduct.FenXiao ? Convert.ToInt32(dr["ItemID"]) : 0,
+                            IsCombined = DefaultSetting.Product == ERPProduct.FenXiao ? Convert.ToInt32(dr["IsCombined"]) : 0
                         });
                     }
                     createModel.Items = itemList;

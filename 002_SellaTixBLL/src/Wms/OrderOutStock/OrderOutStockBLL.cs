@@ -44,27 +44,27 @@ namespace SellaTix.BLL.Wms.OrderOutStock
             }
             // Each product family has its own query. FX and QF also get the address parser. A
             // product not listed leaves result.Data unset.
-            if (DefaultSetting.Product == ERPProduct.HH || DefaultSetting.Product == ERPProduct.HHyk)
+            if (DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.HHyk)
             {
                 result.Data = this.DAL.QueryHHListData(queryParams);
             }
-            else if (DefaultSetting.Product == ERPProduct.FX)
+            else if (DefaultSetting.Product == ERPProduct.FenXiao)
             {
                 result.Data = this.DAL.QueryFXListData(queryParams, AnalyzeAddress);
             }
-            else if (DefaultSetting.Product == ERPProduct.FZNET)
+            else if (DefaultSetting.Product == ERPProduct.ValviLixNet)
             {
                 result.Data = this.DAL.QueryFZNETListData(queryParams);
             }
-            else if (DefaultSetting.Product == ERPProduct.FZS)
+            else if (DefaultSetting.Product == ERPProduct.ValviLixS)
             {
                 result.Data = this.DAL.QueryFZSListData(queryParams);
             }
-            else if (DefaultSetting.Product == ERPProduct.CM || DefaultSetting.Product == ERPProduct.CMyk)
+            else if (DefaultSetting.Product == ERPProduct.CaiMao || DefaultSetting.Product == ERPProduct.CMyk)
             {
                 result.Data = this.DAL.QueryCMListData(queryParams);
             }
-            else if (DefaultSetting.Product == ERPProduct.QF)
+            else if (DefaultSetting.Product == ERPProduct.QianFang)
             {
                 result.Data = this.DAL.QueryQFListData(queryParams, AnalyzeAddress);
             }
@@ -104,23 +104,23 @@ namespace SellaTix.BLL.Wms.OrderOutStock
             DataTable dt = new DataTable();
             CreateDbHelper(db =>
             {
-                if (DefaultSetting.Product == ERPProduct.HH || DefaultSetting.Product == ERPProduct.HHyk)
+                if (DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.HHyk)
                 {
                     dt = DAL.QueryHHWMSDetail(outOrderCode);
                 }
-                else if (DefaultSetting.Product == ERPProduct.FZNET)
+                else if (DefaultSetting.Product == ERPProduct.ValviLixNet)
                 {
                     dt = DAL.QueryFZNETWMSDetail(outOrderCode);
                 }
-                else if (DefaultSetting.Product == ERPProduct.FZS)
+                else if (DefaultSetting.Product == ERPProduct.ValviLixS)
                 {
                     dt = DAL.QueryFZSWMSDetail(outOrderCode);
                 }
-                else if (DefaultSetting.Product == ERPProduct.CM || DefaultSetting.Product == ERPProduct.CMyk)
+                else if (DefaultSetting.Product == ERPProduct.CaiMao || DefaultSetting.Product == ERPProduct.CMyk)
                 {
                     dt = DAL.QueryCMWMSDetail(outOrderCode);
                 }
-                else if (DefaultSetting.Product == ERPProduct.QF)
+                else if (DefaultSetting.Product == ERPProduct.QianFang)
                 {
                     dt = DAL.QueryQFWMSDetail(outOrderCode);
                 }
@@ -138,23 +138,23 @@ namespace SellaTix.BLL.Wms.OrderOutStock
             DataTable dt = new DataTable();
             CreateDbHelper(db =>
             {
-                if (DefaultSetting.Product == ERPProduct.HH || DefaultSetting.Product == ERPProduct.HHyk)
+                if (DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.HHyk)
                 {
                     dt = DAL.QueryHHDetail(vchcode, vchType, draft, kTypeID);
                 }
-                else if (DefaultSetting.Product == ERPProduct.FZNET)
+                else if (DefaultSetting.Product == ERPProduct.ValviLixNet)
                 {
                     dt = DAL.QueryFZNETDetail(vchcode, vchType, kTypeID);
                 }
-                else if (DefaultSetting.Product == ERPProduct.FZS)
+                else if (DefaultSetting.Product == ERPProduct.ValviLixS)
                 {
                     dt = DAL.QueryFZSDetail(vchcode, vchType, draft, kTypeID);
                 }
-                else if (DefaultSetting.Product == ERPProduct.CM || DefaultSetting.Product == ERPProduct.CMyk)
+                else if (DefaultSetting.Product == ERPProduct.CaiMao || DefaultSetting.Product == ERPProduct.CMyk)
                 {
                     dt = DAL.QueryCMDetail(vchcode, vchType, draft, kTypeID);
                 }
-                else if (DefaultSetting.Product == ERPProduct.QF)
+                else if (DefaultSetting.Product == ERPProduct.QianFang)
                 {
                     dt = DAL.QueryQFDetail(vchcode, vchType);
                 }
@@ -178,20 +178,20 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                 // empty HashObject.
                 switch (DefaultSetting.Product)
                 {
-                    case ERPProduct.HH:
-                    case ERPProduct.FZNET:
+                    case ERPProduct.LorveVia:
+                    case ERPProduct.ValviLixNet:
                     case ERPProduct.HHyk:
-                    case ERPProduct.CM:
+                    case ERPProduct.CaiMao:
                     case ERPProduct.CMyk:
                         result = DAL.GetHHBuyInfo(vchcode, vchType);
                         break;
-                    case ERPProduct.FX:
+                    case ERPProduct.FenXiao:
                         result = DAL.GetFXBuyInfo(vchcode, vchType);
                         break;
-                    case ERPProduct.FZS:
+                    case ERPProduct.ValviLixS:
                         result = DAL.GetFZSBuyInfo(vchcode, vchType);
                         break;
-                    case ERPProduct.QF:
+                    case ERPProduct.QianFang:
                         result = DAL.GetQFBuyInfo(vchcode, vchType);
                         break;
                 }
@@ -289,34 +289,34 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                 // detail transaction. They stay applied even if the later steps fail.
                 if (SysConfig.ConfigData.InStockUpdateDate == 1 && !string.IsNullOrEmpty(orderStatus.ConfirmTime))
                 {
-                    if (DefaultSetting.Product == ERPProduct.HH || DefaultSetting.Product == ERPProduct.HHyk)
+                    if (DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.HHyk)
                     {
                         DAL.WMSUpdateHHBillDate(orderStatus.ConfirmTime, orderStatus.ErpOrderCode);
                     }
-                    else if (DefaultSetting.Product == ERPProduct.FX)
+                    else if (DefaultSetting.Product == ERPProduct.FenXiao)
                     {
                         DAL.WMSUpdateFXBillDate(orderStatus.ConfirmTime, orderStatus.ErpOrderCode);
                     }
-                    else if (DefaultSetting.Product == ERPProduct.FZNET)
+                    else if (DefaultSetting.Product == ERPProduct.ValviLixNet)
                     {
                         DAL.WMSUpdateFZNETBillDate(orderStatus.ConfirmTime, orderStatus.ErpOrderCode);
                     }
-                    else if (DefaultSetting.Product == ERPProduct.FZS)
+                    else if (DefaultSetting.Product == ERPProduct.ValviLixS)
                     {
                         DAL.WMSUpdateFZSBillDate(orderStatus.ConfirmTime, orderStatus.ErpOrderCode);
                     }
-                    else if (DefaultSetting.Product == ERPProduct.CM || DefaultSetting.Product == ERPProduct.CMyk)
+                    else if (DefaultSetting.Product == ERPProduct.CaiMao || DefaultSetting.Product == ERPProduct.CMyk)
                     {
                         DAL.WMSUpdateCMBillDate(orderStatus.ConfirmTime, orderStatus.ErpOrderCode);
                     }
-                    else if (DefaultSetting.Product == ERPProduct.QF)
+                    else if (DefaultSetting.Product == ERPProduct.QianFang)
                     {
                         DAL.WMSUpdateQFBillDate(orderStatus.ConfirmTime, orderStatus.ErpOrderCode);
                     }
                 }
                 // Header detail quantities are rewritten from the callback only for HH and HHyk
                 // when OutStockUpdateCount is 1.
-                if (SysConfig.ConfigData.OutStockUpdateCount == 1 && (DefaultSetting.Product == ERPProduct.HH || DefaultSetting.Product == ERPProduct.HHyk))
+                if (SysConfig.ConfigData.OutStockUpdateCount == 1 && (DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.HHyk))
                 {
                     DAL.WMSUpdateHHDetailQty(orderStatus.ErpOrderCode, orderStatus.DetailInfo);
                 }
@@ -356,7 +356,7 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                                 // products. In every other case the warehouse is expected to send
                                 // DetailIDs directly as OrderLineNo.
                                 if (orderStatus.DetailInfo != null)
-                                if ((wmsType == 6 || wmsVendor == 101) && ((DefaultSetting.Product == ERPProduct.HH || DefaultSetting.Product == ERPProduct.HHyk) || DefaultSetting.Product == ERPProduct.FX || DefaultSetting.Product== ERPProduct.CM))
+                                if ((wmsType == 6 || wmsVendor == 101) && ((DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.HHyk) || DefaultSetting.Product == ERPProduct.FenXiao || DefaultSetting.Product== ERPProduct.CaiMao))
                                 {
                                     List<SellaTix.Model.Response.Wms.OrderDetail> returnDetail = new List<SellaTix.Model.Response.Wms.OrderDetail>();
                                     foreach (var line in orderStatus.DetailInfo)
@@ -501,11 +501,11 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                                 string ARWKType = string.Empty;
                                 // The log type code depends only on the product family. A product
                                 // outside both lists leaves it empty.
-                                if (DefaultSetting.Product == ERPProduct.HH || DefaultSetting.Product == ERPProduct.HHyk || DefaultSetting.Product == ERPProduct.QF || DefaultSetting.Product == ERPProduct.FZNET || DefaultSetting.Product == ERPProduct.FZS)
+                                if (DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.HHyk || DefaultSetting.Product == ERPProduct.QianFang || DefaultSetting.Product == ERPProduct.ValviLixNet || DefaultSetting.Product == ERPProduct.ValviLixS)
                                 {
                                     ARWKType = "00000";
                                 }
-                                if (DefaultSetting.Product == ERPProduct.FX || DefaultSetting.Product == ERPProduct.CM || DefaultSetting.Product == ERPProduct.CMyk)
+                                if (DefaultSetting.Product == ERPProduct.FenXiao || DefaultSetting.Product == ERPProduct.CaiMao || DefaultSetting.Product == ERPProduct.CMyk)
                                 {
                                     ARWKType = "00001";
                                 }
@@ -534,11 +534,11 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                         if (isSuccess)
                         {
                             string ARWKType2 = string.Empty;
-                            if (DefaultSetting.Product == ERPProduct.HH || DefaultSetting.Product == ERPProduct.HHyk || DefaultSetting.Product == ERPProduct.QF || DefaultSetting.Product == ERPProduct.FZNET || DefaultSetting.Product == ERPProduct.FZS)
+                            if (DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.HHyk || DefaultSetting.Product == ERPProduct.QianFang || DefaultSetting.Product == ERPProduct.ValviLixNet || DefaultSetting.Product == ERPProduct.ValviLixS)
                             {
                                 ARWKType2 = "00000";
                             }
-                            if (DefaultSetting.Product == ERPProduct.FX || DefaultSetting.Product == ERPProduct.CM || DefaultSetting.Product == ERPProduct.CMyk)
+                            if (DefaultSetting.Product == ERPProduct.FenXiao || DefaultSetting.Product == ERPProduct.CaiMao || DefaultSetting.Product == ERPProduct.CMyk)
                             {
                                 ARWKType2 = "00001";
                             }
@@ -659,8 +659,8 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                     DeliveryOrder.VchType = Convert.ToInt32(obj["vchType"]);
                     // The stock and business type ERP IDs are sent only for HH with warehouse type
                     // 5. Every other case sends empty strings.
-                    DeliveryOrder.WhsErpID = DefaultSetting.Product == ERPProduct.HH && Convert.ToInt32(obj["WMSTypeID"]) == 5 ? obj["KTypeID"].ToString() : "";
-                    DeliveryOrder.BTypeErpID = DefaultSetting.Product == ERPProduct.HH && Convert.ToInt32(obj["WMSTypeID"]) == 5 ? obj["BTypeID"].ToString() : ""; 
+                    DeliveryOrder.WhsErpID = DefaultSetting.Product == ERPProduct.LorveVia && Convert.ToInt32(obj["WMSTypeID"]) == 5 ? obj["KTypeID"].ToString() : "";
+                    DeliveryOrder.BTypeErpID = DefaultSetting.Product == ERPProduct.LorveVia && Convert.ToInt32(obj["WMSTypeID"]) == 5 ? obj["BTypeID"].ToString() : ""; 
                     DeliveryOrder.Remark = obj["Remark"].ToString();
                     DeliveryOrder.CompanyName = obj["BTypeName"].ToString();
                     DeliveryOrder.Supplier = obj["Supplier"].ToString();
@@ -678,15 +678,15 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                         var wmsBuyerRemark = string.Empty;
                         foreach (var item in SysConfig.ConfigData.WMSBuyerRemark)
                         {
-                            if (item == SellaTix.Model.SysSet.WMSBuyerRemark.经手人)
+                            if (item == SellaTix.Model.SysSet.WMSBuyerRemark.BuyerElyName)
                             {
                                 wmsBuyerRemark += obj["ElyName"].ToString() + "；";
                             }
-                            if (item == SellaTix.Model.SysSet.WMSBuyerRemark.备注)
+                            if (item == SellaTix.Model.SysSet.WMSBuyerRemark.BuyerExplain)
                             {
                                 wmsBuyerRemark += obj["Remark"].ToString() + "；";
                             }
-                            if (item == SellaTix.Model.SysSet.WMSBuyerRemark.摘要)
+                            if (item == SellaTix.Model.SysSet.WMSBuyerRemark.BuyerSummary)
                             {
                                 wmsBuyerRemark += obj["Summary"].ToString() + "；";
                             }
@@ -699,15 +699,15 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                         var WMSSalerRemark = string.Empty;
                         foreach (var item in SysConfig.ConfigData.WMSSalerRemark)
                         {
-                            if (item == SellaTix.Model.SysSet.WMSSalerRemark.经手人)
+                            if (item == SellaTix.Model.SysSet.WMSSalerRemark.SalerElyName)
                             {
                                 WMSSalerRemark += obj["ElyName"].ToString() + "；";
                             }
-                            if (item == SellaTix.Model.SysSet.WMSSalerRemark.备注)
+                            if (item == SellaTix.Model.SysSet.WMSSalerRemark.SalerExplain)
                             {
                                 WMSSalerRemark += obj["Remark"].ToString() + "；";
                             }
-                            if (item == SellaTix.Model.SysSet.WMSSalerRemark.摘要)
+                            if (item == SellaTix.Model.SysSet.WMSSalerRemark.SalerSummary)
                             {
                                 WMSSalerRemark += obj["Summary"].ToString() + "；";
                             }
@@ -725,12 +725,12 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                     else if (Convert.ToInt32(obj["vchType"]) == 222 || Convert.ToInt32(obj["vchType"]) == 187 || Convert.ToInt32(obj["vchType"]) == 188)
                     {
                         //盘亏单,盘亏盘出单
-                        model.OrderType = WMSOrderType.普通出;
+                        model.OrderType = WMSOrderType.PTCK;
                     }
                     else if (Convert.ToInt32(obj["vchType"]) == 17 || Convert.ToInt32(obj["vchType"]) == 21)
                     {
                         //生产退料单,原材料退货单 
-                        model.OrderType = WMSOrderType.普通出;
+                        model.OrderType = WMSOrderType.PTCK;
                     }
                     else if (Convert.ToInt32(obj["vchType"]) == 9)
                     {
@@ -747,7 +747,7 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                     {
                         //WMSNext 分为调拨出库，销售出库，采购销售出库，交易借货出库，交易采购销售退货入库、交易采购入库、交易销售出库。
                         // 其他出库
-                        model.OrderType = WMSOrderType.其他出库;
+                        model.OrderType = WMSOrderType.QTCK;
                     }
                     // Detail rows become order lines keyed by DetailID. OrderOutStock later
                     // matches the confirmed lines back by this same key.
@@ -763,20 +763,20 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                             PTypeID = dr["GoodsErpID"].ToString(),
                             PlanQty = dr["Qty"].ToString(),
                             Remark = dr["Comment"].ToString(),
-                            PriceInDiscount = DefaultSetting.Product == ERPProduct.HH && SysConfig.ConfigData.WMSOutStockPriceSync == 1 ? Convert.ToDecimal(dr["PriceInDiscount"]) : 0,
-                            TotalInDiscount = DefaultSetting.Product == ERPProduct.HH && SysConfig.ConfigData.WMSOutStockPriceSync == 1 ? Convert.ToDecimal(dr["TotalInDiscount"]) : 0,
-                            PriceInTax = DefaultSetting.Product == ERPProduct.HH && SysConfig.ConfigData.WMSOutStockPriceSync == 1 ? Convert.ToDecimal(dr["PriceInTax"]) : 0,
-                            TotalInTax = ((DefaultSetting.Product == ERPProduct.HH || DefaultSetting.Product == ERPProduct.FX) && SysConfig.ConfigData.WMSOutStockPriceSync == 1) ? Convert.ToDecimal(dr["TotalInTax"]) : 0,
-                            Blockno = DefaultSetting.Product == ERPProduct.HH ? dr["Blockno"].ToString() : "",
-                            ProDate = DefaultSetting.Product == ERPProduct.HH ? dr["ProDate"].ToString() : "",
-                            UsefulEndDate = DefaultSetting.Product == ERPProduct.HH ? dr["UsefulEndDate"].ToString() : "",
-                            Type = DefaultSetting.Product == ERPProduct.FX ? dr["GoodsType"].ToString() : "",
+                            PriceInDiscount = DefaultSetting.Product == ERPProduct.LorveVia && SysConfig.ConfigData.WMSOutStockPriceSync == 1 ? Convert.ToDecimal(dr["PriceInDiscount"]) : 0,
+                            TotalInDiscount = DefaultSetting.Product == ERPProduct.LorveVia && SysConfig.ConfigData.WMSOutStockPriceSync == 1 ? Convert.ToDecimal(dr["TotalInDiscount"]) : 0,
+                            PriceInTax = DefaultSetting.Product == ERPProduct.LorveVia && SysConfig.ConfigData.WMSOutStockPriceSync == 1 ? Convert.ToDecimal(dr["PriceInTax"]) : 0,
+                            TotalInTax = ((DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.FenXiao) && SysConfig.ConfigData.WMSOutStockPriceSync == 1) ? Convert.ToDecimal(dr["TotalInTax"]) : 0,
+                            Blockno = DefaultSetting.Product == ERPProduct.LorveVia ? dr["Blockno"].ToString() : "",
+                            ProDate = DefaultSetting.Product == ERPProduct.LorveVia ? dr["ProDate"].ToString() : "",
+                            UsefulEndDate = DefaultSetting.Product == ERPProduct.LorveVia ? dr["UsefulEndDate"].ToString() : "",
+                            Type = DefaultSetting.Product == ERPProduct.FenXiao ? dr["GoodsType"].ToString() : "",
                             IsContainPrice = SysConfig.ConfigData.WMSOutStockPriceSync == 1 ? true : false,
-                            KWTypeID = (DefaultSetting.Product == ERPProduct.HHyk || DefaultSetting.Product == ERPProduct.HH) ? dr["KWTypeID"].ToString() : "",
-                            ColorID = (DefaultSetting.Product == ERPProduct.FZNET || DefaultSetting.Product == ERPProduct.FZS) ? dr["ColorID"].ToString() : "",
-                            SizeID = (DefaultSetting.Product == ERPProduct.FZNET || DefaultSetting.Product == ERPProduct.FZS) ? dr["SizeID"].ToString() : "",
-                            FXItemID = DefaultSetting.Product == ERPProduct.FX ? Convert.ToInt32(dr["ItemID"]) : 0,
-                            IsCombined = DefaultSetting.Product == ERPProduct.FX ? Convert.ToInt32(dr["IsCombined"]) : 0
+                            KWTypeID = (DefaultSetting.Product == ERPProduct.HHyk || DefaultSetting.Product == ERPProduct.LorveVia) ? dr["KWTypeID"].ToString() : "",
+                            ColorID = (DefaultSetting.Product == ERPProduct.ValviLixNet || DefaultSetting.Product == ERPProduct.ValviLixS) ? dr["ColorID"].ToString() : "",
+                            SizeID = (DefaultSetting.Product == ERPProduct.ValviLixNet || DefaultSetting.Product == ERPProduct.ValviLixS) ? dr["SizeID"].ToString() : "",
+                            FXItemID = DefaultSetting.Product == ERPProduct.FenXiao ? Convert.ToInt32(dr["ItemID"]) : 0,
+                            IsCombined = DefaultSetting.Product == ERPProduct.FenXiao ? Convert.ToInt32(dr["IsCombined"]) : 0
                         };
                         itemList.Add(orderItem);
                         soitem = orderItem;
@@ -974,8 +974,8 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                         DeliveryOrder.SenderMobile = "13000000000";
                         DeliveryOrder.SenderProvince = "示例省";
                         DeliveryOrder.VchType = Convert.ToInt32(obj["vchType"]);
-                        DeliveryOrder.WhsErpID = DefaultSetting.Product == ERPProduct.HH && Convert.ToInt32(obj["WMSTypeID"]) == 5 ? obj["KTypeID"].ToString() : "";
-                        DeliveryOrder.BTypeErpID = DefaultSetting.Product == ERPProduct.HH && Convert.ToInt32(obj["WMSTypeID"]) == 5 ? obj["BTypeID"].ToString() : "";
+                        DeliveryOrder.WhsErpID = DefaultSetting.Product == ERPProduct.LorveVia && Convert.ToInt32(obj["WMSTypeID"]) == 5 ? obj["KTypeID"].ToString() : "";
+                        DeliveryOrder.BTypeErpID = DefaultSetting.Product == ERPProduct.LorveVia && Convert.ToInt32(obj["WMSTypeID"]) == 5 ? obj["BTypeID"].ToString() : "";
                       
                         DeliveryOrder.Remark = obj["Remark"].ToString();
                         DeliveryOrder.CompanyName = obj["BTypeName"].ToString();
@@ -992,15 +992,15 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                             var wmsBuyerRemark = string.Empty;
                             foreach (var item in SysConfig.ConfigData.WMSBuyerRemark)
                             {
-                                if (item == SellaTix.Model.SysSet.WMSBuyerRemark.经手人)
+                                if (item == SellaTix.Model.SysSet.WMSBuyerRemark.BuyerElyName)
                                 {
                                     wmsBuyerRemark += obj["ElyName"].ToString() + "；";
                                 }
-                                if (item == SellaTix.Model.SysSet.WMSBuyerRemark.备注)
+                                if (item == SellaTix.Model.SysSet.WMSBuyerRemark.BuyerExplain)
                                 {
                                     wmsBuyerRemark += obj["Remark"].ToString() + "；";
                                 }
-                                if (item == SellaTix.Model.SysSet.WMSBuyerRemark.摘要)
+                                if (item == SellaTix.Model.SysSet.WMSBuyerRemark.BuyerSummary)
                                 {
                                     wmsBuyerRemark += obj["Summary"].ToString() + "；";
                                 }
@@ -1013,15 +1013,15 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                             var WMSSalerRemark = string.Empty;
                             foreach (var item in SysConfig.ConfigData.WMSSalerRemark)
                             {
-                                if (item == SellaTix.Model.SysSet.WMSSalerRemark.经手人)
+                                if (item == SellaTix.Model.SysSet.WMSSalerRemark.SalerElyName)
                                 {
                                     WMSSalerRemark += obj["ElyName"].ToString() + "；";
                                 }
-                                if (item == SellaTix.Model.SysSet.WMSSalerRemark.备注)
+                                if (item == SellaTix.Model.SysSet.WMSSalerRemark.SalerExplain)
                                 {
                                     WMSSalerRemark += obj["Remark"].ToString() + "；";
                                 }
-                                if (item == SellaTix.Model.SysSet.WMSSalerRemark.摘要)
+                                if (item == SellaTix.Model.SysSet.WMSSalerRemark.SalerSummary)
                                 {
                                     WMSSalerRemark += obj["Summary"].ToString() + "；";
                                 }
@@ -1037,12 +1037,12 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                         else if (Convert.ToInt32(obj["vchType"]) == 222 || Convert.ToInt32(obj["vchType"]) == 187 || Convert.ToInt32(obj["vchType"]) == 188)
                         {
                             //盘亏单,盘亏盘出单
-                            model.OrderType = WMSOrderType.普通出;
+                            model.OrderType = WMSOrderType.PTCK;
                         }
                         else if (Convert.ToInt32(obj["vchType"]) == 17 || Convert.ToInt32(obj["vchType"]) == 21)
                         {
                             //生产退料单,原材料退货单 
-                            model.OrderType = WMSOrderType.普通出;
+                            model.OrderType = WMSOrderType.PTCK;
                         }
                         else if (Convert.ToInt32(obj["vchType"]) == 9)
                         {
@@ -1057,7 +1057,7 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                         if ((WMSType)Enum.ToObject(typeof(WMSType), Convert.ToInt32(obj["WMSTypeID"])) == WMSType.WMSNEXT)
                         {
                             // WMSNext 分为调拨出库，销售出库，采购销售出库，交易借货出库，交易采购销售退货入库、交易采购入库、交易销售出库。
-                            model.OrderType = WMSOrderType.其他出库;
+                            model.OrderType = WMSOrderType.QTCK;
                         }
                         var detail = QueryDetail(Convert.ToInt64(obj["vchcode"]), Convert.ToInt32(obj["vchType"]), Convert.ToInt32(obj["draft"]), obj["KTypeID"].ToString());
                         foreach (DataRow dr in detail.Rows)
@@ -1071,20 +1071,20 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                                 PlanQty = dr["Qty"].ToString(),//计划数量
                                 Qty= Convert.ToDecimal(dr["Qty"]),
                                 Remark = dr["Comment"].ToString(),
-                                PriceInDiscount = DefaultSetting.Product == ERPProduct.HH && SysConfig.ConfigData.WMSOutStockPriceSync == 1 ? Convert.ToDecimal(dr["PriceInDiscount"]) : 0,
-                                TotalInDiscount = DefaultSetting.Product == ERPProduct.HH && SysConfig.ConfigData.WMSOutStockPriceSync == 1 ? Convert.ToDecimal(dr["TotalInDiscount"]) : 0,
-                                PriceInTax = DefaultSetting.Product == ERPProduct.HH && SysConfig.ConfigData.WMSOutStockPriceSync == 1 ? Convert.ToDecimal(dr["PriceInTax"]) : 0,
-                                TotalInTax = ((DefaultSetting.Product == ERPProduct.HH || DefaultSetting.Product == ERPProduct.FX) && SysConfig.ConfigData.WMSOutStockPriceSync == 1) ? Convert.ToDecimal(dr["TotalInTax"]) : 0,
-                                Blockno = DefaultSetting.Product == ERPProduct.HH ? dr["Blockno"].ToString() : "",
-                                ProDate = DefaultSetting.Product == ERPProduct.HH ? dr["ProDate"].ToString() : "",
-                                UsefulEndDate = DefaultSetting.Product == ERPProduct.HH ? dr["UsefulEndDate"].ToString() : "",
-                                Type = DefaultSetting.Product == ERPProduct.FX ? dr["GoodsType"].ToString() : "",
+                                PriceInDiscount = DefaultSetting.Product == ERPProduct.LorveVia && SysConfig.ConfigData.WMSOutStockPriceSync == 1 ? Convert.ToDecimal(dr["PriceInDiscount"]) : 0,
+                                TotalInDiscount = DefaultSetting.Product == ERPProduct.LorveVia && SysConfig.ConfigData.WMSOutStockPriceSync == 1 ? Convert.ToDecimal(dr["TotalInDiscount"]) : 0,
+                                PriceInTax = DefaultSetting.Product == ERPProduct.LorveVia && SysConfig.ConfigData.WMSOutStockPriceSync == 1 ? Convert.ToDecimal(dr["PriceInTax"]) : 0,
+                                TotalInTax = ((DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.FenXiao) && SysConfig.ConfigData.WMSOutStockPriceSync == 1) ? Convert.ToDecimal(dr["TotalInTax"]) : 0,
+                                Blockno = DefaultSetting.Product == ERPProduct.LorveVia ? dr["Blockno"].ToString() : "",
+                                ProDate = DefaultSetting.Product == ERPProduct.LorveVia ? dr["ProDate"].ToString() : "",
+                                UsefulEndDate = DefaultSetting.Product == ERPProduct.LorveVia ? dr["UsefulEndDate"].ToString() : "",
+                                Type = DefaultSetting.Product == ERPProduct.FenXiao ? dr["GoodsType"].ToString() : "",
                                 PTypeID= dr["GoodsErpID"].ToString(),//wms接口中的spu_id
-                                KWTypeID = (DefaultSetting.Product == ERPProduct.HHyk || DefaultSetting.Product == ERPProduct.HH) ? dr["KWTypeID"].ToString() : "",
-                                ColorID = (DefaultSetting.Product == ERPProduct.FZNET || DefaultSetting.Product == ERPProduct.FZS) ? dr["ColorID"].ToString() : "",
-                                SizeID = (DefaultSetting.Product == ERPProduct.FZNET || DefaultSetting.Product == ERPProduct.FZS) ? dr["SizeID"].ToString() : "",
-                                FXItemID = DefaultSetting.Product == ERPProduct.FX ? Convert.ToInt32(dr["ItemID"]) : 0,
-                                IsCombined = DefaultSetting.Product == ERPProduct.FX ? Convert.ToInt32(dr["IsCombined"]) : 0
+                                KWTypeID = (DefaultSetting.Product == ERPProduct.HHyk || DefaultSetting.Product == ERPProduct.LorveVia) ? dr["KWTypeID"].ToString() : "",
+                                ColorID = (DefaultSetting.Product == ERPProduct.ValviLixNet || DefaultSetting.Product == ERPProduct.ValviLixS) ? dr["ColorID"].ToString() : "",
+                                SizeID = (DefaultSetting.Product == ERPProduct.ValviLixNet || DefaultSetting.Product == ERPProduct.ValviLixS) ? dr["SizeID"].ToString() : "",
+                                FXItemID = DefaultSetting.Product == ERPProduct.FenXiao ? Convert.ToInt32(dr["ItemID"]) : 0,
+                                IsCombined = DefaultSetting.Product == ERPProduct.FenXiao ? Convert.ToInt32(dr["IsCombined"]) : 0
                             };
                             itemList.Add(orderItem);
                             soitem = orderItem;
@@ -1269,15 +1269,15 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                         var wmsBuyerRemark = string.Empty;
                         foreach (var item in SysConfig.ConfigData.WMSBuyerRemark)
                         {
-                            if (item == SellaTix.Model.SysSet.WMSBuyerRemark.经手人)
+                            if (item == SellaTix.Model.SysSet.WMSBuyerRemark.BuyerElyName)
                             {
                                 wmsBuyerRemark += obj["ElyName"].ToString() + "；";
                             }
-                            if (item == SellaTix.Model.SysSet.WMSBuyerRemark.备注)
+                            if (item == SellaTix.Model.SysSet.WMSBuyerRemark.BuyerExplain)
                             {
                                 wmsBuyerRemark += obj["Remark"].ToString() + "；";
                             }
-                            if (item == SellaTix.Model.SysSet.WMSBuyerRemark.摘要)
+                            if (item == SellaTix.Model.SysSet.WMSBuyerRemark.BuyerSummary)
                             {
                                 wmsBuyerRemark += obj["Summary"].ToString() + "；";
                             }
@@ -1297,12 +1297,12 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                     else if (Convert.ToInt32(obj["vchType"]) == 222)
                     {
                         //盘亏单,盘亏盘出单
-                        model.OrderType = WMSOrderType.普通出;
+                        model.OrderType = WMSOrderType.PTCK;
                     }
                     else if (Convert.ToInt32(obj["vchType"]) == 17 || Convert.ToInt32(obj["vchType"]) == 21)
                     {
                         //生产退料单,原材料退货单 
-                        model.OrderType = WMSOrderType.普通出;
+                        model.OrderType = WMSOrderType.PTCK;
                     }
                     else if (Convert.ToInt32(obj["vchType"]) == 9)
                     {
@@ -1333,14 +1333,14 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                             PTypeID = dr["GoodsErpID"].ToString(),
                             PlanQty = dr["Qty"].ToString(),
                             Remark = dr["Comment"].ToString(),
-                            Blockno = DefaultSetting.Product == ERPProduct.HH ? dr["Blockno"].ToString() : "",
-                            ProDate = DefaultSetting.Product == ERPProduct.HH ? dr["ProDate"].ToString() : "",
-                            UsefulEndDate = DefaultSetting.Product == ERPProduct.HH ? dr["UsefulEndDate"].ToString() : "",
-                            KWTypeID = (DefaultSetting.Product == ERPProduct.HHyk || DefaultSetting.Product == ERPProduct.HH) ? dr["KWTypeID"].ToString() : "",
-                            ColorID = (DefaultSetting.Product == ERPProduct.FZNET || DefaultSetting.Product == ERPProduct.FZS) ? dr["ColorID"].ToString() : "",
-                            SizeID = (DefaultSetting.Product == ERPProduct.FZNET || DefaultSetting.Product == ERPProduct.FZS) ? dr["SizeID"].ToString() : "",
-                            FXItemID = DefaultSetting.Product == ERPProduct.FX ? Convert.ToInt32(dr["ItemID"]) : 0,
-                            IsCombined = DefaultSetting.Product == ERPProduct.FX ? Convert.ToInt32(dr["IsCombined"]) : 0
+                            Blockno = DefaultSetting.Product == ERPProduct.LorveVia ? dr["Blockno"].ToString() : "",
+                            ProDate = DefaultSetting.Product == ERPProduct.LorveVia ? dr["ProDate"].ToString() : "",
+                            UsefulEndDate = DefaultSetting.Product == ERPProduct.LorveVia ? dr["UsefulEndDate"].ToString() : "",
+                            KWTypeID = (DefaultSetting.Product == ERPProduct.HHyk || DefaultSetting.Product == ERPProduct.LorveVia) ? dr["KWTypeID"].ToString() : "",
+                            ColorID = (DefaultSetting.Product == ERPProduct.ValviLixNet || DefaultSetting.Product == ERPProduct.ValviLixS) ? dr["ColorID"].ToString() : "",
+                            SizeID = (DefaultSetting.Product == ERPProduct.ValviLixNet || DefaultSetting.Product == ERPProduct.ValviLixS) ? dr["SizeID"].ToString() : "",
+                            FXItemID = DefaultSetting.Product == ERPProduct.FenXiao ? Convert.ToInt32(dr["ItemID"]) : 0,
+                            IsCombined = DefaultSetting.Product == ERPProduct.FenXiao ? Convert.ToInt32(dr["IsCombined"]) : 0
                         };
                         itemList.Add(orderItem);
                         soitem = orderItem;
@@ -1448,7 +1448,7 @@ namespace SellaTix.BLL.Wms.OrderOutStock
             {
                 // 锐特 warehouses cannot be queried. Their bills are reported as errors, and the
                 // rest are still queried.
-                if ((WMSType)Enum.ToObject(typeof(WMSType), Convert.ToInt32(item["WMSTypeID"])) == WMSType.锐特)
+                if ((WMSType)Enum.ToObject(typeof(WMSType), Convert.ToInt32(item["WMSTypeID"])) == WMSType.RTe)
                 {
                     errorList.Add(new BatchErrorMessage()
                     {
@@ -1547,15 +1547,15 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                     }
                     else if ((Convert.ToInt32(obj["vchType"]) == 222 || Convert.ToInt32(obj["vchType"]) == 187) && !string.IsNullOrEmpty(obj["WMSSyncOrderCode"].ToString()))
                     {
-                        model.OrderType = WMSOrderType.普通出;
+                        model.OrderType = WMSOrderType.PTCK;
                     }
                     else if ((Convert.ToInt32(obj["vchType"]) == 17 || Convert.ToInt32(obj["vchType"]) == 21 || Convert.ToInt32(obj["vchType"]) == 187 || Convert.ToInt32(obj["vchType"]) == 188) && !string.IsNullOrEmpty(obj["WMSSyncOrderCode"].ToString()))
                     {
-                        model.OrderType = WMSOrderType.普通出;
+                        model.OrderType = WMSOrderType.PTCK;
                     }
                     else if (Convert.ToInt32(obj["vchType"]) == 11 && SysConfig.ConfigData.WMSBillSyncType == 0 && !string.IsNullOrEmpty(obj["WMSSyncOrderCode"].ToString()))
                     {
-                        model.OrderType = WMSOrderType.销售出库;
+                        model.OrderType = WMSOrderType.XSCK;
                     }
                 }
                 else if ((WMSType)Enum.ToObject(typeof(WMSType), Convert.ToInt32(obj["WMSTypeID"])) == WMSType.WMSNEXT)
@@ -1567,7 +1567,7 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                     }
                     else
                     {
-                        model.OrderType = WMSOrderType.其他出库;
+                        model.OrderType = WMSOrderType.QTCK;
                     }
                 }
                 else

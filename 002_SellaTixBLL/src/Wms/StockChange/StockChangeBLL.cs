@@ -43,14 +43,14 @@ namespace SellaTix.BLL.Wms.StockChange
                 {
                     // A bill that already exists for this order code is skipped, so a report sent
                     // again makes no duplicate. The check runs outside the transaction.
-                    if (dal.CheckBillCreated((int)FXBillType.STOCKCHNAGE, moveItem.Key))
+                    if (dal.CheckBillCreated((int)FXBillType.MoveBill, moveItem.Key))
                     {
                         return;
                     }
 
                     //开始事务
                     db.BeginTransaction();
-                    newBillId = dal.CreateMoveBill(FXBillType.STOCKCHNAGE, moveItem);
+                    newBillId = dal.CreateMoveBill(FXBillType.MoveBill, moveItem);
                     //提交事务
                     db.CommitTransaction();
                 }

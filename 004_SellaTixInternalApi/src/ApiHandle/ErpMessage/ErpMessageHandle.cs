@@ -32,7 +32,7 @@ namespace SellaTix.InternalApi.ApiHandle.ErpMessage
             if (this.ApiParam.Category >= 11 && this.ApiParam.Category <= 18)
             {
                 // A null sync list counts as not configured and the message is turned away.
-                if (!(lstBaseSync?.Any(x => x == BaseSyncWay.Fault) ?? false) && this.ApiParam.Type == 0)
+                if (!(lstBaseSync?.Any(x => x == BaseSyncWay.NewAdd) ?? false) && this.ApiParam.Type == 0)
                 {
                     // Code is left at its default, so these refusals do not carry the -1 used for
                     // unsupported categories.
@@ -41,7 +41,7 @@ namespace SellaTix.InternalApi.ApiHandle.ErpMessage
                     return responseMsg;
 
                 }
-                if (!(lstBaseSync?.Any(x => x == BaseSyncWay.Realtime) ?? false) && this.ApiParam.Type == 1)
+                if (!(lstBaseSync?.Any(x => x == BaseSyncWay.BaseInfoRealTimeUpdate) ?? false) && this.ApiParam.Type == 1)
                 {
                     var responseMsg = new PublicResponse { Message = "未配置基础资料实时同步" };
                     result = responseMsg;
@@ -51,7 +51,7 @@ namespace SellaTix.InternalApi.ApiHandle.ErpMessage
             }
             else if (this.ApiParam.Category == 19)
             {
-                if (!(lstStockSync?.Any(x => x == StockSyncWay.Realtime) ?? false))
+                if (!(lstStockSync?.Any(x => x == StockSyncWay.StockRealTimeUpdate) ?? false))
                 {
                     var responseMsg = new PublicResponse { Message = "未配置库存实时同步" };
                     result = responseMsg;
@@ -61,7 +61,7 @@ namespace SellaTix.InternalApi.ApiHandle.ErpMessage
             }
             else if (this.ApiParam.Category == 20)
             {
-                if (!(lstBaseSync?.Any(x => x == BaseSyncWay.SerialNumber) ?? false))
+                if (!(lstBaseSync?.Any(x => x == BaseSyncWay.SerialRealTimeUpdate) ?? false))
                 {
                     var responseMsg = new PublicResponse { Message = "未配置序列号实时同步" };
                     result = responseMsg;

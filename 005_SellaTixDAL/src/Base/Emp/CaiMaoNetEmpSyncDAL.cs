@@ -56,7 +56,7 @@ namespace SellaTix.DAL.Base.Emp
                 whereconditions.Add("a.FullName LIKE @ClerkName");
                 Db.AddParameter("@ClerkName", string.Format("%{0}%", query.SearchText));
             }
-            if (query.SearchField == EmpSyncQueryColumns.Dept
+            if (query.SearchField == EmpSyncQueryColumns.Department
                 && !string.IsNullOrWhiteSpace(query.SearchText))
             {
                 whereconditions.Add("b.FullName LIKE @Department");
@@ -70,12 +70,12 @@ namespace SellaTix.DAL.Base.Emp
             }
             // The Tel column is always returned empty by GetList, so searching on it matches
             // nothing.
-            if (query.SearchField == EmpSyncQueryColumns.Tel
+            if (query.SearchField == EmpSyncQueryColumns.Mobile
                 && !string.IsNullOrWhiteSpace(query.SearchText))
             {
                 whereconditions.Add("1=2");
             }
-            if (query.SearchField == EmpSyncQueryColumns.Addr
+            if (query.SearchField == EmpSyncQueryColumns.Address
                 && !string.IsNullOrWhiteSpace(query.SearchText))
             {
                 whereconditions.Add("a.[Address] LIKE @Address");

@@ -105,7 +105,7 @@ namespace SellaTix.DAL.Base.Emp
                 result.Add("b.Fullname LIKE @Department");
                 this.Db.AddParameter("@Department", string.Format("%{0}%", query.SearchText));
             }
-            if (query.SearchField == EmpSyncQueryColumns.Tel && !string.IsNullOrWhiteSpace(query.SearchText))
+            if (query.SearchField == EmpSyncQueryColumns.Mobile && !string.IsNullOrWhiteSpace(query.SearchText))
             {
                 result.Add("a.Tel LIKE @Tel");
                 this.Db.AddParameter("@Tel", string.Format("%{0}%", query.SearchText));
@@ -263,7 +263,7 @@ namespace SellaTix.DAL.Base.Emp
                 result.Add("b.dfullname LIKE @Department");
                 this.Db.AddParameter("@Department", string.Format("%{0}%", query.SearchText));
             }
-            if (query.SearchField == EmpSyncQueryColumns.Tel && !string.IsNullOrWhiteSpace(query.SearchText))
+            if (query.SearchField == EmpSyncQueryColumns.Mobile && !string.IsNullOrWhiteSpace(query.SearchText))
             {
                 result.Add("a.Tel LIKE @Tel");
                 this.Db.AddParameter("@Tel", string.Format("%{0}%", query.SearchText));

@@ -323,7 +323,7 @@ namespace SellaTix.DAL.Base.Goods
 
                         // A full-barcode search always uses p.BarCode. Every other search type
                         // uses the column text from the enum's assist text with a contains-match.
-                        if (queryParams.FindType == Model.Enumeration.FindColumns.FullBarCode)
+                        if (queryParams.FindType == Model.Enumeration.FindColumns.Barcode)
                             WhereStr += "AND p.BarCode LIKE @FindText ";
                         else
                         {

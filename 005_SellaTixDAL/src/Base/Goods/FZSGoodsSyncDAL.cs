@@ -169,7 +169,7 @@ namespace SellaTix.DAL.Base.Goods
                     {
                         // BarCode is matched on p.BarCode directly, not through the enum's column
                         // text.
-                        if (queryParams.FindType == FindColumns.BarCode)
+                        if (queryParams.FindType == FindColumns.Barcode)
                         {
                             strWhere += "AND p.BarCode LIKE @FindText ";
                         }

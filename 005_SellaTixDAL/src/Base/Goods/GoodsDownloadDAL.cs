@@ -92,15 +92,15 @@ namespace SellaTix.DAL.Base.Goods
             {
                 switch (queryParams.FindType)
                 {
-                    case GoodsDownloadFindType.GoodsName:
+                    case GoodsDownloadFindType.PFullName:
                         filter += " AND pfullname LIKE @PFullName ";
                         Db.AddParameter("@PFullName", "%" + queryParams.FindText + "%");
                         break;
-                    case GoodsDownloadFindType.GoodsCode:
+                    case GoodsDownloadFindType.PUserCode:
                         filter += " AND pusercode LIKE @PUserCode ";
                         Db.AddParameter("@PUserCode", "%" + queryParams.FindText + "%");
                         break;
-                    case GoodsDownloadFindType.GoodsStandard:
+                    case GoodsDownloadFindType.Standard:
                         filter += " AND Standard LIKE @Standard ";
                         Db.AddParameter("@Standard", "%" + queryParams.FindText + "%");
                         break;

@@ -252,7 +252,7 @@ namespace SellaTix.DAL.Base.Goods
                             where += "AND 1=0 ";
                         }
                     }
-                    else if (queryParams.FindType == FindColumns.SearchByBarCode)
+                    else if (queryParams.FindType == FindColumns.Barcode)
                     {
                         where += "AND (p.BarCode LIKE @FindText) ";
                     }

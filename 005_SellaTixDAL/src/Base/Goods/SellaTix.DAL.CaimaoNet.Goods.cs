@@ -297,28 +297,28 @@ namespace SellaTix.DAL.Base.Goods
 
                 switch (queryParams.FindType)
                 {
-                    case FindColumns.GOODSNAME:
+                    case FindColumns.PFullName:
                         findColumns = "p.FullName";//商品名称
                         break;
-                    case FindColumns.SHORTNAME:
+                    case FindColumns.PName:
                         findColumns = "p.Name";
                         break;
-                    case FindColumns.GOODSNO:
+                    case FindColumns.PUserCode:
                         findColumns = "p.UserCode";
                         break;
-                    case FindColumns.PARTNER:
+                    case FindColumns.PrePrice1:
                         findColumns = "pu.TradePrice1";
                         break;
-                    case FindColumns.ADDRESS:
+                    case FindColumns.PrePrice2:
                         findColumns = "pu.TradePrice2";
                         break;
-                    case FindColumns.TEL:
+                    case FindColumns.PrePrice3:
                         findColumns = "pu.TradePrice3";
                         break;
-                    case FindColumns.PRODUCTDATE:
+                    case FindColumns.PrePrice4:
                         findColumns = "pu.RetailPrice";
                         break;
-                    case FindColumns.BARCODE:
+                    case FindColumns.Barcode:
                         findColumns = "p.barcode";
                         break;
 

@@ -40,7 +40,7 @@ namespace SellaTix.DAL.Base.Whs
         {
             string sqlstring = string.Empty;
 
-            if (DefaultSetting.Product == ERPProduct.辉煌版)
+            if (DefaultSetting.Product == ERPProduct.LorveVia)
             {
                 if (queryParams.StockType == 2)
                 {
@@ -559,7 +559,7 @@ namespace SellaTix.DAL.Base.Whs
         {
             bool value = false;
             IHashObject hashObject = null;
-            if (DefaultSetting.Product == ERPProduct.辉煌版 || DefaultSetting.Product == ERPProduct.标准版)
+            if (DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.标准版)
             {
                 hashObject = Db.SelectFirstRow($@" SELECT SubValue FROM dbo.sysdata WHERE SubName='TRADEVERSION' ");
             }
@@ -590,7 +590,7 @@ namespace SellaTix.DAL.Base.Whs
         {
             bool value = false;
             IHashObject hashObject = null;
-            if (DefaultSetting.Product == ERPProduct.辉煌版)
+            if (DefaultSetting.Product == ERPProduct.LorveVia)
             {
                 return false;
             }

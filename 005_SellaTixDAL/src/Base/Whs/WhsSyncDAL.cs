@@ -55,14 +55,14 @@ namespace SellaTix.DAL.Base.Whs
                         db.AddParameter("@UpFlag", model.UpFlag);
                     }
 
-                    if (model.FindType == WhsQueryColumns.WhsName && !string.IsNullOrEmpty(model.FindText))
+                    if (model.FindType == WhsQueryColumns.PFullName && !string.IsNullOrEmpty(model.FindText))
                     {
                         where.AppendLine("AND k.kfullname LIKE @SearchStr  ");
                         // FindText is wrapped as %text%, so the match is a substring anywhere in
                         // the name.
                         db.AddParameter("@SearchStr", string.Format("%{0}%", model.FindText));
                     }
-                    if (model.FindType == WhsQueryColumns.WhsCode && !string.IsNullOrEmpty(model.FindText))
+                    if (model.FindType == WhsQueryColumns.UserCode && !string.IsNullOrEmpty(model.FindText))
                     {
                         where.AppendLine("AND k.kusercode LIKE @SearchStr  ");
                         db.AddParameter("@SearchStr", string.Format("%{0}%", model.FindText));
@@ -78,12 +78,12 @@ namespace SellaTix.DAL.Base.Whs
                         where.AppendLine("AND k.WdSyncFlag = @UpFlag ");
                         db.AddParameter("@UpFlag", model.UpFlag);
                     }
-                    if (model.FindType == WhsQueryColumns.WhsName && !string.IsNullOrEmpty(model.FindText))
+                    if (model.FindType == WhsQueryColumns.PFullName && !string.IsNullOrEmpty(model.FindText))
                     {
                         where.AppendLine("AND k.Fullname LIKE @SearchStr  ");
                         db.AddParameter("@SearchStr", string.Format("%{0}%", model.FindText));
                     }
-                    if (model.FindType == WhsQueryColumns.WhsCode && !string.IsNullOrEmpty(model.FindText))
+                    if (model.FindType == WhsQueryColumns.UserCode && !string.IsNullOrEmpty(model.FindText))
                     {
                         where.AppendLine("AND k.UserCode LIKE @SearchStr  ");
                         db.AddParameter("@SearchStr", string.Format("%{0}%", model.FindText));
@@ -99,12 +99,12 @@ namespace SellaTix.DAL.Base.Whs
                         where.AppendLine("AND k.UpFlag = @UpFlag ");
                         db.AddParameter("@UpFlag", model.UpFlag);
                     }
-                    if (model.FindType == WhsQueryColumns.WhsName && !string.IsNullOrEmpty(model.FindText))
+                    if (model.FindType == WhsQueryColumns.PFullName && !string.IsNullOrEmpty(model.FindText))
                     {
                         where.AppendLine("AND k.Fullname LIKE @SearchStr  ");
                         db.AddParameter("@SearchStr", string.Format("%{0}%", model.FindText));
                     }
-                    if (model.FindType == WhsQueryColumns.WhsCode && !string.IsNullOrEmpty(model.FindText))
+                    if (model.FindType == WhsQueryColumns.UserCode && !string.IsNullOrEmpty(model.FindText))
                     {
                         where.AppendLine("AND k.UserCode LIKE @SearchStr  ");
                         db.AddParameter("@SearchStr", string.Format("%{0}%", model.FindText));
@@ -118,12 +118,12 @@ namespace SellaTix.DAL.Base.Whs
                         where.AppendLine("AND k.UpFlag = @UpFlag ");
                         db.AddParameter("@UpFlag", model.UpFlag);
                     }
-                    if (model.FindType == WhsQueryColumns.WhsName && !string.IsNullOrEmpty(model.FindText))
+                    if (model.FindType == WhsQueryColumns.PFullName && !string.IsNullOrEmpty(model.FindText))
                     {
                         where.AppendLine("AND k.Fullname LIKE @SearchStr  ");
                         db.AddParameter("@SearchStr", string.Format("%{0}%", model.FindText));
                     }
-                    if (model.FindType == WhsQueryColumns.WhsCode && !string.IsNullOrEmpty(model.FindText))
+                    if (model.FindType == WhsQueryColumns.UserCode && !string.IsNullOrEmpty(model.FindText))
                     {
                         where.AppendLine("AND k.UserCode LIKE @SearchStr  ");
                         db.AddParameter("@SearchStr", string.Format("%{0}%", model.FindText));
@@ -139,12 +139,12 @@ namespace SellaTix.DAL.Base.Whs
                         where.AppendLine("AND k.UpFlag = @UpFlag ");
                         db.AddParameter("@UpFlag", model.UpFlag);
                     }
-                    if (model.FindType == WhsQueryColumns.WhsName && !string.IsNullOrEmpty(model.FindText))
+                    if (model.FindType == WhsQueryColumns.PFullName && !string.IsNullOrEmpty(model.FindText))
                     {
                         where.AppendLine("AND k.Fullname LIKE @SearchStr  ");
                         db.AddParameter("@SearchStr", string.Format("%{0}%", model.FindText));
                     }
-                    if (model.FindType == WhsQueryColumns.WhsCode && !string.IsNullOrEmpty(model.FindText))
+                    if (model.FindType == WhsQueryColumns.UserCode && !string.IsNullOrEmpty(model.FindText))
                     {
                         where.AppendLine("AND k.UserCode LIKE @SearchStr  ");
                         db.AddParameter("@SearchStr", string.Format("%{0}%", model.FindText));
@@ -159,12 +159,12 @@ namespace SellaTix.DAL.Base.Whs
                         where.AppendLine("AND k.UpFlag = @UpFlag ");
                         db.AddParameter("@UpFlag", model.UpFlag);
                     }
-                    if (model.FindType == WhsQueryColumns.WhsName && !string.IsNullOrEmpty(model.FindText))
+                    if (model.FindType == WhsQueryColumns.PFullName && !string.IsNullOrEmpty(model.FindText))
                     {
                         where.AppendLine("AND k.Fullname LIKE @SearchStr  ");
                         db.AddParameter("@SearchStr", string.Format("%{0}%", model.FindText));
                     }
-                    if (model.FindType == WhsQueryColumns.WhsCode && !string.IsNullOrEmpty(model.FindText))
+                    if (model.FindType == WhsQueryColumns.UserCode && !string.IsNullOrEmpty(model.FindText))
                     {
                         where.AppendLine("AND k.UserCode LIKE @SearchStr  ");
                         db.AddParameter("@SearchStr", string.Format("%{0}%", model.FindText));
@@ -934,7 +934,7 @@ namespace SellaTix.DAL.Base.Whs
                 // minus LockNumber, which is the quantity still free to sell.
                 sql = string.Format(tempsql
                     , "{0}"//库存对象
-                    , stockType == (int)StockType.Stock ? "gs.Qty" : "(gs.Qty - gs.LockNumber) AS Qty " //商品库存数量
+                    , stockType == (int)StockType.BookStock ? "gs.Qty" : "(gs.Qty - gs.LockNumber) AS Qty " //商品库存数量
                     );
             }
             else if (DefaultSetting.Product == ERPProduct.cosun)
@@ -1495,7 +1495,7 @@ namespace SellaTix.DAL.Base.Whs
                     // the return.
                     sql = string.Format(tempsql
                     , "{0}"//库存对象
-                    , stockType == (int)StockType.Stock ? "gs.Qty" : "(gs.Qty - gs.LockNumber) AS Qty " //商品库存数量
+                    , stockType == (int)StockType.BookStock ? "gs.Qty" : "(gs.Qty - gs.LockNumber) AS Qty " //商品库存数量
                     );
                 }
             }

@@ -1,4 +1,3 @@
-using SellaTix.Interface.Stocks;
 using SellaTix.Model.Base.Whs;
 using SellaTix.Model.Entity.Stocks;
 using SellaTix.Utils;

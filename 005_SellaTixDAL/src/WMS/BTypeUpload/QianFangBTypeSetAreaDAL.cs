@@ -1,4 +1,3 @@
-using SellaTix.Interface.Wms.BTypeUpload;
 using StructureMap;
 using System.Data;
 namespace SellaTix.DAL.Wms.BTypeUpload

@@ -2362,7 +2362,7 @@ select @type = billType from vbillindex where BillID = @Vchcode
                     Db.AddParameter("@OperatorID", operatorID);
                     Db.ExecuteNonQuerySQL(sql.ToString());
                 }
-                if (dbVersion == ERPProduct.QF)
+                if (dbVersion == ERPProduct.QianFang)
                 {
                     Db.AddParameter("@Vchcode", vchcode);
                     var sqlForSummary = "SELECT TOP 1 ISNULL(Comment,'') AS Comment FROM vbillindex WHERE BillId = @Vchcode ORDER BY BillId DESC";
@@ -2478,7 +2478,7 @@ select @type = billType from vbillindex where BillID = @Vchcode
             string sql = string.Empty;
             // Only transfers (17, 21) return the receiving warehouse. Other types and other
             // products return an empty string.
-            if (DefaultSetting.Product == ERPProduct.Hh || DefaultSetting.Product == ERPProduct.HHNew)
+            if (DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.HHNew)
             {
                 if (billType == 17 || billType == 21)
                 {
@@ -2599,7 +2599,7 @@ select @type = billType from vbillindex where BillID = @Vchcode
                         SET @Summary = (select summary + ' ' + isnull('物流公司:' + @LogisticsBTypeName + ',物流单号:'+ @PackageCode ,'') from dlyndx WHERE Vchcode = @BillNO) 
                         UPDATE dlyndx SET summary = @Summary WHERE Vchcode = @BillNO ";
             }
-            if (DefaultSetting.Product == ERPProduct.Hh || DefaultSetting.Product == ERPProduct.HHNew)
+            if (DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.HHNew)
             {
                 sql = @" DECLARE @Summary VARCHAR(256)
                         SET @Summary = (select summary + ' ' + isnull('物流公司:' + @LogisticsBTypeName + ',物流单号:'+ @PackageCode ,'') from dlyndx WHERE Vchcode = @BillNO) 
@@ -2611,7 +2611,7 @@ select @type = billType from vbillindex where BillID = @Vchcode
                         SET @Summary = (select Comment + ' ' + isnull('物流公司:' + @LogisticsBTypeName + ',物流单号:'+ @PackageCode ,'') from BillIndex WHERE BillNumberId = @BillNO)
                         UPDATE BillIndex SET Comment = @Summary WHERE BillNumberId = @BillNO ";
             }
-            if (DefaultSetting.Product == ERPProduct.QF)
+            if (DefaultSetting.Product == ERPProduct.QianFang)
             {
                 sql = @" DECLARE @Summary VARCHAR(256)
                         SET @Summary = (select Comment + ' ' + isnull('物流公司:' + @LogisticsBTypeName + ',物流单号:'+ @PackageCode ,'') from BillIndex WHERE BillId = @BillNO)
@@ -2654,7 +2654,7 @@ select @type = billType from vbillindex where BillID = @Vchcode
             Db.AddParameter("@BillType", vchtype);
             // Each product stores operators in a different table. The INNER JOIN hides log rows
             // whose operator is not found.
-            if (DefaultSetting.Product == ERPProduct.Hh || DefaultSetting.Product == ERPProduct.HHNew)
+            if (DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.HHNew)
             {
                 operater = @" emp.efullname ";
                 innerSql = @" INNER JOIN employee emp ON expresslog.OperatorID = emp.etypeid ";
@@ -2675,7 +2675,7 @@ select @type = billType from vbillindex where BillID = @Vchcode
                 operater = @" emp.Fullname ";
                 innerSql = @" INNER JOIN T_GBL_LoginUser emp ON expresslog.OperatorID = emp.etypeid ";
             }
-            if (DefaultSetting.Product == ERPProduct.QF)
+            if (DefaultSetting.Product == ERPProduct.QianFang)
             {
                 operater = @" emp.Fullname ";
                 innerSql = @" INNER JOIN employee emp ON expresslog.OperatorID = emp.typeId ";
@@ -2838,7 +2838,7 @@ select @type = billType from vbillindex where BillID = @Vchcode
                                     WHERE dbo.Plu_WMSBuyInfo.Vchcode = @BillNO 
                              ";
                 }
-                if (DefaultSetting.Product == ERPProduct.HHNew || DefaultSetting.Product == ERPProduct.Hh || DefaultSetting.Product == ERPProduct.XHH || DefaultSetting.Product == ERPProduct.WRXZ || DefaultSetting.Product == ERPProduct.NetV5)
+                if (DefaultSetting.Product == ERPProduct.HHNew || DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.XHH || DefaultSetting.Product == ERPProduct.WRXZ || DefaultSetting.Product == ERPProduct.NetV5)
                 {
                     updateSql = @" 
                             DECLARE @type int;
@@ -2861,7 +2861,7 @@ select @type = billType from vbillindex where BillID = @Vchcode
                                     WHERE dbo.Plu_WMSBuyInfo.Vchcode = @BillNO 
                              ";
                 }
-                if (DefaultSetting.Product == ERPProduct.QF)
+                if (DefaultSetting.Product == ERPProduct.QianFang)
                 {
                     // QF joins vbillindex in the transfer branch and billindex in the other.
                     updateSql = @" 

@@ -26,7 +26,7 @@ namespace SellaTix.Base.Account {
         private BLL.Base.Account.AccountSyncBLL accountBll = new AccountSyncBLL();
 
         public override BusinessType GetBusinessType() {
-            return BusinessType.同步账户;
+            return BusinessType.AccountSync;
         }
 
         public override void Initialize() {

@@ -18,7 +18,7 @@ namespace SellaTix.Base.BType
             Context["DefaultWidth"] = 500;
             Context["DefaultHeight"] = 350;
             // The grid is filtered by SearchStr, which is empty when none is given.
-            Context["GridData"] = BusinessManager.CreateInstall<Model.Base.BType.LogistSelectModel>(BusinessType.LogisticsSync).PageDataSource(GetQueryModel());
+            Context["GridData"] = BusinessManager.CreateInstall<Model.Base.BType.LogistSelectModel>(BusinessType.TCLogistSelect).PageDataSource(GetQueryModel());
             // The cancel button is hidden unless the caller asks for it.
             Context["ShowCancel"] = pageParams.GetValue<bool>("ShowCancel", false);
         }

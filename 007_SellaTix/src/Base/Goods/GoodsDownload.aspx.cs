@@ -25,7 +25,7 @@ namespace SellaTix.Base.Goods
         public override void Initialize()
         {
             base.Initialize();
-            Context["IsFenXiao"] = DefaultSetting.Product == ERPProduct.进销存分销;
+            Context["IsFenXiao"] = DefaultSetting.Product == ERPProduct.FenXiao;
             Context["FindTypeItems"] = EnumDescription.GetDropdownList(typeof(GoodsDownloadFindType), false);
 
             if (SysConfig.ConfigData.CombineQqd == 1)

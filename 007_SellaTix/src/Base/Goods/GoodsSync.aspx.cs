@@ -31,15 +31,15 @@ namespace SellaTix.Base.Goods
         {
             base.Initialize();
             Context["DataTableTree"] = goodsBll.QueryCategoryListData(new HashObject()).Data;
-            Context["IsFenXiao"] = DefaultSetting.Product == ERPProduct.进销存分销;
-            Context["IsFZS"] = DefaultSetting.Product == (ERPProduct.服装鞋版);
-            Context["IsQianFang"] = DefaultSetting.Product == (ERPProduct.千方分销);
-            Context["IsFZNet"] = DefaultSetting.Product == (ERPProduct.服装网版);
-            Context["IsCaimaoNet"] = DefaultSetting.Product == (ERPProduct.彩贸网版);
-            Context["IsCaimao"] = DefaultSetting.Product == (ERPProduct.彩贸版);
+            Context["IsFenXiao"] = DefaultSetting.Product == ERPProduct.FenXiao;
+            Context["IsFZS"] = DefaultSetting.Product == (ERPProduct.ValviLixS);
+            Context["IsQianFang"] = DefaultSetting.Product == (ERPProduct.QianFang);
+            Context["IsFZNet"] = DefaultSetting.Product == (ERPProduct.ValviLixNet);
+            Context["IsCaimaoNet"] = DefaultSetting.Product == (ERPProduct.CaiMaoNet);
+            Context["IsCaimao"] = DefaultSetting.Product == (ERPProduct.CaiMao);
             Context["FindTypeItems"] = EnumDescription.GetDropdownList(typeof(FindColumns), false);
             // The pre-sale option only shows when SrvTicket is one of the configured sync ways.
-            Context["IsShowPreSale"] = SysConfig.ConfigData.BaseSyncWay.Exists(a => a == BaseSyncWay.SrvTicket);
+            Context["IsShowPreSale"] = SysConfig.ConfigData.BaseSyncWay.Exists(a => a == BaseSyncWay.SyncGoodsPreSalePrice);
 
             if (SysConfig.ConfigData.CombineQqd == 1)
             {

@@ -22,14 +22,14 @@ namespace SellaTix.Base.Goods
         {
             base.Initialize();
             // The goods sync feature needs combined mode and the matching user permission.
-            Context["ShowGoodsSync"] = SysConfig.ConfigData.CombineQqd == 1 && LimitBLL.GetLimit(JurID.千岂对接物品同步);
+            Context["ShowGoodsSync"] = SysConfig.ConfigData.CombineQqd == 1 && LimitBLL.GetLimit(JurID.Sync_Goods);
             // Goods download also needs its own permission, and it is off for the apparel, 彩贸 and
             // 千方分销 editions.
             Context["ShowGoodsDown"] = SysConfig.ConfigData.CombineQqd == 1
-                                    && LimitBLL.GetLimit(JurID.千岂对接物品下载) 
-                                    && (DefaultSetting.Product != ERPProduct.服装鞋版 && DefaultSetting.Product != ERPProduct.服装网版 
-                                            && DefaultSetting.Product != ERPProduct.彩贸版 && DefaultSetting.Product != ERPProduct.彩贸网版)
-                                    && DefaultSetting.Product != ERPProduct.千方分销;
+                                    && LimitBLL.GetLimit(JurID.Sync_Download) 
+                                    && (DefaultSetting.Product != ERPProduct.ValviLixS && DefaultSetting.Product != ERPProduct.ValviLixNet 
+                                            && DefaultSetting.Product != ERPProduct.CaiMao && DefaultSetting.Product != ERPProduct.CaiMaoNet)
+                                    && DefaultSetting.Product != ERPProduct.QianFang;
         }
 
         [WebMethod]

@@ -24,7 +24,7 @@ namespace SellaTix.Base.Whs
             Context["GridDataSource"] = BusinessManager.CreateInstall<WhsSyncModel>(BusinessType.WhsSync).PageDataSource(new WhsSyncModel());
             Context["FindTypeItems"] = EnumDescription.GetDropdownList(typeof(WhsQueryColumns), false);
             // The serial number sync option is hidden for the two apparel editions.
-            Context["IsShowSyncSerial"] = DefaultSetting.Product != ERPProduct.服装鞋版 && DefaultSetting.Product != ERPProduct.服装网版;
+            Context["IsShowSyncSerial"] = DefaultSetting.Product != ERPProduct.ValviLixS && DefaultSetting.Product != ERPProduct.ValviLixNet;
 
             // The base setup runs after the grid source and dropdown are put into Context.
             base.Initialize();

@@ -21,13 +21,13 @@ namespace SellaTix.WMS.Account
     {
         public override BusinessType GetBusinessType()
         {
-            return BusinessType.WmsWCSAccountSync;
+            return BusinessType.WmsAccountSync;
         }
 
         public override void Initialize()
         {
             Context["wmsvender"] = GetwmsvenderItems();
-            Context["GridData"] = BusinessManager.CreateInstall<WMSAccountGetEntity>(BusinessType.WmsWCSAccountSync).PageDataSource(GetQueryParams());
+            Context["GridData"] = BusinessManager.CreateInstall<WMSAccountGetEntity>(BusinessType.WmsAccountSync).PageDataSource(GetQueryParams());
             var loginHelper = new LoginHelper();
             var procduct = loginHelper.GetProcudtInfo();
             Context["Independ"] = procduct.GetValue<int>("ProductType", 0) == 2;
@@ -75,7 +75,7 @@ namespace SellaTix.WMS.Account
         public ResultData GetRefund(WMSAccountInfo data)
         {
             ResultData json = new ResultData();
-            if (data.WMSTypeID != (int)WMSType.JdWarehouse)
+            if (data.WMSTypeID != (int)WMSType.JDCH)
                 throw new Exception("只有京东沧海才能退订购费");
             try
             {

@@ -16,7 +16,7 @@ namespace SellaTix.WMS.Account
 {
     public class WmsAccountSyncEdit : Carpa.Web.Script.Page
     {
-        WmsAccountSyncBLL wmsAccountBll = (WmsAccountSyncBLL)BusinessManager.CreateInstall<WMSAccountGetEntity>(BusinessType.WmsWCSAccountSync);
+        WmsAccountSyncBLL wmsAccountBll = (WmsAccountSyncBLL)BusinessManager.CreateInstall<WMSAccountGetEntity>(BusinessType.WmsAccountSync);
         public override void Initialize()
         {
             base.Initialize();
@@ -36,7 +36,7 @@ namespace SellaTix.WMS.Account
                 Context["Supplier"] = pageParams["Supplier"];
                 Context["UserID"] = pageParams["UserID"];
                 Context["IsEdit"] = true;
-                if (Convert.ToInt32(pageParams["WMSTypeID"]) == (int)SellaTix.Model.Enumeration.WMS.WMSType.JDCanghaiRouter)
+                if (Convert.ToInt32(pageParams["WMSTypeID"]) == (int)SellaTix.Model.Enumeration.WMS.WMSType.JDCH)
                 {
                     Context["RelWMSAccountIDVisible"] = true;
                     Context["RelWMSAccountIDList"] = GetRelWMSAccount(Convert.ToInt32(pageParams["WMSAccountID"]));
@@ -80,7 +80,7 @@ namespace SellaTix.WMS.Account
         [WebMethod]
         public IEnumerable<object> GetRelWMSAccount(int wmsAccountID)
         {
-            return wmsAccountBll.GetRelWMSAccounts(wmsAccountID, (int)WMSType.JDCanghaiRouter).Select(x => new { x.WMSAccountID, x.ShipperName });
+            return wmsAccountBll.GetRelWMSAccounts(wmsAccountID, (int)WMSType.JDCH).Select(x => new { x.WMSAccountID, x.ShipperName });
         }
         /// <summary>
         /// 保存仓库对接账号

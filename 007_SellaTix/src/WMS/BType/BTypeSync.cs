@@ -36,23 +36,23 @@ namespace SellaTix.WMS.BType
     {
         public override BusinessType GetBusinessType()
         {
-            return BusinessType.WMS客户管理;
+            return BusinessType.WmsBTypeSync;
         }
         public override void Initialize()
         {
             base.Initialize();
             Context["FindTypeItems"] = EnumDescription.GetDropdownList(typeof(BTypeQueryColumns), false);
-            Context["IsFenXiao"] = DefaultSetting.Product == ERPProduct.分销;
-            Context["IsFZS"] = DefaultSetting.Product == ERPProduct.分正;
-            Context["IsFZNet"] = DefaultSetting.Product == ERPProduct.分正Net;
-            Context["IsCaimaoNet"] = DefaultSetting.Product == ERPProduct.采贸Net;
-            Context["IsCaimao"] = DefaultSetting.Product == ERPProduct.采贸;
+            Context["IsFenXiao"] = DefaultSetting.Product == ERPProduct.FenXiao;
+            Context["IsFZS"] = DefaultSetting.Product == ERPProduct.ValviLixS;
+            Context["IsFZNet"] = DefaultSetting.Product == ERPProduct.ValviLixNet;
+            Context["IsCaimaoNet"] = DefaultSetting.Product == ERPProduct.CaiMaoNet;
+            Context["IsCaimao"] = DefaultSetting.Product == ERPProduct.CaiMao;
             // At most the first 99 owners are offered, and nothing stops loading when the list is
             // empty.
             Context["Account"] = ConvertUtils.ListToHashObjectList(BLL.WMS.WmsAccount.GetWmsAccount(new Model.WMS.Account.WMSAccountGetEntity() { Page = 1, PageSize = 99}).ToList());
         }
 
-        private IWmsBTypeSyncBLL btypeBll = BusinessManager.CreateInstall<WmsBTypeSyncModel>(BusinessType.WMS客户管理) as IWmsBTypeSyncBLL;
+        private IWmsBTypeSyncBLL btypeBll = BusinessManager.CreateInstall<WmsBTypeSyncModel>(BusinessType.WmsBTypeSync) as IWmsBTypeSyncBLL;
 
         [WebMethod]
         public ResultData DoBTypeSync(List<string> param, WMSAccountInfo accountInfo)

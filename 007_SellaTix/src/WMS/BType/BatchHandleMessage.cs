@@ -60,7 +60,7 @@ namespace SellaTix.WMS.BType
             return result;
         }
 
-        private IWmsBTypeSyncBLL bTypeBll = BusinessManager.CreateInstall<WmsBTypeSyncModel>(BusinessType.WMS客户管理) as IWmsBTypeSyncBLL;
+        private IWmsBTypeSyncBLL bTypeBll = BusinessManager.CreateInstall<WmsBTypeSyncModel>(BusinessType.WmsBTypeSync) as IWmsBTypeSyncBLL;
 
         public class ErrorMessage
         {

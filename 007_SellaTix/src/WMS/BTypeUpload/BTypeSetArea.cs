@@ -49,10 +49,10 @@ namespace SellaTix.WMS.BTypeUpload
             }
             Context["ButtonType"] = buttonType;
             // The parse button is hidden only for warehouses under 分正Net, 分正 or 采贸.
-            Context["AnalysisButtonVisible"] = (buttonType == "Whs" && (DefaultSetting.Product == ERPProduct.分正Net || DefaultSetting.Product == ERPProduct.分正 || DefaultSetting.Product == ERPProduct.采贸)) ? false : true;
+            Context["AnalysisButtonVisible"] = (buttonType == "Whs" && (DefaultSetting.Product == ERPProduct.ValviLixNet || DefaultSetting.Product == ERPProduct.ValviLixS || DefaultSetting.Product == ERPProduct.CaiMao)) ? false : true;
             Context["AnalysisButtonText"] = buttonCaption;
-            Context["DataTableTree"] = BusinessManager.CreateTCInstall(BusinessType.CUSTOMERAREA).GetTreeData();
-            Context["GridData"] = BusinessManager.CreateInstall<BTypeQueryModel>(BusinessType.CUSTOMERAREA).PageDataSource(GetQueryModel());
+            Context["DataTableTree"] = BusinessManager.CreateTCInstall(BusinessType.BTypeSetArea).GetTreeData();
+            Context["GridData"] = BusinessManager.CreateInstall<BTypeQueryModel>(BusinessType.BTypeSetArea).PageDataSource(GetQueryModel());
         }
 
         /// <summary>

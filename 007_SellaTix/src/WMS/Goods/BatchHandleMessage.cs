@@ -52,7 +52,7 @@ namespace SellaTix.WMS.Goods
         }
 
 
-        private IWmsGoodsSyncBLL goodsBll = BusinessManager.CreateInstall<WmsGoodsSyncModel>(BusinessType.WMS商品管理) as IWmsGoodsSyncBLL;
+        private IWmsGoodsSyncBLL goodsBll = BusinessManager.CreateInstall<WmsGoodsSyncModel>(BusinessType.WmsGoodsSync) as IWmsGoodsSyncBLL;
 
         public class ErrorMessage
         {

@@ -24,7 +24,7 @@ namespace SellaTix.WMS.Goods
     {
         public override BusinessType GetBusinessType()
         {
-            return BusinessType.WMS商品管理;
+            return BusinessType.WmsGoodsSync;
         }
 
         public override WmsGoodsSyncModel GetQueryParams()
@@ -39,17 +39,17 @@ namespace SellaTix.WMS.Goods
             base.Initialize();
             Context["DataTableTree"] = goodsBll.QueryCategoryListData(new HashObject()).Data;
             Context["FindTypeItems"] = EnumDescription.GetDropdownList(typeof(FindColumns), false);
-            Context["IsFenXiao"] = DefaultSetting.Product == ERPProduct.分销;
-            Context["IsFZS"] = DefaultSetting.Product == ERPProduct.分正;
-            Context["IsFZNet"] = DefaultSetting.Product == ERPProduct.分正Net;
-            Context["IsCaimaoNet"] = DefaultSetting.Product == ERPProduct.采贸Net;
-            Context["IsCaimao"] = DefaultSetting.Product == ERPProduct.采贸;
-            Context["IsQianFang"] = DefaultSetting.Product == ERPProduct.千芳;
+            Context["IsFenXiao"] = DefaultSetting.Product == ERPProduct.FenXiao;
+            Context["IsFZS"] = DefaultSetting.Product == ERPProduct.ValviLixS;
+            Context["IsFZNet"] = DefaultSetting.Product == ERPProduct.ValviLixNet;
+            Context["IsCaimaoNet"] = DefaultSetting.Product == ERPProduct.CaiMaoNet;
+            Context["IsCaimao"] = DefaultSetting.Product == ERPProduct.CaiMao;
+            Context["IsQianFang"] = DefaultSetting.Product == ERPProduct.QianFang;
             // At most the first 99 owners are loaded; unlike the inbound order page, an empty list
             // doesn't stop loading here.
             Context["Account"] = ConvertUtils.ListToHashObjectList(BLL.WMS.WmsAccount.GetWmsAccount(new Model.WMS.Account.WMSAccountGetEntity() { Page = 1, PageSize = 99 }).ToList());
         }
-        private IWmsGoodsSyncBLL goodsBll = BusinessManager.CreateInstall<WmsGoodsSyncModel>(BusinessType.WMS商品管理) as IWmsGoodsSyncBLL;
+        private IWmsGoodsSyncBLL goodsBll = BusinessManager.CreateInstall<WmsGoodsSyncModel>(BusinessType.WmsGoodsSync) as IWmsGoodsSyncBLL;
         [WebMethod]
         public ResultData DoGoodsSync(List<string> param, WMSAccountInfo accountInfo, int barTypeId)
         {

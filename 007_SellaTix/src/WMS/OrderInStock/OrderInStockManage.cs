@@ -37,7 +37,7 @@ namespace SellaTix.WMS.OrderInStock
     {
         public override BusinessType GetBusinessType()
         {
-            return BusinessType.WMS单据管理;
+            return BusinessType.OrderInStockManage;
         }
 
         public override OrderInStockQueryModel GetQueryParams()
@@ -69,15 +69,15 @@ namespace SellaTix.WMS.OrderInStock
 
             // These checks run in sequence and each one overwrites the list, so a product matching
             // several checks gets the list from the last one.
-            if (DefaultSetting.Product == ERPProduct.分销)
+            if (DefaultSetting.Product == ERPProduct.FenXiao)
             {
                 orderTypeList = "0=全部,1=采购入库,2=调拨入库,3=销售退货,4=分支机构调拨出库,5=分支机构调拨入库,6=其他入库,7=报溢单";
             }
-            if (DefaultSetting.Product == ERPProduct.分正Net)
+            if (DefaultSetting.Product == ERPProduct.ValviLixNet)
             {
                 orderTypeList = "0=全部,1=采购入库,2=调拨入库,3=销售退货,4=加盟商退货单,7=报溢单";
             }
-            if (DefaultSetting.Product == ERPProduct.分正 || DefaultSetting.Product == ERPProduct.金蝶 || DefaultSetting.Product == ERPProduct.厨华 || DefaultSetting.Product == ERPProduct.采贸 || DefaultSetting.Product == ERPProduct.采贸Net || DefaultSetting.Product == ERPProduct.千芳 )
+            if (DefaultSetting.Product == ERPProduct.ValviLixS || DefaultSetting.Product == ERPProduct.金蝶 || DefaultSetting.Product == ERPProduct.厨华 || DefaultSetting.Product == ERPProduct.CaiMao || DefaultSetting.Product == ERPProduct.CaiMaoNet || DefaultSetting.Product == ERPProduct.QianFang )
             {
                 orderTypeList = "0=全部,1=采购入库,2=调拨入库,3=销售退货,7=报溢单";
             }
@@ -118,7 +118,7 @@ namespace SellaTix.WMS.OrderInStock
             Context["data"] = data;
             // GetSKUCaption may still set this to false for 金蝶, so it has to be called after this
             // line.
-            Context["ShowSKUName"] = DefaultSetting.Product == ERPProduct.采贸 || DefaultSetting.Product == ERPProduct.采贸Net || DefaultSetting.Product == ERPProduct.千芳  ? true : false;
+            Context["ShowSKUName"] = DefaultSetting.Product == ERPProduct.CaiMao || DefaultSetting.Product == ERPProduct.CaiMaoNet || DefaultSetting.Product == ERPProduct.QianFang  ? true : false;
             Context["SKUCaption"] = this.GetSKUCaption();
         }
 
@@ -139,7 +139,7 @@ namespace SellaTix.WMS.OrderInStock
                     Context["ShowSKUName"] = false;
                 }
             }
-            else if (DefaultSetting.Product == ERPProduct.分销)
+            else if (DefaultSetting.Product == ERPProduct.FenXiao)
             {
                 caption = "自由项";
             }

@@ -54,15 +54,15 @@ namespace SellaTix.WMS.OrderOutStock
             {
                 OrderTypeList += ",4=分支机构调拨出库,5=分支机构调拨入库,6=其他出库,7=报损单";
             }
-            if (DefaultSetting.Product == ERPProduct.FanZhangXuDian)
+            if (DefaultSetting.Product == ERPProduct.ValviLixNet)
             {
                 OrderTypeList += ",4=加盟商配货单,7=报损单";
             }
-            if (DefaultSetting.Product == ERPProduct.FanZhangGui ||
+            if (DefaultSetting.Product == ERPProduct.ValviLixS ||
                 DefaultSetting.Product == ERPProduct.OFFFOOD ||
                 DefaultSetting.Product == ERPProduct.JMYun ||
-                DefaultSetting.Product == ERPProduct.Caimao ||
-                DefaultSetting.Product == ERPProduct.CaimaoNet ||
+                DefaultSetting.Product == ERPProduct.CaiMao ||
+                DefaultSetting.Product == ERPProduct.CaiMaoNet ||
                 DefaultSetting.Product == ERPProduct.ErpLite)
             {
                 OrderTypeList += ",7=报损单";
@@ -105,14 +105,14 @@ namespace SellaTix.WMS.OrderOutStock
 
             // Caimao, CaimaoNet and ErpLite hide the SKU name column; GetSKUCaption may also turn
             // it off for OFFFOOD, so it must run after this line.
-            Context["ShowSKUName"] = DefaultSetting.Product == ERPProduct.Caimao
-                                     || DefaultSetting.Product == ERPProduct.CaimaoNet
+            Context["ShowSKUName"] = DefaultSetting.Product == ERPProduct.CaiMao
+                                     || DefaultSetting.Product == ERPProduct.CaiMaoNet
                                      || DefaultSetting.Product == ERPProduct.ErpLite
                                      ? false
                                      : true;
             Context["SKUCaption"] = GetSKUCaption();
 
-            Context["ShowOrgBType"] = DefaultSetting.Product == ERPProduct.FanZhangXuDian;
+            Context["ShowOrgBType"] = DefaultSetting.Product == ERPProduct.ValviLixNet;
             Context["IsModify"] = false;
             Context["UpdateDispatch"] = DefaultSetting.Product == ERPProduct.FenXiao ||
                                         DefaultSetting.Product == ERPProduct.OFFFOOD ||

@@ -26,7 +26,7 @@ namespace SellaTix.WMS.Whs
             Context["DefaultWidth"] = Context.GetClientWidth(1000) + 19;
             Context["GridHeight"] = Context.GetClientHeight(1000) - 70;
 
-            Context["GridData"] = BusinessManager.CreateInstall<WhsQueryModel>(BusinessType.Area).PageDataSource(GetQueryModel());
+            Context["GridData"] = BusinessManager.CreateInstall<WhsQueryModel>(BusinessType.WhsSetArea).PageDataSource(GetQueryModel());
         }
 
         /// <summary>

@@ -44,13 +44,13 @@ namespace SellaTix.WMS.Whs
             //是否分销--决定是否显示价格组
             Context["IsFenXiao"] = DefaultSetting.Product == ERPProduct.FenXiao;
             //是否饭掌柜
-            Context["IsFZS"] = DefaultSetting.Product == ERPProduct.FanZhangGui;
+            Context["IsFZS"] = DefaultSetting.Product == ERPProduct.ValviLixS;
             //是否饭掌柜续点
-            Context["IsFZNet"] = DefaultSetting.Product == ERPProduct.FanZhangXuDian;
+            Context["IsFZNet"] = DefaultSetting.Product == ERPProduct.ValviLixNet;
             //是否赛脸
-            Context["IsCaimaoNet"] = DefaultSetting.Product == ERPProduct.CaimaoNet;
+            Context["IsCaimaoNet"] = DefaultSetting.Product == ERPProduct.CaiMaoNet;
             //是否赛脸
-            Context["IsCaimao"] = DefaultSetting.Product == ERPProduct.Caimao;
+            Context["IsCaimao"] = DefaultSetting.Product == ERPProduct.CaiMao;
 
             // Only the first page of accounts, up to 99, reaches the client; accounts beyond that
             // cannot be chosen here.

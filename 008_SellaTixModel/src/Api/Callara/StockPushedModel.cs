@@ -1,6 +1,5 @@
 namespace SellaTix.Model.Api.Callara
 {
-    using SellaTix.Model.DingTalk;
     using Newtonsoft.Json;
     using System.Collections.Generic;
 

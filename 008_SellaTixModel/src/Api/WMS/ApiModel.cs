@@ -1,13 +1,10 @@
 namespace SellaTix.Model.Api.WMS
 {
-    using Carpa.Core;
-    using Carpa.DataCenter;
     using Carpa.Web.Script;
     using SellaTix.Model;
     using Newtonsoft.Json;
     using System.Collections.Generic;
     using System.ComponentModel;
-    using System.ComponentModel.DataAnnotations;
     using System.Runtime.CompilerServices;
 
     /// <summary>

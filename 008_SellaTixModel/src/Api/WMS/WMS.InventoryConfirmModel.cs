@@ -1,4 +1,3 @@
-using SellaTix.Model.Entity.StoreOperateCheck;
 
 namespace SellaTix.Model.Api.WMS
 {

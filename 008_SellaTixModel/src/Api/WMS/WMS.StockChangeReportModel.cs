@@ -1,8 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.Xml.Serialization;
-using SellaTix.Model.Entity.InOutStock;
-using Carpa.Utility;
 using Newtonsoft.Json;
 
 namespace SellaTix.Model.Api.WMS

@@ -1,4 +1,3 @@
-using Carpa.Utility;
 
 namespace SellaTix.Model.Base.Whs
 {

@@ -1,5 +1,4 @@
 using Carpa.Web.Ajax;
-using Carpa.Web.Ajax.API;
 
 namespace SellaTix.Model.ERPMessage.Serial
 {

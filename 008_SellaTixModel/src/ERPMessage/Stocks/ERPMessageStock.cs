@@ -1,6 +1,5 @@
 using SellaTix.Model.ERPMessage.Base;
 using Carpa.Web.Ajax;
-using Carpa.Web.Ajax.API;
 
 namespace SellaTix.Model.ERPMessage.Stocks
 {

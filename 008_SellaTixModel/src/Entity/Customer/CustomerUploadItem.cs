@@ -1,7 +1,6 @@
 using System;
 using Carpa.Web.Ajax;
 using Newtonsoft.Json;
-using Carpa.Utility;
 
 namespace SellaTix.Model.Entity.Customer
 {

@@ -1,5 +1,4 @@
 using System;
-using Carpa.Utility;
 
 namespace SellaTix.Model.Entity.Customer
 {

@@ -33,7 +33,15 @@ namespace SellaTix.Model.Enumeration.WMS
         XSCK = 20,
         TGYSCK = 21,
         BSCK = 22,
-        BYRK = 23
-
+        BYRK = 23,
+        SFC = 24,
+        PFC = 25,
+        OTR = 26,
+        RTW = 27,
+        RTO = 28,
+        销售换货订单 = 29,
+        生产领料 = 30,
+        借货出库 = 31,
+        交易借货出库 = 32
     }
 }

@@ -39,6 +39,11 @@ namespace SellaTix.Model.Enumeration.WMS
         /// 京东沧海
         /// </summary>
         [Model.EnumDescription("京东沧海","",0)]
-        JDCH = 6
+        JDCH = 6,
+        飞驰 = 7,
+        捷康 = 8,
+        Rio = 9,
+        WMSNEXT = 10,
+        WMS是处方单 = 11
     }
 }

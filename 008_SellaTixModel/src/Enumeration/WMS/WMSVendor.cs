@@ -196,9 +196,7 @@ namespace SellaTix.Model.Enumeration.WMS
         /// 回传特殊定制
         /// </summary>
         [Model.EnumDescription("回传特殊定制", "1", 1)]
-        TSDZ = 101
-
-        
-
+        TSDZ = 101,
+        贰拾叁云 = 102
     }
 }

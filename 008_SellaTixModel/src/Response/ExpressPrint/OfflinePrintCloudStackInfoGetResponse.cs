@@ -27,12 +27,12 @@ namespace SellaTix.Model.Response.ExpressPrint
         /// <summary>
         /// 云栈站点列表
         /// </summary>
-        public List<Model.ExpressPrint.CloudStackSite> cloudList { get; set; }
+        public List<SellaTix.Model.ExpressPrint.CloudStackSite> cloudList { get; set; }
 
         /// <summary>
         /// 云栈产品列表
         /// </summary>
-        public List<Model.ExpressPrint.LogProductType> logProductList { get; set; }
+        public List<SellaTix.Model.ExpressPrint.LogProductType> logProductList { get; set; }
         /// <summary>
         /// Defaults to 0 when the reply does not set it.
         /// </summary>

@@ -29,12 +29,12 @@ namespace SellaTix.Model.Response.ExpressPrint
         /// <summary>
         /// 成功的数据
         /// </summary>
-        public List<Model.ExpressPrint.PrintData> successData { get; set; }
+        public List<SellaTix.Model.ExpressPrint.PrintData> successData { get; set; }
 
         /// <summary>
         /// 失败的数据
         /// </summary>
-        public List<Model.ExpressPrint.PrintError> errorData { get; set; }
+        public List<SellaTix.Model.ExpressPrint.PrintError> errorData { get; set; }
 
         #endregion
     }

@@ -27,7 +27,7 @@ namespace SellaTix.Model.Response.ExpressPrint
         /// <summary>
         /// 打印模板集合
         /// </summary>
-        public List<Model.ExpressPrint.LogisticsTemplate> TemplateList { get; set; }
+        public List<SellaTix.Model.ExpressPrint.LogisticsTemplate> TemplateList { get; set; }
 
         #endregion
     }

@@ -1,4 +1,3 @@
-using Carpa.SmartRecord;
 using System;
 using System.ComponentModel.DataAnnotations;
 using Carpa.Web.Ajax;

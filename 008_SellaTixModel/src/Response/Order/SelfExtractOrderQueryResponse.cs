@@ -1,4 +1,3 @@
-using Carpa.SmartRecord;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;

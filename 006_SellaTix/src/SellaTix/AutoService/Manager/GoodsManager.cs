@@ -28,7 +28,7 @@ namespace SellaTix.AutoService.Manager
             // The timer exists only when the configured base sync ways include real-time or
             // automatic sync; a null config or null list counts as not configured and null is
             // returned.
-            if (new BaseSyncWay[] { BaseSyncWay.RealTimeSync, BaseSyncWay.AutomaticSync }
+            if (new BaseSyncWay[] { BaseSyncWay.BaseInfoRealTimeUpdate, BaseSyncWay.AutomaticSync }
                 .Any(a => SysConfig.ConfigData?.BaseSyncWay?.Any(b => b == a) == true))
             {
                 serviceTimer = ServiceManager.GetTimer(HandleType.Goods);
@@ -143,7 +143,7 @@ namespace SellaTix.AutoService.Manager
         /// </summary>
         internal static void DealGoodsTimer()
         {
-            if (!new BaseSyncWay[] { BaseSyncWay.RealTimeSync, BaseSyncWay.AutomaticSync }
+            if (!new BaseSyncWay[] { BaseSyncWay.BaseInfoRealTimeUpdate, BaseSyncWay.AutomaticSync }
                 .Any(a => SysConfig.ConfigData?.BaseSyncWay?.Any(b => b == a) == true))
             {
                 ServiceManager.DeleteTimer(HandleType.Goods);

@@ -1,0 +1,9 @@
+namespace SellaTix.Interface
+{
+    /// <summary>
+    /// Marker of the business-logic classes.
+    /// </summary>
+    public interface IBLL
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using SellaTix.Model.Model;
+using SellaTix.Model.WMS.Account;
+
+namespace SellaTix.Interface
+{
+    /// <summary>
+    /// WMS warehouse sync module (BusinessType.WhsSync).
+    /// </summary>
+    public interface IWmsWhsSyncBLL
+    {
+        ResultData DoSync(List<string> syncList, WMSAccountInfo accountInfo);
+    }
+}

@@ -1,0 +1,10 @@
+using System.Data;
+using SellaTix.Model.TCBase;
+
+namespace SellaTix.Interface.TCBase
+{
+    public interface ITCBTypeDAL : IDataAccessDAL
+    {
+        DataTable GetBTypeList(TCBTypeModel model);
+    }
+}
