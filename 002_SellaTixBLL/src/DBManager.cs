@@ -1,9 +1,7 @@
 using SellaTix.Utils;
 using System.IO;
-using Carpa.Utility;
 using SellaTix.Model;
 using SellaTix.Model.Enumeration;
-using Carpa.Crypto;
 using System.Collections.Generic;
 using System;
 using System.Text;

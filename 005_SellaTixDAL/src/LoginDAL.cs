@@ -3,7 +3,6 @@ using SellaTix.Model.Enumeration;
 using SellaTix.Model.Hashtables;
 using SellaTix.Model.SysSet;
 using SellaTix.Utils;
-using Carpa.Utility;
 using Carpa.Web.Script;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using Carpa.Logging;
-using Carpa.Utils;
 using Carpa.Web.Script;
 using SellaTix.BLL.SysSet;
 using SellaTix.DAL.CompanyBind;

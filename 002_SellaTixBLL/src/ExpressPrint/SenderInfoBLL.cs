@@ -5,7 +5,6 @@ using System.Data;
 using SellaTix.Model;
 using Carpa.Web.Script;
 using System.Dynamic;
-using Carpa.Attribute;
 using SellaTix.DAL;
 using SellaTix.Model.Report;
 using SellaTix.BLL.Report;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Carpa.Data.DataEntity;
-using Carpa.Data.DataClient;
 
 using SellaTix.Utils;
 using SellaTix.BLL.SysSet;

@@ -16,7 +16,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Carpa.Collection;
 using SellaTix.Model.Model;
 using Carpa.Logging;
 using Carpa.Web.Script;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
 using SellaTix.Model.Entity.Order;
-using Carpa.Utilities;
 using Carpa.Web.Script;
 using StructureMap;
 using SellaTix.Model.Enumeration;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using SellaTix.Model.Entity.Order;
-using Carpa.Utilities;
 using Carpa.Web.Script;
 using StructureMap;
 using SellaTix.Model.Enumeration;

@@ -1,4 +1,3 @@
-using Carpa.Data.DataClient;
 using StructureMap;
 
 using SellaTix.BLL.SysSet;

@@ -5,15 +5,12 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Data;
 using Carpa.Web.Script;
-using Carpa.Utils;
 using SellaTix.Model;
 using SellaTix.Model.ExpressPrint;
 using SellaTix.Model.Model;
 using Newtonsoft.Json;
 using SellaTix.Model.Enumeration;
 using SellaTix.Utils;
-using Carpa.Data;
-using Carpa.Data.Database;
 
 
 namespace SellaTix.DAL.ExpressPrint

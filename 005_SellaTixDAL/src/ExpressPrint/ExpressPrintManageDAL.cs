@@ -1,5 +1,3 @@
-using Carpa.Data;
-using Carpa.Utility;
 using Carpa.Web.Script;
 using SellaTix.Model;
 using SellaTix.Model.Enumeration;

@@ -1,4 +1,3 @@
-using Carpa.Web.Data;
 using Carpa.Web.Script;
 using SellaTix.IDAL.MemberIntegral;
 using SellaTix.Model.MemberIntegral;

@@ -1,4 +1,3 @@
-using Carpa.Data;
 using Carpa.Web.Script;
 using SellaTix.Model.Entity.Order;
 using SellaTix.Model.Enumeration;

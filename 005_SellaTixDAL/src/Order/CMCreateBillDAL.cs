@@ -1,4 +1,3 @@
-using Carpa.Web.Script.Interface;
 using SellaTix.DAL.Order;
 using System;
 using System.Collections.Generic;

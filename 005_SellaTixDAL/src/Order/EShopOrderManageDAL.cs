@@ -5,7 +5,6 @@ using SellaTix.Model.Enumeration;
 using SellaTix.Model.PageParam;
 using SellaTix.Utils;
 
-using Carpa.Transaction;
 using Carpa.Web.Script;
 
 using System;
@@ -15,7 +14,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Collections.Generic;
 using System.Linq;
-using Carpa.Data;
 
 namespace SellaTix.DAL.Order
 {

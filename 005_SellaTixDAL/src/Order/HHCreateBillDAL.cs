@@ -5,7 +5,6 @@ using System.Data.SqlClient;
 using System.Linq;
 using Carpa.Web.Script;
 using SellaTix.Model.Order;
-using Carpa.Web.Script.Base;
 using Newtonsoft.Json;
 using System.Data.SqlTypes;
 using SellaTix.Model;

@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Text;
-using Carpa.Utility;
 using Carpa.Web.Script;
 using SellaTix.Model.Base;
 using SellaTix.Model.Base.Operator;

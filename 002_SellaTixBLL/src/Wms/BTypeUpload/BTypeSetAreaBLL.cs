@@ -1,4 +1,3 @@
-using Carpa.Web.Modules.CustCenter.Manage.DAL;
 using Carpa.Web.Script;
 using SellaTix.BLL.ExpressPrint;
 using SellaTix.BLL.Report;

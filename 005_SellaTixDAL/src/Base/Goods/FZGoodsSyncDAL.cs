@@ -1,6 +1,4 @@
 using Carpa.Logging;
-using Carpa.Repository;
-using Carpa.Utils;
 using Carpa.Web.Script;
 using SellaTix.Model.Entity.Goods;
 using SellaTix.Utils;

@@ -11,7 +11,6 @@ using SellaTix.Utils;
 using SellaTix.Model.Enumeration;
 using SellaTix.Interface.Base.Goods;
 using StructureMap;
-using Carpa.Data;
 
 namespace SellaTix.DAL.Base.Goods
 {

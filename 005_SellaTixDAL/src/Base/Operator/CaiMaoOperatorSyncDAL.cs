@@ -4,7 +4,6 @@ using System.Linq;
 using SellaTix.Model.Base.Operator;
 using SellaTix.QueryParamAnalysis;
 using StructureMap;
-using Carpa.Data.Accessors;
 
 namespace SellaTix.DAL.Base.Operator
 {

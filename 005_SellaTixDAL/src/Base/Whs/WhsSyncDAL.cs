@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Data;
-using Carpa.Utility.Data;
 using SellaTix.Model.Enumeration;
 using SellaTix.Model.Entity.Whs;
 using SellaTix.Model.Base.Whs;

@@ -1,4 +1,3 @@
-using Carpa.Base;
 using SellaTix.Model.Base.Stock;
 using SellaTix.Model.Base.Whs;
 using SellaTix.Model.Entity.Stocks;

@@ -7,8 +7,6 @@ using System.Data;
 using System.Data.OleDb;
 using System.Linq;
 using System.Text;
-using Carpa.Web.Entity;
-using Carpa.Web.ORM;
 
 namespace SellaTix.DAL.Stocks.LorveVia
 {

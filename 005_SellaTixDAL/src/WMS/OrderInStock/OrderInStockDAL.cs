@@ -8,7 +8,6 @@ using SellaTix.Model.Model;
 using System.Text.RegularExpressions;
 using SellaTix.Utils;
 using SellaTix.Model.IDB.ElyLog;
-using Carpa.Model;
 using SellaTix.Model.Model.Login;
 using SellaTix.Model;
 using SellaTix.Model.PageParam;

@@ -1,6 +1,5 @@
 using SellaTix.Model;
 using SellaTix.Model.Base.Account;
-using Carpa.Utility;
 using Carpa.Web.Script;
 using System.Data;
 using SellaTix.Model.Enumeration.WMS;
