@@ -56,7 +56,7 @@ namespace SellaTix.DAL
         /// <param name="model">实体类型</param>
         /// <param name="removeFields">不需要插入的字段 为空时则为空数组</param>
         /// <returns></returns>
-        public static long InsertReturnLong<T>(this DALParent dal, string tableName, T model, string[] removeFields = null) where T : new()
+        public static long InsertReturnLong<T>(this DALParent dal, string tableName, T model, params string[] removeFields) where T : new()
         {
             // SCOPE_IDENTITY() comes back as a decimal value. It is converted with Convert.ToInt64
             // rather than read as an int, so keys above the int range survive.
@@ -71,7 +71,7 @@ namespace SellaTix.DAL
         /// <param name="model">实体类型</param>
         /// <param name="removeFields">不需要插入的字段 为空时则为空数组</param>
         /// <returns></returns>
-        public static void Insert<T>(this DALParent dal, string tableName, T model, string[] removeFields = null) where T : new()
+        public static void Insert<T>(this DALParent dal, string tableName, T model, params string[] removeFields) where T : new()
         {
             // isNeedKey is also true here. The identity select still runs, but ExecuteNonQuerySQL
             // discards its result.
@@ -289,7 +289,7 @@ namespace SellaTix.DAL
         /// <param name="mainData">主表实体</param>
         /// <param name="detailData">明细表实体</param>
         /// <param name="copyFields">要复制的属性名称</param>
-        public static void CopyFromMain<TM, TD>(this DALParent dal, TM mainData, List<TD> detailData,string[] copyFields = null)
+        public static void CopyFromMain<TM, TD>(this DALParent dal, TM mainData, List<TD> detailData,params string[] copyFields)
             where TM : DBModel  
             where TD : DBModel
         {
@@ -329,7 +329,7 @@ namespace SellaTix.DAL
         /// <param name="list">实体集合</param>
         /// <param name="removeFields">不需要插入的字段 为空时则为空数组</param>
         /// <returns></returns>
-        public static void InsertList<T>(this DALParent dal, string tableName,List<T> list, string[] removeFields = null) where T : new()
+        public static void InsertList<T>(this DALParent dal, string tableName,List<T> list, params string[] removeFields) where T : new()
         {
             // An empty or null list returns without touching the database. This also means no
             // parameters are added to the helper.
@@ -439,7 +439,7 @@ namespace SellaTix.DAL
         /// <param name="model">实体类型</param>
         /// <param name="removeFields">不需要修改的字段 为空时则为空数组</param>
         /// <param name="whereFields">where条件的字段</param>
-        public static void Update<T>(this DALParent dal, string tableName, T model, string[] removeFields, string[] whereFields) where T : new()
+        public static void Update<T>(this DALParent dal, string tableName, T model, string[] removeFields, params string[] whereFields) where T : new()
         {
             StringBuilder sbSet = new StringBuilder();
             StringBuilder sbWhere = new StringBuilder();
@@ -488,7 +488,7 @@ namespace SellaTix.DAL
         /// <param name="model">实体类型</param>
         /// <param name="updateFields">要修改的字段 为空时则不修改</param>
         /// <param name="whereFields">where条件的字段</param>
-        public static int UpdateAppoint<T>(this DALParent dal, string tableName, T model, string[] updateFields, string[] whereFields) where T : new()
+        public static int UpdateAppoint<T>(this DALParent dal, string tableName, T model, string[] updateFields, params string[] whereFields) where T : new()
         {
             StringBuilder sbSet = new StringBuilder();
             StringBuilder sbWhere = new StringBuilder();
@@ -532,7 +532,7 @@ namespace SellaTix.DAL
         /// <param name="tableName">更新的表名</param>
         /// <param name="model">实体类型</param>
         /// <param name="whereFields">where条件的字段</param>
-        public static void Delete<T>(this DALParent dal, string tableName, T model,string[] whereFields) where T : new()
+        public static void Delete<T>(this DALParent dal, string tableName, T model,params string[] whereFields) where T : new()
         {
             StringBuilder sbWhere = new StringBuilder();
             Type type = typeof(T);

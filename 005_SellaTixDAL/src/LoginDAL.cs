@@ -1,6 +1,5 @@
 using SellaTix.Model;
 using SellaTix.Model.Enumeration;
-using SellaTix.Model.Hashtables;
 using SellaTix.Model.SysSet;
 using SellaTix.Utils;
 using Carpa.Web.Script;

@@ -169,7 +169,7 @@ namespace SellaTix.BLL.Order
             bool goPost = false;
             switch (orderType)
             {
-                case (int)OrderType.Sale:
+                case (int)OrderType.Delivered:
                     goPost = ((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.SaleBillPost);
                     // SaleBillType 1 creates sales-order bills. Any other value creates sales
                     // bills.
@@ -182,12 +182,12 @@ namespace SellaTix.BLL.Order
                         postBills = CreateSaleBill(data, billIDs, isGather, goPost);
                     }
                     break;
-                case (int)OrderType.SaleBack:
-                case (int)OrderType.SaleReject:
+                case (int)OrderType.Return:
+                case (int)OrderType.Exchange:
                     goPost = ((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.RefundBillPost);
                     postBills = CreateSaleBackBill(data, billIDs, goPost);
                     break;
-                case (int)OrderType.Expense:
+                case (int)OrderType.Refund:
                     goPost = ((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.RefundFeeBillPost);
                     postBills = CreateExpenseBill(data, billIDs, goPost);
                     break;
@@ -759,7 +759,7 @@ namespace SellaTix.BLL.Order
         /// <param name="billIDs"></param>
         public void AutoDownCreateBill(List<long> billIDs,int orderType)
         {
-            if (orderType == (int)OrderType.Sale)
+            if (orderType == (int)OrderType.Delivered)
             {
                 if (((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.BillReport))
                 {
@@ -777,7 +777,7 @@ namespace SellaTix.BLL.Order
                         // 450 becomes bills of 200, 200 and 50.
                         if (gatherBillIDs.Count <= 200)
                         {
-                            CreateBill((int)OrderType.Sale, gatherBillIDs, true);
+                            CreateBill((int)OrderType.Delivered, gatherBillIDs, true);
                         }
                         else
                         {
@@ -788,7 +788,7 @@ namespace SellaTix.BLL.Order
                                 {
                                     break;
                                 }
-                                CreateBill((int)OrderType.Sale, list, true);
+                                CreateBill((int)OrderType.Delivered, list, true);
                             }
                         }
                     }
@@ -800,12 +800,12 @@ namespace SellaTix.BLL.Order
                     // before the next one is created.
                     foreach (long id in billIDs)
                     {
-                        CreateBill((int)OrderType.Sale, new List<long>() { id }, false);
+                        CreateBill((int)OrderType.Delivered, new List<long>() { id }, false);
                     }
                 }
                 else
                 {
-                    CreateBill((int)OrderType.Sale, billIDs, false);
+                    CreateBill((int)OrderType.Delivered, billIDs, false);
                 }
             }
             else

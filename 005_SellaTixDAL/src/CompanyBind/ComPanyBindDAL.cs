@@ -148,7 +148,7 @@ namespace SellaTix.DAL.CompanyBind
             // not matter, only that all are bound before ExecuteNonQuerySQL.
             Db.AddParameter("@Name", CompanyCode);
             Db.AddParameter("@CompanyName", companyName ?? string.Empty);
-            Db.AddParameter("@AppKey", response.AppInfo.AppKey ?? string.Empty);
+            Db.AddParameter("@AppKey", response.AppInfo.AppKey);
             Db.AddParameter("@AppSecret", response.AppInfo.AppSecret ?? string.Empty);
             // Convert.ToString on a null ProductType returns an empty string, so the ?? fallback
             // rarely applies.
@@ -196,7 +196,7 @@ namespace SellaTix.DAL.CompanyBind
             sql += string.Format(@"   if exists(select 1 from dbo.plu_ss_sysinfo WHERE InfoName='IsErpApi') begin update dbo.plu_ss_sysinfo set InfoValue = '{0}' WHERE  InfoName = 'IsErpApi' end else begin insert into dbo.plu_ss_sysinfo values('IsErpApi', '{0}','ERP开放中心')end  ", response.AppInfo.IsErpApi ? 1 : 0);
             sql += string.Format(@"   if exists(select 1 from dbo.plu_ss_sysinfo WHERE InfoName='IsMemberSync') begin update dbo.plu_ss_sysinfo set InfoValue = '{0}' WHERE  InfoName = 'IsMemberSync' end else begin insert into dbo.plu_ss_sysinfo values('IsMemberSync', '{0}','会员同步')end  ", response.AppInfo.IsMemberSync ? 1 : 0);
             Db.AddParameter("@CompanyName", companyName ?? string.Empty);
-            Db.AddParameter("@AppKey", response.AppInfo.AppKey ?? string.Empty);
+            Db.AddParameter("@AppKey", response.AppInfo.AppKey);
             Db.AddParameter("@AppSecret", response.AppInfo.AppSecret ?? string.Empty);
             Db.AddParameter("@PassWord", password ?? string.Empty);
             Db.AddParameter("@ProductType", Convert.ToString(response.AppInfo.ProductType) ?? string.Empty);
@@ -217,7 +217,7 @@ namespace SellaTix.DAL.CompanyBind
             sql += @" if exists(select 1 from dbo.QQD_Config WHERE cfg_key='appsecret') begin update dbo.QQD_Config set cfg_value = @ErpAppSecret WHERE  cfg_key='appsecret' end else begin insert into dbo.QQD_Config values('appsecret', @ErpAppSecret)end ";
             sql += @"   if exists(select 1 from dbo.QQD_Config WHERE cfg_key='epwd') begin update dbo.QQD_Config set cfg_value = @ErpPassword WHERE  cfg_key='epwd' end else begin insert into dbo.QQD_Config values('epwd', @ErpPassword)end  ";
             Db.AddParameter("@ErpCompanyName", companyName ?? string.Empty);
-            Db.AddParameter("@ErpAppKey", response.AppInfo.AppKey ?? string.Empty);
+            Db.AddParameter("@ErpAppKey", response.AppInfo.AppKey);
             Db.AddParameter("@ErpAppSecret", response.AppInfo.AppSecret ?? string.Empty);
             Db.AddParameter("@ErpPassword", password ?? string.Empty);
 

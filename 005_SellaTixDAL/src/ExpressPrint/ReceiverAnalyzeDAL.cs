@@ -42,7 +42,7 @@ namespace SellaTix.DAL.ExpressPrint
             {
                 var ids = string.Empty;
                 var index = 0;
-                foreach (var s in qmodel.SelectList)
+                foreach (IHashObject s in qmodel.SelectList)
                 {
                     // Each selected ID gets its own numbered parameter, e.g.
                     // @SelAreaID0,@SelAreaID1, so the IN list stays parameterised; the same names

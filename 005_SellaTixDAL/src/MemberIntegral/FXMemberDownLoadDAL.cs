@@ -1,5 +1,4 @@
 using Carpa.Web.Script;
-using SellaTix.IDAL.MemberIntegral;
 using SellaTix.Model.MemberIntegral;
 using SellaTix.Utils;
 using StructureMap;

@@ -5,7 +5,6 @@ using System.Text;
 using System.Data;
 using SellaTix.Model.MemberIntegral;
 using SellaTix.Model.Entity;
-using SellaTix.Model.Entity.MemberIntegral;
 using Carpa.Web.Script;
 using SellaTix.Model.Response.Customer;
 using SellaTix.Utils;

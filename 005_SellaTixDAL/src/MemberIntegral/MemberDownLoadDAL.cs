@@ -5,7 +5,6 @@ using SellaTix.Utils;
 using Carpa.Web.Script;
 using System.Data.SqlClient;
 using System.Data.Common;
-using SellaTix.Model.Entity.MemberIntegral;
 using SellaTix.Model.Response.Customer;
 
 namespace SellaTix.DAL.MemberIntegral

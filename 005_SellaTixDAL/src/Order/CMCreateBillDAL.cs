@@ -1,3 +1,4 @@
+using Carpa.Web.Script;
 using SellaTix.DAL.Order;
 using System;
 using System.Collections.Generic;

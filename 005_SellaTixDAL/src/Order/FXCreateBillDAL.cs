@@ -7,7 +7,6 @@ using SellaTix.Model.Model;
 using SellaTix.Model.Enumeration;
 using System.Data;
 using SellaTix.Model.Api.Callara;
-using SellaTix.Model.PtypeApi;
 using SellaTix.Utils;
 namespace SellaTix.DAL.Order
 {

@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using Carpa.Web.Script;
-using SellaTix.Model.Order;
 using Newtonsoft.Json;
 using System.Data.SqlTypes;
 using SellaTix.Model;

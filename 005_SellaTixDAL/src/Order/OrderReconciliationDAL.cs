@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Data;
-using SellaTix.Model.Entity.Sys;
 using SellaTix.Utils;
 using System.Dynamic;
 using SellaTix.Model;

@@ -140,7 +140,7 @@ namespace SellaTix.DAL.SysSet
             return true;
         }
 
-        public void SetImage(DataTable dt, string[] imageFields)
+        public void SetImage(DataTable dt, params string[] imageFields)
         {
             foreach (var field in imageFields)
             {

@@ -6,7 +6,7 @@ namespace SellaTix.DAL.TCBase
     /// <summary>
     /// Lists leaf BType rows that are neither stopped nor deleted.
     /// </summary>
-    public class TCBTypeDAL : DALParent
+    public class TCBTypeDAL : DALParent, Interface.TCBase.ITCBTypeDAL
     {
         public virtual System.Data.DataTable GetBTypeList(TCBTypeModel model)
         {

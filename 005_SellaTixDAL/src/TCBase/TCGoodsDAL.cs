@@ -7,7 +7,7 @@ namespace SellaTix.DAL.TCBase
     /// Lists leaf goods that are neither deleted nor stopped; a row must have zero psonnum and zero
     /// soncount.
     /// </summary>
-    public class TCGoodsDAL : DALParent
+    public class TCGoodsDAL : DALParent, Interface.TCBase.ITCGoodsDAL
     {
         public virtual System.Data.DataTable GetGoodsList(TCGoodsModel model)
         {

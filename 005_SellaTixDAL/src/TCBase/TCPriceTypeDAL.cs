@@ -9,7 +9,7 @@ namespace SellaTix.DAL.TCBase
     /// <summary>
     /// 价区相关操作
     /// </summary>
-    public class TCPriceTypeDAL : DALParent
+    public class TCPriceTypeDAL : DALParent, Interface.TCBase.ITCPriceTypeDAL
     {
         /// <summary>
         /// 获取价区数据

@@ -35,16 +35,14 @@ namespace SellaTix.Model.Enumeration
         /// </summary>
         [Model.EnumDescription("仅退款")]
         Refund,
-        Sale,
-        SaleBack,
-        SaleReject,
-        Expense,
-        XSCCD,
-        DBD,
-        CGTHD,
-        BSD,
-        DWHBD,
-        JMSHHD,
-        CJXTD
+
+        // WMS outbound bill types, as the outbound page's filter numbers them (0 is All).
+        XSCCD = 1,
+        DBD = 2,
+        CGTHD = 3,
+        DWHBD = 4,
+        JMSHHD = 5,
+        CJXTD = 6,
+        BSD = 7
     }
 }

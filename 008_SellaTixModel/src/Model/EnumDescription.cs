@@ -643,4 +643,22 @@ namespace SellaTix.Model.Model
             return string.Join(",", list);
         }
     }
+
+    /// <summary>
+    /// The lookups of EnumDescription, called on an enum value.
+    /// </summary>
+    public static class EnumDescriptionExtensions
+    {
+        public static string GetFieldDisplay(this Enum enumValue) { return EnumDescription.GetFieldDisplay((object)enumValue); }
+
+        public static string GetFieldCaption(this Enum enumValue) { return EnumDescription.GetFieldCaption((object)enumValue); }
+
+        public static string GetFieldAssist(this Enum enumValue) { return EnumDescription.GetFieldAssist((object)enumValue); }
+
+        public static string GetFieldExtend(this Enum enumValue) { return EnumDescription.GetFieldExtend((object)enumValue); }
+
+        public static int GetFieldRank(this Enum enumValue) { return EnumDescription.GetFieldRank((object)enumValue); }
+
+        public static EnumDescription GetField(this Enum enumValue) { return EnumDescription.GetField((object)enumValue); }
+    }
 }

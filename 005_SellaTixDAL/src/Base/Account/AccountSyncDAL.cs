@@ -1,6 +1,5 @@
 using SellaTix.Model.Base.Account;
 using SellaTix.Model.Entity.Account;
-using SellaTix.Utils.Utils;
 using StructureMap;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using SellaTix.Model.Base.BType;
 using SellaTix.Model.Entity.BType;
-using SellaTix.Utils.Utils;
 using StructureMap;
 using System;
 using System.Collections.Generic;

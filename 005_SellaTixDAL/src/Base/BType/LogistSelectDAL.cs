@@ -1,7 +1,6 @@
 using SellaTix.Model.Base.BType;
 using SellaTix.Model.Response.BType;
 using SellaTix.Model.TCBase;
-using SellaTix.Utils.Utils;
 using Newtonsoft.Json;
 using StructureMap;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Data;
 using StructureMap;
 using SellaTix.Model.Base.Emp;
-using SellaTix.Model.Entity.Emp;
 using SellaTix.Model.Enumeration;
 
 namespace SellaTix.DAL.Base.Emp

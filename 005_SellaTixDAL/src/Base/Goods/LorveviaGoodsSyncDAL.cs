@@ -9,7 +9,7 @@ namespace SellaTix.DAL.Base.Goods
     /// 会环老库商品同步业务处理类
     /// </summary>
     [PluggableAttribute("LorveVia")]
-    public class LorveviaGoodsSyncDAL : GoodsSyncDAL
+    public class LorveviaGoodsSyncDAL : GoodsSyncDAL, Interface.Base.Goods.IGoodsSyncDAL
     {
     }
 }

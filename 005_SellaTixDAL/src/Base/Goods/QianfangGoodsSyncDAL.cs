@@ -18,7 +18,7 @@ namespace SellaTix.DAL.Base.Goods
     /// 前方老库商品同步业务处理类
     /// </summary>
     [PluggableAttribute("QianFang")]
-    public class QianfangGoodsSyncDAL : GoodsSyncDAL
+    public class QianfangGoodsSyncDAL : GoodsSyncDAL, Interface.Base.Goods.IGoodsSyncDAL
     {
         /// <summary>
         /// 获取商品分类列表

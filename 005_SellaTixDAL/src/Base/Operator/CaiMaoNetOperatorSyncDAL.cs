@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using SellaTix.Model.Base.Operator;
-using SellaTix.QueryParamAnalysis;
 using StructureMap;
 
 namespace SellaTix.DAL.Base.Operator

@@ -5,12 +5,11 @@ using System.Data;
 using SellaTix.Model.Enumeration;
 using SellaTix.Model.Entity.Whs;
 using SellaTix.Model.Base.Whs;
-using SellaTix.Model.Params;
-using SellaTix.Model.Entity.WhsSN;
 using SellaTix.Model.Entity.WhsPT;
 using SellaTix.Utils;
 using SellaTix.Model.Model;
 using Carpa.Web.Script;
+using SellaTix.Model.SysSet;
 
 namespace SellaTix.DAL.Base.Whs
 {

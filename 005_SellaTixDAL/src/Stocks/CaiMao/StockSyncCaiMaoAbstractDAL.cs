@@ -1,9 +1,6 @@
-using SellaTix.Model.Base.Stock;
 using SellaTix.Model.Base.Whs;
 using SellaTix.Model.Entity.Stocks;
 using SellaTix.Utils;
-using SellaTix.Utils.API;
-using SellaTix.Utils.Base;
 using StructureMap;
 using System;
 using System.Collections.Generic;

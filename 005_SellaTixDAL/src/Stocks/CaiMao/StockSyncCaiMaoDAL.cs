@@ -1,4 +1,3 @@
-using SellaTix.Model.Base.Stock;
 using SellaTix.Model.Base.Whs;
 using StructureMap;
 

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using StructureMap;
-using SellaTix.Model.Entity.Stocks.ValviLix;
 using SellaTix.Model.Entity.Goods;
 
 namespace SellaTix.DAL.Stocks.ValviLix

@@ -1,7 +1,6 @@
 using SellaTix.Model.Base.Whs;
 using SellaTix.Model.Entity.Goods;
 using SellaTix.Model.Entity.Stocks;
-using SellaTix.Model.Entity.Stocks.ValviLix;
 using SellaTix.Utils;
 using StructureMap;
 using System;

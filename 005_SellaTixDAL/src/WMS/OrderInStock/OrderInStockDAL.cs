@@ -3,19 +3,14 @@ using System.Linq;
 using System.Text;
 using System.Data;
 using Carpa.Web.Script;
-using SellaTix.Model.BDAlert;
 using SellaTix.Model.Model;
 using System.Text.RegularExpressions;
 using SellaTix.Utils;
-using SellaTix.Model.IDB.ElyLog;
-using SellaTix.Model.Model.Login;
 using SellaTix.Model;
 using SellaTix.Model.PageParam;
 
 using SellaTix.Model.WMS;
-using SellaTix.Model.WMS.Qry;
 using SellaTix.Model.WMS.OrderInStock;
-using SellaTix.Model.Request.Wms;
 using SellaTix.Model.Entity.Wms;
 
 namespace SellaTix.DAL.Wms.OrderInStock

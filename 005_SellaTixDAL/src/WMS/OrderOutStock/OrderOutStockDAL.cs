@@ -86,9 +86,9 @@ namespace SellaTix.DAL.Wms.OrderOutStock
             string vchtypes = "6,11,17,21,9";
             // OrderType.All leaves the full list in place. Any enum value not handled below also
             // resolves to the full list through the default branch.
-            if (queryModel.OrderType != OrderType.All)
+            if ((OrderType)queryModel.OrderType != OrderType.All)
             {
-                switch (queryModel.OrderType)
+                switch ((OrderType)queryModel.OrderType)
                 {
                     case OrderType.XSCCD:
                         vchtypes = "11";
@@ -468,9 +468,9 @@ namespace SellaTix.DAL.Wms.OrderOutStock
             // This list includes the types 187, 188 and 202 that the other variants do not have.
             // The final SELECT has no vchType filter, so every listed type is returned.
             string vchtypes = "6,11,17,21,187,188,202,9";
-            if (queryModel.OrderType != OrderType.All)
+            if ((OrderType)queryModel.OrderType != OrderType.All)
             {
-                switch (queryModel.OrderType)
+                switch ((OrderType)queryModel.OrderType)
                 {
                     case OrderType.XSCCD:
                         vchtypes = "11";
@@ -736,9 +736,9 @@ namespace SellaTix.DAL.Wms.OrderOutStock
             // type added to this list must also be added there.
             string vchtypes = "6,11,17,21,222,9";
 
-            if (queryModel.OrderType != OrderType.All)
+            if ((OrderType)queryModel.OrderType != OrderType.All)
             {
-                switch (queryModel.OrderType)
+                switch ((OrderType)queryModel.OrderType)
                 {
                     case OrderType.XSCCD:
                         vchtypes = "11";
@@ -978,9 +978,9 @@ namespace SellaTix.DAL.Wms.OrderOutStock
             // SafeOrderField is required here as well, since {1} lands inside the ORDER BY.
             var orderField = SafeOrderField(queryModel.OrderField);
             string vchtypes = "6,11,17,21,222,9";
-            if (queryModel.OrderType != OrderType.All)
+            if ((OrderType)queryModel.OrderType != OrderType.All)
             {
-                switch (queryModel.OrderType)
+                switch ((OrderType)queryModel.OrderType)
                 {
                     case OrderType.XSCCD:
                         vchtypes = "11";
@@ -1488,9 +1488,9 @@ select @type = VchType from dlyndx where Vchcode = @Vchcode
             var orderField = SafeOrderField(queryModel.OrderField);
             // Type 17 is absent from the default here and from DBD, which maps only to 21.
             string vchtypes = "6,11,21,9";
-            if (queryModel.OrderType != OrderType.All)
+            if ((OrderType)queryModel.OrderType != OrderType.All)
             {
-                switch (queryModel.OrderType)
+                switch ((OrderType)queryModel.OrderType)
                 {
                     case OrderType.XSCCD:
                         vchtypes = "11";
@@ -1699,9 +1699,9 @@ select @type = VchType from dlyndx where Vchcode = @Vchcode
             var orderField = SafeOrderField(queryModel.OrderField);
 
             string vchtypes = "6,11,17,21,187,188,202,9";
-            if (queryModel.OrderType != OrderType.All)
+            if ((OrderType)queryModel.OrderType != OrderType.All)
             {
-                switch (queryModel.OrderType)
+                switch ((OrderType)queryModel.OrderType)
                 {
                     case OrderType.XSCCD:
                         vchtypes = "11";

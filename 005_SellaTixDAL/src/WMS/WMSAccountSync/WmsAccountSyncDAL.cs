@@ -3,7 +3,6 @@ using SellaTix.Model.Base.Account;
 using Carpa.Web.Script;
 using System.Data;
 using SellaTix.Model.Enumeration.WMS;
-using SellaTix.Model.WMS.WmsConfiguration.AccountSync;
 using Newtonsoft.Json;
 using System.Data.SqlClient;
 

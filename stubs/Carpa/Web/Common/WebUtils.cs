@@ -1,4 +1,5 @@
 // Stand-in for Carpa's WebUtils: only the members this project calls.
+using System.Reflection;
 using System.Web;
 
 namespace Carpa.Web.Common
@@ -22,6 +23,25 @@ namespace Carpa.Web.Common
                 return forwarded.Split(',')[0].Trim();
             }
             return context.Request.UserHostAddress;
+        }
+
+        /// <summary>
+        /// Stops the runtime from restarting the application when folders under it change (log
+        /// files are written there). Only ASP.NET on .NET Framework keeps such a monitor; elsewhere
+        /// (Mono) there is nothing to stop.
+        /// </summary>
+        public static void StopMonitorDataDirs()
+        {
+            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static | BindingFlags.Instance;
+            PropertyInfo property = typeof(HttpRuntime).GetProperty("FileChangesMonitor", flags);
+            object monitor = property == null ? null : property.GetValue(null, null);
+            FieldInfo field = monitor == null ? null : monitor.GetType().GetField("_dirMonSubdirs", flags);
+            object dirMonitor = field == null ? null : field.GetValue(monitor);
+            MethodInfo stop = dirMonitor == null ? null : dirMonitor.GetType().GetMethod("StopMonitoring", flags);
+            if (stop != null)
+            {
+                stop.Invoke(dirMonitor, new object[0]);
+            }
         }
     }
 }
