@@ -6,10 +6,7 @@ using System.Collections.Generic;
 using System;
 using System.Text;
 using System.Data;
-using SellaTix.BLL.Base.Interface;
 using StructureMap;
-using SellaTix.Model.BaseManage;
-using SellaTix.Utils.LogProperty;
 using SellaTix.Model.Model;
 
 namespace SellaTix.BLL

@@ -6,7 +6,6 @@ using SellaTix.DAL;
 using Carpa.Web.Script;
 using SellaTix.Model.Model;
 using SellaTix.DAL.SysInfo;
-using SellaTix.DAL.Basis.Member;
 using SellaTix.Model.Login;
 using Newtonsoft.Json.Linq;
 using System.Linq;

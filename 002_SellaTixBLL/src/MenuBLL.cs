@@ -2,7 +2,6 @@ using Carpa;
 using Carpa.Web.Script;
 using SellaTix.BLL.SysSet;
 using SellaTix.DAL;
-using SellaTix.DAL.Sys;
 using SellaTix.Model;
 using SellaTix.Model.Entity.Limit;
 using SellaTix.Model.Enumeration;
@@ -13,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MenuID = SellaTix.Model.Enumeration.MenuID;
+using JurID = SellaTix.Model.Enumeration.JurID;
 
 namespace SellaTix.BLL
 {

@@ -120,5 +120,13 @@ namespace SellaTix.Utils
         {
             return ConvertUtils.DataRowToEntiy<T>(dr);
         }
+
+        /// <summary>
+        /// 字符串字节长度, as ConvertUtils.GetStringLength.
+        /// </summary>
+        public static int GetStringLength(this string str)
+        {
+            return ConvertUtils.GetStringLength(str);
+        }
     }
 }

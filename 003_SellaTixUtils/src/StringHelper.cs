@@ -75,7 +75,7 @@ namespace SellaTix.Utils
         /// </summary>
         /// <param name="obj"></param>
         /// <returns></returns>
-        public static string SerializeJson(object obj)
+        public static string SerializeJson(this object obj)
         {
             return serializer.Serialize(obj);
         }

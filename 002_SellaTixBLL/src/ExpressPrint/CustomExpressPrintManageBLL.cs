@@ -13,28 +13,14 @@ namespace SellaTix.BLL.ExpressPrint
     using System.Data;
     using System.Linq;
     using System.Text;
-    using SellaTix.Model.Model.ExpressPrint;
     using SellaTix.Model.Entity.ExpressPrint;
-    using SellaTix.Model.Model.WMS;
     using System.Data.SqlClient;
-    using SellaTix.Model.TableEntity;
     using SellaTix.BLL.SysSet;
-    using SellaTix.Utils.Excel;
     using D9.Cache;
     using Newtonsoft.Json;
     using System.Data.OleDb;
-    using SellaTix.Model.Model.Carpa.Utilities;
     using SellaTix.Model.SysSet;
-    using SellaTix.Model.Model.Report.Page;
-    using SellaTix.Model.Model.Report.QM;
-    using SellaTix.BLL.ExpressPrint.Attribute;
-    using SellaTix.DAL.System;
-    using SellaTix.BLL.System;
-    using SellaTix.Model.CRM;
-    using SellaTix.Model.System;
     using SellaTix.BLL.Report;
-    using showapi;
-    using SellaTix.Model.Report.ExpressPrint;
 
     [PluggableAttribute("CustomExpressPrintManage")]
     [AutoCreateDAL]

@@ -1,8 +1,5 @@
 using SellaTix.DAL.ExpressPrint;
 using SellaTix.Interface;
-using SellaTix.Model.ERP;
-using SellaTix.Model.Import;
-using SellaTix.Model.IM;
 using SellaTix.Model.Enumeration;
 using SellaTix.Model.Model;
 using SellaTix.Model.ExpressPrint;

@@ -6,7 +6,6 @@ using SellaTix.Model;
 using Carpa.Web.Script;
 using System.Dynamic;
 using SellaTix.DAL;
-using SellaTix.Model.Report;
 using SellaTix.BLL.Report;
 using SellaTix.DAL.ExpressPrint;
 using StructureMap;

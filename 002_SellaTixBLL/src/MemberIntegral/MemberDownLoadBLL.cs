@@ -6,7 +6,6 @@ using SellaTix.Model.Entity.Customer;
 using SellaTix.Model.Enumeration;
 using SellaTix.Model.MemberIntegral;
 using SellaTix.Model.Model;
-using SellaTix.Model.Request;
 using SellaTix.Model.Response.Customer;
 using SellaTix.Utils;
 using Newtonsoft.Json.Linq;
@@ -565,7 +564,7 @@ namespace SellaTix.BLL.MemberIntegral
                                 EShopID = cfgEshop.EShopID,
                                 EShopType = EShopType.WeiXin,
                                 AccountID = mTel,
-                                AccountType = CardSourceType.ShopWeChat
+                                AccountType = (int)Model.MemberIntegral.AccountType.MTel
                             });
                             if (error != null)
                             {

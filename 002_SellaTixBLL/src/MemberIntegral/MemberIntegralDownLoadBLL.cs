@@ -4,13 +4,13 @@ using System.Linq;
 using SellaTix.BLL.Report;
 using SellaTix.BLL;
 using SellaTix.DAL.MemberIntegral;
+using SellaTix.Model;
 using SellaTix.Model.MemberIntegral;
 using Carpa.Web.Script;
 using SellaTix.Model.Model;
 using System.Data;
 using StructureMap;
 using SellaTix.Utils;
-using SellaTix.Model.Request.Customer;
 using SellaTix.Model.Entity.Customer;
 using SellaTix.Model.Response.Customer;
 using System.Threading;
@@ -233,7 +233,7 @@ namespace SellaTix.BLL.MemberIntegral
             // is 28 to 31 days back depending on the month, measured from the current time of day.
             int days = Thread.CurrentThread.CurrentUICulture.Calendar.GetDaysInMonth(DateTime.Now.Year, DateTime.Now.Month);
             string message = string.Empty;
-            int accountType = (int)CustomerAccountType.MemberMobile;
+            int accountType = (int)AccountType.MTel;
             string accountid = item.MTel;
             if (DateTime.Parse(startTime) < DateTime.Now.AddDays(-days))
             {
@@ -261,12 +261,12 @@ namespace SellaTix.BLL.MemberIntegral
             if (!string.IsNullOrWhiteSpace(item.MTel))
             {
                 accountid = item.MTel;
-                accountType = (int)CustomerAccountType.MemberMobile;
+                accountType = (int)AccountType.MTel;
             }
             else if (!string.IsNullOrWhiteSpace(item.CardNumber))
             {
                 accountid = item.CardNumber;
-                accountType = (int)CustomerAccountType.MemberCardNo;
+                accountType = (int)AccountType.UserID;
             }
             else
             {
@@ -382,7 +382,7 @@ namespace SellaTix.BLL.MemberIntegral
             int total = 0;
             int days = Thread.CurrentThread.CurrentUICulture.Calendar.GetDaysInMonth(DateTime.Now.Year, DateTime.Now.Month);
             var downPoints = new List<EShopCustomerPointsModel>() { };
-            int accountType = (int)CustomerAccountType.MemberMobile;
+            int accountType = (int)AccountType.MTel;
             int memberShipId = item.MemberShipID;
             string accountid = item.MTel;
 
@@ -407,12 +407,12 @@ namespace SellaTix.BLL.MemberIntegral
             if (!string.IsNullOrWhiteSpace(item.MTel))
             {
                 accountid = item.MTel;
-                accountType = (int)CustomerAccountType.MemberMobile;
+                accountType = (int)AccountType.MTel;
             }
             else if (!string.IsNullOrWhiteSpace(item.CardNumber))
             {
                 accountid = item.CardNumber;
-                accountType = (int)CustomerAccountType.MemberCardNo;
+                accountType = (int)AccountType.UserID;
             }
             else
             {

@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using SellaTix.Model.Enumeration;
-using SellaTix.Model.Param;
 using System.Text.RegularExpressions;
 using System;
 namespace SellaTix.BLL.MemberIntegral

@@ -4,7 +4,6 @@ using SellaTix.BLL.SysSet;
 using SellaTix.DAL.Order;
 using SellaTix.Interface;
 using SellaTix.Model;
-using SellaTix.Model.Entity.Common;
 using SellaTix.Model.Entity.Order;
 using SellaTix.Model.ERPMessage.Order;
 using SellaTix.Model.Enumeration;

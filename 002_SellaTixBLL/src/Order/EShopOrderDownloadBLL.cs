@@ -12,8 +12,6 @@ using SellaTix.Model.Response.Order;
 using SellaTix.BLL.SysSet;
 using SellaTix.Model.SysSet;
 using SellaTix.BLL.Base;
-using SellaTix.Model.Entity.Base;
-using SellaTix.Model.Response.Base;
 using System.Threading.Tasks;
 
 namespace SellaTix.BLL.Order

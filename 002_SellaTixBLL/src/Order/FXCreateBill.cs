@@ -9,7 +9,6 @@ using SellaTix.Model.Enumeration;
 using System.Data;
 using SellaTix.Model.Model;
 using Carpa.Logging;
-using SellaTix.Model.Api.FengXiao;
 using SellaTix.Model.SysSet;
 using SellaTix.Utils;
 using SellaTix.Interface;

@@ -7,8 +7,6 @@ using StructureMap;
 using SellaTix.Model.Enumeration;
 using SellaTix.Model.Model;
 using Carpa.Logging;
-using SellaTix.Model.Form;
-using SellaTix.Model.Api.Erik;
 using SellaTix.Model.SysSet;
 using SellaTix.Utils;
 using SellaTix.Interface;

@@ -1,7 +1,6 @@
 using StructureMap;
 
 using SellaTix.BLL.SysSet;
-using SellaTix.DAL.Enum;
 using SellaTix.DAL.Order;
 using SellaTix.Interface;
 using SellaTix.Model.Response;

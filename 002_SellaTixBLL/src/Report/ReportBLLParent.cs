@@ -16,7 +16,7 @@ namespace SellaTix.BLL.Report
         /// </summary>
         /// <param name="queryParams"></param>
         /// <param name="result"></param>
-        public abstract void QueryListData(QModel queryParams, ResultData result);
+        public virtual void QueryListData(QModel queryParams, ResultData result) { }
 
         /// <summary>
         /// Copied from the query parameters on every list query.

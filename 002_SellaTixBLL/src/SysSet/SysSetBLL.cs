@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SellaTix.Model.SysSet;
+using SellaTix.Model.Model;
 using Newtonsoft.Json.Linq;
 using Carpa.Web.Script;
 using SellaTix.Model.Enumeration;

@@ -8,7 +8,6 @@ using SellaTix.Model.Model;
 using StructureMap;
 using SellaTix.BLL.Report;
 using System.Data;
-using Carpa.Data.Script.DbWebErrors;
 using SellaTix.Model;
 using SellaTix.Model.Enumeration;
 using SellaTix.Model.Response;

@@ -3,7 +3,6 @@ using SellaTix.DAL.TCBase;
 using SellaTix.Model;
 using SellaTix.Model.TCBase;
 using StructureMap;
-using Carpa.Data.Script.DbWebErrors;
 using Carpa.Web;
 using SellaTix.Interface.TCBase;
 using System.Data;

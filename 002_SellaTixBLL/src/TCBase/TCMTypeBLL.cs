@@ -1,9 +1,9 @@
 using Carpa.Web.Script;
+using SellaTix.DAL;
 using SellaTix.DAL.TCBase;
 using SellaTix.Model;
 using SellaTix.Model.TCBase;
 using StructureMap;
-using Carpa.Data.Script.DbWebErrors;
 using Carpa.Web;
 using SellaTix.Interface.TCBase;
 using System.Data;

@@ -1,10 +1,8 @@
-using Carpa.Data.Script.DbWebErrors;
 using Carpa.Web;
 using Carpa.Web.Script;
 using SellaTix.BLL.Report;
 using SellaTix.DAL.TCBase;
 using SellaTix.Model.Model;
-using SellaTix.Model.Response.TCBase;
 using SellaTix.Model.TCBase;
 using StructureMap;
 

@@ -194,6 +194,75 @@ namespace SellaTix.DAL.Order
         #region 蜂讯
 
         /// <summary>
+        /// 蜂讯 counterpart of GetAliOrderManageList, over BillIndex (the table GetSaleOrderFX and
+        /// UploadAliPreOrderIdFX use). The inner select renames BillIndex's columns to the Dlyndx
+        /// names that GetFXWhereSql filters on, under the alias ndx, so the page gets the same
+        /// columns in both editions; Vchcode is BillNumberId, the id GetSaleOrderFX takes.
+        /// </summary>
+        public DataTable GetFXAliOrderManageList(AliOrderManageModel queryParams)
+        {
+            StringBuilder sbSql = new StringBuilder(@"
+            ;WITH Data AS
+            (
+	            SELECT Vchcode,Number AS SaleNumber,
+		            CASE WHEN isUpLoad = 1 THEN '已上传' ELSE '未上传' END IsUpLoad ,
+		            alBillNumber AS AliBillCode,
+		            CASE WHEN isFacePayState = 0 THEN '否' ELSE '是' END IsFacePay,
+		            CASE WHEN isFacePayState = 2 THEN '已支付' ELSE '未支付' END IsFacePayStateMemo
+		            FROM (SELECT BillNumberId AS Vchcode, BillCode AS Number, BillDate AS Date, UploadPreOrder AS isUpLoad,
+		                    PreOrderId AS alBillNumber, PreOrderStatus AS isFacePayState
+		                    FROM BillIndex WHERE BillType = 11) ndx
+		            WHERE 1 = 1 {0} 
+
+            ),PageData AS
+            (  
+	            SELECT * FROM (SELECT COUNT(1) AS [RowCount] FROM Data) A
+	            CROSS JOIN(
+		            SELECT	ROW_NUMBER() OVER(ORDER BY {1}) AS ROWID,
+		            data.* FROM Data
+	            ) B
+	            WHERE B.ROWID > (@PageNo - 1) * @PageSize
+	            AND B.ROWID <= @PageNo * @PageSize
+            )
+            SELECT data.*,  0 Mult FROM PageData data");
+
+            string whereSql = GetFXWhereSql(queryParams, ERPProduct.EShop);
+
+            if (string.IsNullOrEmpty(queryParams.OrderField) || !OrderFieldPattern.IsMatch(queryParams.OrderField))
+            {
+                queryParams.OrderField = "SaleNumber";
+            }
+
+            Db.AddParameter("@PageSize", queryParams.PageSize);
+            Db.AddParameter("@PageNo", queryParams.PageNo);
+
+            return Db.ExecuteSQL(string.Format(sbSql.ToString(), whereSql, queryParams.OrderField));
+        }
+
+        /// <summary>
+        /// 获取蜂讯订单分录明细: the columns of GetDetailDataHH, from SaleBill joined as in
+        /// GetSaleOrderDetailFX, where Qty is already in the base unit (baseUnitId).
+        /// </summary>
+        public IHashObject GetDetailDataFX(string vchcode)
+        {
+            IHashObject results = new HashObject();
+            string sql = @"
+            SELECT p.UserCode AS GoodsCode,p.FullName AS GoodsName ,
+			CASE WHEN p.Alid <> '' THEN '已关联' ELSE '未关联' END RelateState,
+			ABS(a.Qty) Qty,
+			CAST(ABS(a.Qty) AS NUMERIC(22,10)) BaseQty,
+			c.FullName BaseUnit
+			FROM dbo.SaleBill a
+			LEFT JOIN dbo.ptype p ON p.typeId = a.ptypeid
+			LEFT JOIN dbo.PType_Units c ON c.UnitsId = p.baseUnitId
+			WHERE a.BillNumberId = @BillNumberId
+            ";
+            Db.AddParameter("@BillNumberId", vchcode);
+            results["Details"] = Db.ExecuteSQL(sql);
+            return results;
+        }
+
+        /// <summary>
         /// This builds the same fragment as GetWhereSql, with the same ndx alias requirement and
         /// the same parameter side effects.
         /// </summary>

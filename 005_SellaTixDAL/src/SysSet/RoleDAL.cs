@@ -246,6 +246,20 @@ namespace SellaTix.DAL.SysSet
         }
 
         /// <summary>
+        /// 查询操作员所属启用角色的基础资料权限标志
+        /// </summary>
+        /// <param name="userId"></param>
+        /// <returns>An empty list when the operator has no enabled role.</returns>
+        public IEnumerable<RoleDbModel> QueryRoleLimitsByOperator(string userId)
+        {
+            Db.AddParameter("@OperID", userId);
+            string sql = @"SELECT r.RoleID, r.RoleName, r.Describe, r.Stt, r.WhsLimitTag, r.EShopLimitTag, r.StoreLimitTag, r.BTypeLimitTag, r.EmployeeLimitTag
+                                    FROM Plu_SS_Role r INNER JOIN Plu_SS_Oper_Role o ON r.RoleID = o.RoleID
+                                    WHERE r.Stt = 1 AND o.OperID = @OperID";
+            return ConvertUtils.DataTableToListDefault<RoleDbModel>(Db.ExecuteSQL(sql));
+        }
+
+        /// <summary>
         /// 该角色名是否已存在
         /// </summary>
         /// <param name="model"></param>

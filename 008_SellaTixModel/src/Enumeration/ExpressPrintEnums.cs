@@ -130,4 +130,14 @@ namespace SellaTix.Model.Enumeration
         /// </summary>
         Electronic = 2
     }
+
+    /// <summary>
+    /// 物流模板类型（LogisticsMould.TypeID）：0、1 本地取号，2 接口取号，as CustomExpressPrintManageBLL numbers them.
+    /// </summary>
+    public enum LogisticsMouldType
+    {
+        MyLogisticsTempalte = 0,
+        CNLogisticsTemplate = 1,
+        AssociationInterface = 2
+    }
 }

@@ -287,4 +287,12 @@ namespace SellaTix.Model.SysSet
         [EnumDescription("SalerElyName", "经手人")]
         SalerElyName = 2
     }
+
+    /// <summary>
+    /// 销售单据类型（SysSetModel.SaleBillType）：1 creates sales orders, any other value sales bills.
+    /// </summary>
+    public enum SaleBillType
+    {
+        SellOrder = 1
+    }
 }

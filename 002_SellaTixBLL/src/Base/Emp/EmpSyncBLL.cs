@@ -9,7 +9,6 @@ using Carpa.Web.Script;
 using SellaTix.BLL.Report;
 using SellaTix.DAL;
 using SellaTix.DAL.Base.Emp;
-using SellaTix.DAL.SearchModel;
 using SellaTix.Model.Model;
 using SellaTix.Model.Base.Emp;
 using SellaTix.Model.Response;
@@ -20,7 +19,6 @@ using StructureMap;
 using SellaTix.Model.Entity.Dept;
 using SellaTix.BLL.Base.Dept;
 using SellaTix.Model.Response.Dept;
-using SellaTix.Model.Entity.Base;
 
 namespace SellaTix.BLL.Base.Emp
 {

@@ -6,6 +6,8 @@ using SellaTix.Interface;
 using SellaTix.Model.Base.Goods;
 using SellaTix.Model.Entity.Goods;
 using SellaTix.Model.Entity.Goods.GoodsDownload;
+using SkuInfo = SellaTix.Model.Entity.Goods.GoodsDownload.SkuInfo;
+using UnitInfo = SellaTix.Model.Entity.Goods.GoodsDownload.UnitInfo;
 using SellaTix.Model.Enumeration;
 using SellaTix.Model.Model;
 using SellaTix.Model.Response.Goods;

@@ -10,6 +10,7 @@ namespace SellaTix.BLL.Base.Goods
     using SellaTix.Interface.Base.Goods;
     using SellaTix.Model.Base.Goods;
     using SellaTix.Model.Entity.Goods;
+    using GoodsInfo = SellaTix.Model.Entity.Goods.GoodsInfo;
     using SellaTix.Model.Enumeration;
     using SellaTix.Model.Model;
     using SellaTix.Model.Response.Goods;

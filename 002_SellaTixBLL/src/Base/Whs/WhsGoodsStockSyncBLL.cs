@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SellaTix.BLL.Report;
 using SellaTix.DAL;
-using SellaTix.Model.Base.Stocks;
 using SellaTix.Model.Entity.Stocks;
 using SellaTix.Model.Model;
 using SellaTix.Model.Response;

@@ -26,7 +26,7 @@ using SellaTix.BLL.SysSet;
 
 namespace SellaTix.BLL.Base.Whs
 {
-    [SellaTix.AutoCreateDAL]
+    [SellaTix.BLL.AutoCreateDAL]
     [StructureMap.Pluggable("WhsSync")]
     public class WhsSyncBLL : SellaTix.BLL.Report.DbReportBLLParent<WhsSyncDAL, WhsSyncModel>
     {

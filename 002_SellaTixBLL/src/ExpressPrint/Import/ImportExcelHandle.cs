@@ -37,7 +37,7 @@ namespace SellaTix.BLL.ExpressPrint.Import
         {
             // Each call gets its own connection, disposed when the action returns, even if it
             // throws.
-            using (DbHelper db = new DbHelper(SellaTix.DAL.DBManager.ConnectString))
+            using (DbHelper db = new DbHelper(SellaTix.BLL.DBManager.ConnectString))
             {
                 fun.Invoke(db);
             }

@@ -9,7 +9,6 @@ namespace SellaTix.BLL.Wms.BTypeUpload
     using SellaTix.Model.Entity.Wms;
     using SellaTix.Model.Enumeration;
     using SellaTix.Model.Model;
-    using SellaTix.Model.Request.Wms;
     using SellaTix.Model.Response;
     using SellaTix.Model.Response.BType;
     using SellaTix.Model.Response.Wms;
@@ -25,7 +24,6 @@ namespace SellaTix.BLL.Wms.BTypeUpload
     using System.Linq;
     using Carpa.Web.Script;
     using SellaTix.BLL.Base.BType;
-    using SellaTix.Utils.Attribute;
 /// <summary>
 /// Business logic for pushing selected partners to the warehouse service. Partners not yet uploaded
 /// are sent as "add" requests, and already uploaded ones as "update" requests.

@@ -9,23 +9,16 @@ using SellaTix.Utils;
 using Carpa.Web.Script;
 using SellaTix.Model.Enumeration.WMS;
 using SellaTix.Model.Enumeration;
-using SellaTix.Model.Request.Wms;
 using SellaTix.Model.Response.Wms;
 using SellaTix.Model.Entity.Wms;
-using SellaTix.Model.Entity.WMS.Instock;
-using SellaTix.Model.Response.WMS.Instock;
-using SellaTix.Model.BLL.EntryOrder;
 using SellaTix.Model.Model;
-using SellaTix.Model.Response.WMS.WhsConfig;
 using Newtonsoft.Json;
 using SellaTix.Model.WMS.WhsConfig;
 using SellaTix.Model.WMS;
 using System.Data.SqlClient;
 using SellaTix.BLL.SysSet;
 using SellaTix.Model.SysSet;
-using SellaTix.Model.Model.SysSet;
 using System.Linq.Expressions;
-using SellaTix.Model.ViewModel.WMS;
 
 namespace SellaTix.BLL.Wms.OrderInStock
 {

@@ -6,7 +6,6 @@ using SellaTix.Utils;
 using SellaTix.Model.Enumeration;
 using SellaTix.Model.Api.WMS;
 using SellaTix.DAL.Wms.OrderInventory;
-using dbDTO = SellaTix.Model.dto;
 using Carpa.Web.Script;
 using SellaTix.Model.Entity.Order;
 

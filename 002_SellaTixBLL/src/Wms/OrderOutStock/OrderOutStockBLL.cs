@@ -22,8 +22,6 @@ using SellaTix.Model.Enumeration.WMS;
 using SellaTix.Model.Response.BType;
 using SellaTix.BLL.ExpressPrint;
 using SellaTix.Model.Entity.ExpressPrint;
-using SellaTix.Model.Request.Wms.BuyReturn;
-using SellaTix.Model.Response.Wms.BuyReturn;
 
 namespace SellaTix.BLL.Wms.OrderOutStock
 {

@@ -16,7 +16,6 @@ using System.Linq;
 using SellaTix.BLL.Report;
 using Newtonsoft.Json;
 using SellaTix.Model.WMS.WhsConfig;
-using SellaTix.Model.ErpOutInput.Whs;
 using SellaTix.Model.WMS.Whs;
 using SellaTix.Interface;
 using System;
