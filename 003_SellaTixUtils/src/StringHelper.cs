@@ -104,7 +104,7 @@ namespace SellaTix.Utils
         /// <param name="obj"></param>
         /// <param name="dstEncode"></param>
         /// <returns></returns>
-        public static string SerializeXml(object obj, string dstEncode = "utf-8")
+        public static string SerializeXml(this object obj, string dstEncode = "utf-8")
         {
             // 去掉默认命名空间xmlns:xsd和xmlns:xsi
             XmlSerializerNamespaces xmlns = new XmlSerializerNamespaces(new[] { XmlQualifiedName.Empty });

@@ -1314,4 +1314,12 @@ namespace SellaTix.Model.Enumeration
         PriceLimit = 20,
         ListStatement = 21
     }
+
+    /// <summary>
+    /// 产品形态（AbstractERPApiHandle.product）: timestamp errors of other forms are logged.
+    /// </summary>
+    public enum ProductFormType
+    {
+        Licsense流量控制
+    }
 }

@@ -1,6 +1,5 @@
 using SellaTix.Model;
 using SellaTix.Model.Entity.Order;
-using SellaTix.Model.Enum.Api;
 using SellaTix.Model.Response.Order;
 using SellaTix.Utils;
 using Carpa.Web.Script;
@@ -13,7 +12,6 @@ using System.Net;
 using System.Text;
 using System.Web;
 using SellaTix.BLL;
-using SellaTix.Model.Response.Base;
 using SellaTix.BLL.Order;
 namespace SellaTix.InternalApi.ApiHandle.Order
 {

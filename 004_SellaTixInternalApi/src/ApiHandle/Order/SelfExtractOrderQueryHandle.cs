@@ -1,7 +1,6 @@
 using SellaTix.BLL;
 using SellaTix.Model;
 using SellaTix.Model.Entity.Order;
-using SellaTix.Model.Enum.Api;
 using SellaTix.Model.Response.Order;
 using SellaTix.Utils;
 using StructureMap;

@@ -4,7 +4,6 @@ using SellaTix.Model.Api.WMS;
 using System.Web;
 using SellaTix.Model;
 using SellaTix.BLL.SysSet;
-using SellaTix.Model.Enum.Api;
 using SellaTix.Utils;
 using SellaTix.BLL.Wms.OrderInventory;
 
