@@ -11,7 +11,6 @@ using System.Web.UI;
 using System.Web;
 using SellaTix.BLL.SysSet;
 using SellaTix.BLL;
-using SellaTix.Model.Report;
 using SellaTix.Model.Model;
 using SellaTix.Utils;
 using SellaTix.Model;

@@ -167,5 +167,13 @@ namespace SellaTix.BLL.Wms
 
             return ret;
         }
+
+        /// <summary>
+        /// 仓库授权地址: the authorisation url of the warehouse's WMS account, asked for as the account page does.
+        /// </summary>
+        public ResultData GetAuthUri(WmsWhsConfigInfo config)
+        {
+            return new WMS.AccountSync.WmsAccountSyncBLL().Auth(new Model.WMS.Account.WMSAccountSyncInfo { WMSAccountID = config.WmsAccountID });
+        }
     }
 }

@@ -9,12 +9,10 @@ using SellaTix.BLL;
 using SellaTix.BLL.ExpressPrint;
 using SellaTix.BLL.SysSet;
 using SellaTix.PageBase;
-using Carpa.Data;
 using SellaTix.Utils;
 using System.Web;
 using SellaTix.Model;
 using SellaTix.BLL.Express.Third.ShowApi;
-using SellaTix.Model.Response.Express.ShowApi;
 
 namespace SellaTix.ExpressPrint
 {

@@ -4,7 +4,6 @@ using System.Text;
 using System.Web;
 using Carpa.Web;
 using Carpa.Web.Ajax;
-using Carpa.Web.Ajax.Invokers;
 using Carpa.Web.Script;
 using SellaTix.BLL.ExpressPrint;
 using SellaTix.BLL.Express.Third.ShowApi;

@@ -1,5 +1,4 @@
 using Carpa.Web.Ajax;
-using Carpa.Web.Ajax.Invokers;
 using SellaTix.BLL.ExpressPrint;
 using SellaTix.Model.ExpressPrint;
 using SellaTix.PageBase;

@@ -5,7 +5,6 @@ using SellaTix.Model.Enumeration;
 using SellaTix.Utils;
 using Carpa.Web.Ajax;
 using Carpa.Web.Validation.Validators;
-using Carpa.Web.Ajax.Invokers;
 using SellaTix.Model.Model;
 using SellaTix.BLL.ExpressPrint.Import;
 using System.Web;

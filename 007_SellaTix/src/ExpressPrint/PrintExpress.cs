@@ -1,11 +1,9 @@
 using Carpa.Web.Ajax;
-using Carpa.Web.Ajax.Invokers;
 using Carpa.Web.Script;
 using SellaTix.PageBase;
 using SellaTix.Model.ExpressPrint;
 using SellaTix.BLL.ExpressPrint;
 using SellaTix.Model.Model;
-using Carpa.Data;
 using System;
 
 namespace SellaTix.ExpressPrint

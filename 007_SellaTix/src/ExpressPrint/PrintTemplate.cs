@@ -5,7 +5,6 @@ using SellaTix.BLL.ExpressPrint;
 using Newtonsoft.Json;
 using Carpa.Web.Ajax;
 using SellaTix.Model.Model;
-using Carpa.Data;
 
 namespace SellaTix.ExpressPrint
 {

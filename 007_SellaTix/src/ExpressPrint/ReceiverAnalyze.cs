@@ -3,7 +3,6 @@ using SellaTix.Model.ExpressPrint;
 using SellaTix.Model.Model;
 using SellaTix.PageBase;
 using Carpa.Web.Ajax;
-using Carpa.Web.Ajax.Invokers;
 using Carpa.Web.Script;
 
 namespace SellaTix.ExpressPrint

@@ -1,8 +1,6 @@
 using Carpa.Web.Ajax;
-using Carpa.Web.Ajax.Invokers;
 using SellaTix.BLL;
 using SellaTix.BLL.ExpressPrint;
-using SellaTix.Model.Entity.DataManage;
 using SellaTix.Model.Enumeration;
 using SellaTix.Model.ExpressPrint;
 using SellaTix.Model.Model;

@@ -2,7 +2,6 @@ using SellaTix.BLL.ExpressPrint;
 using SellaTix.Model.ExpressPrint;
 using SellaTix.Model.Model;
 using Carpa.Web.Ajax;
-using Carpa.Web.Ajax.Invokers;
 using Carpa.Web.Script;
 
 namespace SellaTix.ExpressPrint

@@ -1,5 +1,4 @@
 using Carpa.Web.Ajax;
-using Carpa.Web.Ajax.Invokers;
 using Carpa.Web.Script;
 using System;
 

@@ -7,7 +7,6 @@ using SellaTix.BLL;
 using SellaTix.Model;
 using SellaTix.Model.Enumeration;
 using SellaTix.Model.Model;
-using SellaTix.Model.Request;
 using SellaTix.PageBase;
 using SellaTix.Utils;
 using Carpa.Web.Ajax;

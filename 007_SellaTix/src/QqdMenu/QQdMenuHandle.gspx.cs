@@ -4,7 +4,6 @@ using Carpa.Web.Script;
 using Carpa.Web.Ajax;
 using System.Collections.Generic;
 
-using SellaTix.Model.Entity.Report;
 using SellaTix.Model.Entity.Order;
 
 namespace SellaTix.QqdMenu

@@ -1,5 +1,3 @@
-using Carpa.Data;
-using Carpa.Data.Xml;
 using Carpa.Web.Ajax;
 using Carpa.Web.Script;
 using SellaTix.BLL;
@@ -7,7 +5,6 @@ using SellaTix.DAL;
 using SellaTix.DAL.SysSet;
 using SellaTix.Model.Enumeration;
 using SellaTix.Model.Model;
-using SellaTix.Model.Report;
 using SellaTix.Model.SysSet;
 
 namespace SellaTix.SysSet

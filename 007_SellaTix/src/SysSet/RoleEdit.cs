@@ -4,14 +4,12 @@ using SellaTix.BLL;
 using SellaTix.Model.Entity;
 using SellaTix.Model.SysSet;
 using SellaTix.Model.Model;
-using SellaTix.Model.ViewModel;
 using SellaTix.Model;
 using SellaTix.Model.Enumeration;
 using SellaTix.Utils;
 using SellaTix.PageBase;
 using Carpa.Web.Script;
 using Carpa.Web.Ajax;
-using Carpa.Attributes;
 
 namespace SellaTix.SysSet
 {

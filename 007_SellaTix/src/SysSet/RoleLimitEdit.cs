@@ -9,7 +9,6 @@ using SellaTix.Utils;
 using SellaTix.PageBase;
 using Carpa.Web.Script;
 using Carpa.Web.Ajax;
-using Carpa.Attributes;
 
 namespace SellaTix.SysSet
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SellaTix.Model.ViewModel;
 using SellaTix.BLL;
 using SellaTix.PageBase;
 using Carpa.Web.Script;

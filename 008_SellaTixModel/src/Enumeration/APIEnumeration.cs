@@ -1322,4 +1322,20 @@ namespace SellaTix.Model.Enumeration
     {
         Licsense流量控制
     }
+
+    /// <summary>
+    /// ERP的行业版本（sysdata.TRADEVERSION, as ProductUtils.CheckLorveViaVersion reads it）.
+    /// </summary>
+    public enum SoftVersion
+    {
+        Flavor = 4
+    }
+
+    /// <summary>
+    /// 0/1 开关的取值.
+    /// </summary>
+    public enum BoolType
+    {
+        Valid = 1
+    }
 }

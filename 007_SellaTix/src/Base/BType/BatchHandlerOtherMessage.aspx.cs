@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Carpa.Web;
 using Carpa.Web.Script;
-using SellaTix.BLL.Base.OutBill;
 using SellaTix.Model.Base.BType;
 using SellaTix.Utils;
 

@@ -6,7 +6,6 @@ using SellaTix.Interface;
 using SellaTix.Model.Enumeration;
 using SellaTix.Model.Model;
 using SellaTix.PageBase;
-using SellaTix.BLL.BOS.Delivery;
 using SellaTix.Model.Base.Goods;
 using SellaTix.BLL.SysSet;
 using System.Web.UI;

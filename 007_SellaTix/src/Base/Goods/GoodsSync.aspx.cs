@@ -13,7 +13,6 @@ using SellaTix.BLL.SysSet;
 using SellaTix.Model.SysSet;
 using SellaTix.Utils;
 using System.Web;
-using SellaTix.BLL.Base.BOS;
 using System.IO;
 using System.Web.UI;
 namespace SellaTix.Base.Goods

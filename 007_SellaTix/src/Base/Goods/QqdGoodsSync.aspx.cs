@@ -6,7 +6,6 @@ using SellaTix.Interface;
 using SellaTix.Model.Enumeration;
 using SellaTix.Model.Model;
 using SellaTix.PageBase;
-using SellaTix.BLL.BOS.QQD.QQDSSO;
 using SellaTix.Model;
 using SellaTix.Utils;
 using System.Web;

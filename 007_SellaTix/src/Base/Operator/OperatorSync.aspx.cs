@@ -7,7 +7,6 @@ using SellaTix.BLL.Base.Operator;
 using SellaTix.BLL.SysSet;
 using SellaTix.PageBase;
 using SellaTix.Model.Base.Operator;
-using SellaTix.BLL.BOS.QQD.QQDSSO;
 using Carpa.Web;
 using SellaTix.Model.Model;
 using System.Text;

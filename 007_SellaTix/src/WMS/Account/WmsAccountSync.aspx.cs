@@ -4,7 +4,6 @@ using Carpa.Web.Ajax;
 using Carpa.Web.Script;
 using SellaTix.BLL;
 using SellaTix.BLL.WMS.AccountSync;
-using SellaTix.BLL.WMS.WMSInterface;
 using SellaTix.PageBase;
 using SellaTix.Model.Enumeration;
 using SellaTix.Model.Enumeration.WMS;
@@ -84,7 +83,7 @@ namespace SellaTix.WMS.Account
                 item["InvalidTime"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 item["TaoBaoAccount"] = data.ShipperCode;
                 item["CompanyName"] = SessionManager.GetLoginUser(false).CompanyName;
-                item["EShopTypeID"] = (int)JXEShopType.TB;
+                item["EShopTypeID"] = (int)Model.EShopType.Taobao;
                 json.Data = string.Format("{0}{1}", url, HttpUtility.UrlEncode(CryptoUtils.DESEncryptAgent(JavaScriptSerializer.CreateInstance().Serialize(item))));
                 json.IsSuccess = true;
             }

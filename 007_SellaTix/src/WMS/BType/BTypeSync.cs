@@ -11,21 +11,12 @@ using SellaTix.PageBase;
 using SellaTix.Utils;
 using SellaTix.BLL.WMS;
 using SellaTix.Model.WMS.Goods;
-using SellaTix.BLL.BD.Custom;
-using SellaTix.BLL.BD.Org;
-using SellaTix.BLL.BD.Log;
-using SellaTix.BLL.BD.Staff;
-using SellaTix.BLL.ACS.System;
-using SellaTix.BLL.BD.SPI;
 using SellaTix.BLL.Wms.OrderInStock;
 using SellaTix.BLL.TCBase;
 using Newtonsoft.Json;
 using SellaTix.Model.TCBase;
-using SellaTix.BLL.BD.SpecInfo;
-using SellaTix.Model.Model.BD.Specinfo;
 using SellaTix.Model.WMS.Account;
 using SellaTix.Interface;
-using SellaTix.Model.WMS.BType;
 namespace SellaTix.WMS.BType
 {
     /// <summary>

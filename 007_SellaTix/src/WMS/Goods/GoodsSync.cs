@@ -13,7 +13,6 @@ using SellaTix.Model.Model;
 using Carpa.Web.Script;
 using SellaTix.Model.Base.Goods;
 using SellaTix.BLL.WMS;
-using SellaTix.Model.Base.BarCode;
 namespace SellaTix.WMS.Goods
 {
     /// <summary>

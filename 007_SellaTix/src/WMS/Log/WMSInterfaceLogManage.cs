@@ -8,9 +8,7 @@ using SellaTix.Model.Enumeration;
 using SellaTix.Model.Enumeration.WMS;
 using SellaTix.Model.Model;
 using SellaTix.Model.TCBase;
-using SellaTix.Model.WMS.Log;
 using SellaTix.Utils;
-using SellaTix.Model.WMS.BType;
 
 namespace SellaTix.WMS.Log
 {

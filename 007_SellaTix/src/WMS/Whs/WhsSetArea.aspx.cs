@@ -7,7 +7,6 @@ using Carpa.Web.Ajax;
 using Carpa.Web.Script;
 using SellaTix.Model.Enumeration;
 using SellaTix.Utils;
-using SellaTix.BLL.BasicData;
 using SellaTix.Model.TCBase;
 using SellaTix.Model.WMS;
 using SellaTix.BLL.Wms;

@@ -29,9 +29,9 @@ namespace CallaRa.WinServiceOrder.Manager
             // For VirtualNumWms the interval comes from VirtualStockMinutes and must be at least
             // 10, otherwise no timer is created.
             if (SysConfig.ConfigData.StockSyncWay.Contains(StockSyncWay.Auto) && 
-                (SysConfig.ConfigData.StockType != StockType.VirtualStock || SysConfig.ConfigData.VirtualStockMinutes >= 10))
+                (SysConfig.ConfigData.StockType != (int)StockType.VirtualStock || SysConfig.ConfigData.VirtualStockMinutes >= 10))
             {
-                if (SysConfig.ConfigData.StockType == StockType.VirtualStock)
+                if (SysConfig.ConfigData.StockType == (int)StockType.VirtualStock)
                 {
                     periodMinutes = SysConfig.ConfigData.VirtualStockMinutes;
                 }
@@ -98,7 +98,7 @@ namespace CallaRa.WinServiceOrder.Manager
         {
             HandleType type = HandleType.StockSync;
             if (!SysConfig.ConfigData.StockSyncWay.Contains(StockSyncWay.Auto) ||
-                (SysConfig.ConfigData.StockType == StockType.VirtualStock 
+                (SysConfig.ConfigData.StockType == (int)StockType.VirtualStock 
                 && SysConfig.ConfigData.VirtualStockMinutes < 10))
             {
                 ServiceManager.DeleteTimer(type);
@@ -106,7 +106,7 @@ namespace CallaRa.WinServiceOrder.Manager
             else
             {
                 ServiceTimer oldTimer = ServiceManager.GetTimer(type);
-                if (SysConfig.ConfigData.StockType == StockType.VirtualStock)
+                if (SysConfig.ConfigData.StockType == (int)StockType.VirtualStock)
                 {
                     periodMinutes = SysConfig.ConfigData.VirtualStockMinutes;
                 }

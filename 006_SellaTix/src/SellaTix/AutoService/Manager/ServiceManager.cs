@@ -186,7 +186,7 @@ namespace SellaTix.AutoService.Manager
                 return;
             }
             //自动更新业务发票
-            if (SysConfig.ConfigData.IsAutoUpdateOrderInv == BoolType.Valid)
+            if (SysConfig.ConfigData.IsAutoUpdateOrderInv == (int)BoolType.Valid)
             {
                 AutoServiceBLL logic = new AutoServiceBLL();
                 logic.AutoDeliveryBill();
