@@ -60,10 +60,10 @@ namespace SellaTix.Utils
         /// <summary>
         /// API地址，测试到正式需要改动
         /// </summary>
-        public static readonly string apiUrl = "https://openapi.sync-center.example";
+        public static readonly string apiUrl = System.Configuration.ConfigurationManager.AppSettings["ApiUrl"] ?? "https://openapi.sync-center.example";
         /// <summary>
         /// Only apiUrl is used by the request methods here; every DoPost variant builds its URL
-        /// from apiUrl, so switching environments means changing that field.
+        /// from apiUrl, so switching environments means changing that field (the ApiUrl app setting).
         /// </summary>
         public static readonly string qqdUrl = "https://www.sync-center.example";
 

@@ -21,9 +21,9 @@ namespace SellaTix.Model.Express.Third.ShowApi.Entity
         #region 专有属性
 
         /// <summary>
-        /// Endpoint for the logistics tracking query. It is readonly and set only here.
+        /// Endpoint for the logistics tracking query. It is readonly and set only here, from the ShowApiLogisticTrackUrl app setting when there is one.
         /// </summary>
-        private readonly string apiUrl = "http://route.showapi.com/64-19";
+        private readonly string apiUrl = System.Configuration.ConfigurationManager.AppSettings["ShowApiLogisticTrackUrl"] ?? "http://route.showapi.com/64-19";
 
         /// <summary>
         /// 快递单号

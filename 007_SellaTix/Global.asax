@@ -1,0 +1,1 @@
+<%@ Application Inherits="SellaTix.Global" Language="C#" %>
