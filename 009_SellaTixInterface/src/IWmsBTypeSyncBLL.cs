@@ -5,7 +5,7 @@ using SellaTix.Model.WMS.Account;
 namespace SellaTix.Interface
 {
     /// <summary>
-    /// WMS customer sync module (BusinessType.WMS客户管理).
+    /// WMS customer sync module (BusinessType.WmsBTypeSync).
     /// </summary>
     public interface IWmsBTypeSyncBLL
     {

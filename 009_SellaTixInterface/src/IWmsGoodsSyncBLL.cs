@@ -6,7 +6,7 @@ using SellaTix.Model.WMS.Account;
 namespace SellaTix.Interface
 {
     /// <summary>
-    /// WMS goods sync module (BusinessType.WMS商品管理).
+    /// WMS goods sync module (BusinessType.WmsGoodsSync).
     /// </summary>
     public interface IWmsGoodsSyncBLL
     {

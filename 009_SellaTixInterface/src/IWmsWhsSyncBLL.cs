@@ -5,7 +5,7 @@ using SellaTix.Model.WMS.Account;
 namespace SellaTix.Interface
 {
     /// <summary>
-    /// WMS warehouse sync module (BusinessType.WhsSync).
+    /// WMS warehouse sync module (BusinessType.WmsWhsSync).
     /// </summary>
     public interface IWmsWhsSyncBLL
     {

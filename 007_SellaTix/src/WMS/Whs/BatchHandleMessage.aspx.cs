@@ -32,7 +32,7 @@ namespace SellaTix.WMS.Whs
         }
 
 
-        private IWmsWhsSyncBLL whsBll = BusinessManager.CreateInstall<WmsWhsSyncModel>(Model.Enumeration.BusinessType.WhsSync) as IWmsWhsSyncBLL;
+        private IWmsWhsSyncBLL whsBll = BusinessManager.CreateInstall<WmsWhsSyncModel>(Model.Enumeration.BusinessType.WmsWhsSync) as IWmsWhsSyncBLL;
 
         [WebMethod]
         public ResultData DoWhsSync(List<string> param, WMSAccountInfo accountInfo)

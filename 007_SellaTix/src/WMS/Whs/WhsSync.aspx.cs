@@ -22,10 +22,10 @@ namespace SellaTix.WMS.Whs
     {
         /// <summary>
         /// The business object is created once per page instance and cast to the sync interface, so
-        /// the factory must return an IWmsWhsSyncBLL for BusinessType.WhsSync or the page fails on
+        /// the factory must return an IWmsWhsSyncBLL for BusinessType.WmsWhsSync or the page fails on
         /// construction.
         /// </summary>
-        private IWmsWhsSyncBLL whsBll = (IWmsWhsSyncBLL)BusinessManager.CreateInstall<WmsWhsSyncModel>(BusinessType.WhsSync);
+        private IWmsWhsSyncBLL whsBll = (IWmsWhsSyncBLL)BusinessManager.CreateInstall<WmsWhsSyncModel>(BusinessType.WmsWhsSync);
 
         /// <summary>
         /// 当前页面业务类型
@@ -33,7 +33,7 @@ namespace SellaTix.WMS.Whs
         /// <returns></returns>
         public override BusinessType GetBusinessType()
         {
-            return BusinessType.WhsSync;
+            return BusinessType.WmsWhsSync;
         }
 
         public override void Initialize()
