@@ -86,7 +86,7 @@ namespace SellaTix.InternalApi.ApiHandle.Order
             dic.Add("app_key", ((IDictionary<string, object>)data)["app_key"].ToString());
             dic.Add("v", ((IDictionary<string, object>)data)["v"].ToString());
             dic.Add("sign_method", ((IDictionary<string, object>)data)["sign_method"].ToString());
-            dic.Add("sign", ((IDictionary<string, object>)data)["sign"].ToString());
+            dic.Add("sign", sign);
             return dic;
         }
 

@@ -150,7 +150,15 @@ namespace Carpa.Web.Script
             {
                 return (T)(value is string ? Enum.Parse(type, (string)value, true) : Enum.ToObject(type, value));
             }
-            return (T)Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+            try
+            {
+                return (T)Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+            }
+            catch (FormatException)
+            {
+                // A value that does not read as T gives the default, as a missing one does.
+                return defaultValue;
+            }
         }
 
         /// <summary>
