@@ -290,6 +290,8 @@ namespace SellaTix.Tests
         public void CometProducerReachesTheListenerAndAckRemovesTheMessage()
         {
             PageHost.Get("/Comet/Consumer.gspx", PageHost.User());
+            // Messages that other tests produced wait in the queue; this listener takes only its own.
+            ((IDictionary)typeof(MessageAsyncHandler).GetField("userMessage", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             string sent = null;
             new MessageAsyncHandler().BeginProcessRequest(HttpContext.Current, r => sent = (string)r.AsyncState, null);
             string produced = (string)PageHost.Call("/Comet/Producer.gspx", "Produce", new { }).Json;
