@@ -38,6 +38,8 @@ namespace SellaTix.Tests
                     Assert.NotEqual(404, PageHost.Call(url, method.Name, new { }, PageHost.User()).Status);
                 }
             }
+            // The calls leave the test user's unbound company cached; other tests start without one.
+            BLL.LoginHelper.SetCompanyInfo(null);
         }
     }
 }
