@@ -293,7 +293,12 @@ namespace SellaTix.Tests
             // Messages that other tests produced wait in the queue; this listener takes only its own.
             ((IDictionary)typeof(MessageAsyncHandler).GetField("userMessage", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             string sent = null;
-            new MessageAsyncHandler().BeginProcessRequest(HttpContext.Current, r => sent = (string)r.AsyncState, null);
+            var extraData = new object();
+            new MessageAsyncHandler().BeginProcessRequest(HttpContext.Current, r =>
+            {
+                Assert.Same(extraData, r.AsyncState);
+                sent = (string)r.GetType().GetProperty("Message").GetValue(r);
+            }, extraData);
             string produced = (string)PageHost.Call("/Comet/Producer.gspx", "Produce", new { }).Json;
             Assert.StartsWith("产品", produced);
             var message = JObject.Parse(sent);

@@ -106,6 +106,7 @@ namespace SellaTix.BLL.Comet
             {
                 context.Response.StatusCode= 401;
                 obj.CompletedSynchronously = true;
+                obj.SendMessage(null);
             }
             return obj;
         }
@@ -115,9 +116,9 @@ namespace SellaTix.BLL.Comet
             CustomAsyncResult obj = result as CustomAsyncResult;
             if (obj != null)
             {
-                if (obj.AsyncState != null)
+                if (obj.Message != null)
                 {
-                    obj.Context.Response.Write(obj.AsyncState);
+                    obj.Context.Response.Write(obj.Message);
                 }
             }
             obj.Context.Response.End();
@@ -141,7 +142,8 @@ namespace SellaTix.BLL.Comet
     {
         private AsyncCallback callback;
         private object extraData;
-        public object AsyncState { get; private set; } = null;
+        public object AsyncState { get { return extraData; } }
+        public string Message { get; private set; }
         public bool CompletedSynchronously { get; internal set; } = false;
         public bool IsCompleted { get; private set; }
         public System.Threading.WaitHandle AsyncWaitHandle { get; private set; }
@@ -158,7 +160,7 @@ namespace SellaTix.BLL.Comet
         public void SendMessage(string msg)
         {
             IsCompleted = true;
-            AsyncState = msg;
+            Message = msg;
             callback?.Invoke(this);
         }
     }
