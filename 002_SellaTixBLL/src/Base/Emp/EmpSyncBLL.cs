@@ -231,11 +231,11 @@ namespace SellaTix.BLL.Base.Emp
                             }
                             catch (Exception)
                             {
-                                // The rollback path commits instead of rolling back, and then
+                                // The failure path rolls back, and then
                                 // rethrows so the outer handler logs the error.
                                 if (db.HasBegunTransaction)
                                 {
-                                    db.CommitTransaction();
+                                    db.RollbackTransaction();
                                 }
                                 throw;
                             }
