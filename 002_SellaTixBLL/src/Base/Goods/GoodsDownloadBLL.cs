@@ -199,7 +199,8 @@ namespace SellaTix.BLL.Base.Goods
                             var addItems = arrTypeId.Skip((iLoop - 1) * 99).Take(99).ToArray();
                             var cmd = "ali.item.match";
                             var param = new AliItemMatchEntity();
-                            param.Items = GetMatchParam(ptypeId, new GoodsSyncModel() { PTypeID = string.Join(",", addItems) });
+                            var batchTypeId = string.Join(",", ptypeId.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries).Skip((iLoop - 1) * 99).Take(99));
+                            param.Items = GetMatchParam(batchTypeId, new GoodsSyncModel() { PTypeID = string.Join(",", addItems) });
                             var postData = JsonConvert.SerializeObject(param);
                             var itemRespose = HttpHelper.DoPost(postData, cmd, LoginHelper.GetCompanyInfo(true));
                             if (!string.IsNullOrEmpty(itemRespose))
