@@ -198,16 +198,16 @@ namespace SellaTix.BLL.Base.Goods
 
                             // Codes 0 and -1 both mean the platform processed the batch. Any other
                             // code marks every item in the batch as failed with the platform's
-                            // message, and this assignment replaces the error list collected so
+                            // message, adding them to the error list collected so
                             // far.
                             if (result.Code != 0 && result.Code != -1)
                             {
-                                errors = gse.Items.Select(a => new GoodsInfoResponse()
+                                errors.AddRange(gse.Items.Select(a => new GoodsInfoResponse()
                                 {
                                     GoodsCode = a.GoodsCode,
                                     GoodsName = a.GoodsName,
                                     Message = string.IsNullOrEmpty(result?.Message) ? result?.Message : result?.Message?.Replace("必填字段/request/item/barCode缺少内容;", "商品条码不能为空！")
-                                }).ToList();
+                                }).ToList());
                             }
                             else
                             {
@@ -366,12 +366,12 @@ namespace SellaTix.BLL.Base.Goods
                         // without rewriting the barcode text.
                         if (syncResult.Code != 0 && syncResult.Code != -1)
                         {
-                            errors = gse.Items.Select(a => new GoodsInfoResponse()
+                            errors.AddRange(gse.Items.Select(a => new GoodsInfoResponse()
                             {
                                 GoodsCode = a.GoodsCode,
                                 GoodsName = a.GoodsName,
                                 Message = syncResult.Message
-                            }).ToList();
+                            }).ToList());
                         }
                         else
                         {
@@ -527,12 +527,13 @@ namespace SellaTix.BLL.Base.Goods
 
                         if (syncResult.Code != 0 && syncResult.Code != -1)
                         {
-                            errors = gse.Items.Select(a => new GoodsInfoResponse()
+                            errors.AddRange(gse.Items.Select(a => new GoodsInfoResponse()
                             {
                                 GoodsCode = a.GoodsCode,
                                 GoodsName = a.GoodsName,
                                 Message = syncResult.Message
-                            }).ToList();
+                            }).ToList());
+                            index++;
                         }
                         else
                         {
