@@ -218,7 +218,7 @@ namespace SellaTix.BLL.Base.Operator
                             }
                             catch (Exception)
                             {
-                                if (db.HasBegunTransaction) db.CommitTransaction();
+                                if (db.HasBegunTransaction) db.RollbackTransaction();
                                 throw;
                             }
                         });
