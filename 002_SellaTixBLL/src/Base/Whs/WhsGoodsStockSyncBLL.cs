@@ -93,6 +93,7 @@ namespace SellaTix.BLL.Base.Whs
                     skip += 99;
                     paging.Add(newList);
                 }
+                var failedStocks = new List<StockError>();
                 foreach (var newItem in paging)
                 {
                     //库存实体entity，Response的TOKEN跟公司信息相关，需先调用登录接口
@@ -102,17 +103,17 @@ namespace SellaTix.BLL.Base.Whs
                     //从服务器返回的结果：Code:0成功，其他失败
                     if (syncResponse.Code == 0)
                     {
-                        // Each page overwrites the result, so the returned status and failed
-                        // stocks reflect the last page only; failures listed on earlier pages are
-                        // lost.
+                        // Failed stocks from every page are collected, and the status stays
+                        // failed once any page reports failures.
                         if (syncResponse.Stocks.Count <= 0)
                         {
-                            result.IsSuccess = true;
+                            result.IsSuccess = failedStocks.Count == 0;
                         }
                         else
                         {
                             result.IsSuccess = false;
-                            result.Data = syncResponse.Stocks;
+                            failedStocks.AddRange(syncResponse.Stocks);
+                            result.Data = failedStocks;
                         }
                     }
                     else
