@@ -67,9 +67,7 @@ namespace SellaTix.BLL.Base.Whs
                 var dt = new DataTable();
                 CreateDbHelper(db =>
                 {
-                    // The literal "atuo" picks the auto query here and in the branch at 146. The
-                    // branch at 184 compares against "auto" instead, so a given handle value may
-                    // match one check and not the other.
+                    // The literal "atuo" picks the auto query here and in the later branches.
                     if (handle == "atuo")
                     {
                         dt = this.DAL.GetWhsData4Auto(objList);
@@ -139,9 +137,9 @@ namespace SellaTix.BLL.Base.Whs
                                     // reports them through IsSuccess and Data rather than
                                     // throwing.
                                     var resultDataIn = WhsPtSync(listitem, "addorupdate");
-                                    // re is overwritten for each batch, so IsSuccess and Data
-                                    // reflect the last batch that reached this point.
-                                    re.IsSuccess = resultDataIn.IsSuccess;
+                                    // Data reflects the last batch that reached this point, and
+                                    // IsSuccess stays false once any warehouse was rejected.
+                                    re.IsSuccess = resultDataIn.IsSuccess && list.Count == 0;
                                     if (!resultDataIn.IsSuccess && resultDataIn.Data != null)
                                     {
                                         re.Data = new
@@ -152,7 +150,7 @@ namespace SellaTix.BLL.Base.Whs
                                 }
                                 else
                                 {
-                                    re.IsSuccess = true;
+                                    re.IsSuccess = list.Count == 0;
                                 }
                             }
                             else
@@ -207,7 +205,7 @@ namespace SellaTix.BLL.Base.Whs
                             // In the auto path a whole-batch failure does not throw. It sets Code
                             // to -1 and clears the collected item errors, so the message reply
                             // carries only the platform's message.
-                            if (handle == "auto")
+                            if (handle == "atuo")
                             {
                                 messageRe.Code = -1;
                                 messageErrors = new List<BaseResponse>();
@@ -298,7 +296,7 @@ namespace SellaTix.BLL.Base.Whs
                                     (DefaultSetting.Product == ERPProduct.BY || DefaultSetting.Product == ERPProduct.YST || DefaultSetting.Product == ERPProduct.JDI) || (DefaultSetting.Product == ERPProduct.KD || DefaultSetting.Product == ERPProduct.XT) && ((SysSetModel)SysConfig.ConfigData).StockType == 3)
                                 {
                                     var resultDataIn = WhsPtSync(listitem, "delete");
-                                    re.IsSuccess = resultDataIn.IsSuccess;
+                                    re.IsSuccess = resultDataIn.IsSuccess && list.Count == 0;
                                     if (!resultDataIn.IsSuccess && resultDataIn.Data != null)
                                     {
                                         re.Data = new
@@ -309,7 +307,7 @@ namespace SellaTix.BLL.Base.Whs
                                 }
                                 else
                                 {
-                                    re.IsSuccess = true;
+                                    re.IsSuccess = list.Count == 0;
                                 }
                             }
                             else
@@ -472,6 +470,7 @@ namespace SellaTix.BLL.Base.Whs
             var messageRe = new PublicResponse();
             var errorList = new List<BatchErrorMessage>();
             var messageErrors = new List<BaseResponse>();
+            var batchFailed = false;
             try
             {
                 // KD and XT without StockType 3 do not keep locations on the platform. The call
@@ -528,7 +527,7 @@ namespace SellaTix.BLL.Base.Whs
                         {
                             if (msg.Positons.Count <= 0)
                             {
-                                this.DAL.UpdateWhsPtData(listitem, 1);
+                                this.DAL.UpdateWhsPtData(listitem, type == "delete" ? 0 : 1);
                                 messageRe.Code = 0;
                                 re.IsSuccess = true;
                             }
@@ -552,7 +551,7 @@ namespace SellaTix.BLL.Base.Whs
                                 listitem.RemoveAll(o => updateList.Contains(o));
                                 if (listitem.Count > 0)
                                 {
-                                    this.DAL.UpdateWhsPtData(listitem, 1);
+                                    this.DAL.UpdateWhsPtData(listitem, type == "delete" ? 0 : 1);
                                 }
                                 if (messageErrors.Count > 0)
                                 {
@@ -566,19 +565,18 @@ namespace SellaTix.BLL.Base.Whs
                             // A whole-batch failure in this path is recorded and not thrown, so
                             // the later batches are still attempted.
                             messageRe.Code = -1;
+                            batchFailed = true;
                             messageErrors = new List<BaseResponse>();
                         }
                         messageRe.Message = msg.Message;
                     }
-                    // ErrorItems is set inside the lambda, but messageRe is never attached to re.
-                    // Callers see only IsSuccess, Data and CustomData.
                     messageRe.ErrorItems = (IEnumerable<object>)new List<BaseResponse>(messageErrors);
                 });
 
-                // Only per-item errors make the result fail. A batch that failed as a whole sets
-                // Code -1 but leaves errorList empty, so IsSuccess stays true.
-                re.IsSuccess = errorList.Count > 0 ? false : true;
+                // Per-item errors and a batch that failed as a whole both make the result fail.
+                re.IsSuccess = errorList.Count > 0 || batchFailed ? false : true;
                 re.Data = errorList;
+                re.CustomData = messageRe;
             }
             catch (Exception ex)
             {
@@ -626,6 +624,7 @@ namespace SellaTix.BLL.Base.Whs
                         }
 
                         var listParam = new List<List<StockBatchInfo>>();
+                        var failedStocks = new List<StockError>();
                         int m = 99;
                         for (int i = 0; i < objs.Count; i += 99)
                         {
@@ -647,14 +646,14 @@ namespace SellaTix.BLL.Base.Whs
                             {
                                 if (msg.Stocks.Count <= 0)
                                 {
-                                    // IsSuccess follows the last batch, so a later clean batch can
-                                    // override an earlier batch's item errors.
-                                    re.IsSuccess = true;
+                                    // IsSuccess stays false once any batch reported item errors.
+                                    re.IsSuccess = failedStocks.Count == 0;
                                 }
                                 else
                                 {
                                     re.IsSuccess = false;
-                                    re.Data = msg.Stocks;
+                                    failedStocks.AddRange(msg.Stocks);
+                                    re.Data = failedStocks;
                                 }
                             }
                             else
