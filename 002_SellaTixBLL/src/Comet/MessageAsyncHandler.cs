@@ -82,6 +82,10 @@ namespace SellaTix.BLL.Comet
                         msg.DispatchTime = DateTime.Now;
                         dispatchedMessage.TryAdd(msg.Key, msg);
                     }
+                    else
+                    {
+                        msg.DispatchTime = DateTime.Now;
+                    }
                     userComet.TryRemove(user.UserId, out user);                 
 
                     user.SendMessage(JsonConvert.SerializeObject(new {k=msg.Key,v=msg.Message }));
