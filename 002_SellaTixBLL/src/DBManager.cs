@@ -35,7 +35,7 @@ namespace SellaTix.BLL
 
                     List<DBConnection> dbs = new List<DBConnection>();
                     byte[] buffer = null;
-                    using (FileStream fStream = new FileStream(url, FileMode.Open))
+                    using (FileStream fStream = new FileStream(url, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     {
                         buffer = new byte[fStream.Length];
                         fStream.Read(buffer, 0, buffer.Length);
