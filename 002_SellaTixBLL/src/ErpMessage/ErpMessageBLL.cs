@@ -159,9 +159,9 @@ namespace SellaTix.BLL.ErpMessage
                         }
                     case 2:
                         {
-                            // The delete result is discarded, so a delete always returns the empty
-                            // response created above.
+                            // The delete result sets the code of the response: 0 on success, -1 on failure.
                             var result = new WhsSyncBLL().WhsDeleteSync(whsIdList, "atuo");
+                            reduction.Code = result.IsSuccess ? 0 : -1;
                             break;
                         }
 
