@@ -171,7 +171,7 @@ namespace SellaTix.BLL.ExpressPrint
 
             // Only TypeID 2 templates confirm numbers remotely, and only when isConfirm is set.
             // Otherwise the queried print data is returned without any remote call.
-            if (param.LogisticsMould.TypeID == 2 && isConfirm)
+            if (param.LogisticsMould != null && param.LogisticsMould.TypeID == 2 && isConfirm)
             {
                 OfflinePrintLogisticsNoConfirmEntity reqeustEntity = new OfflinePrintLogisticsNoConfirmEntity()
                 {
@@ -261,8 +261,7 @@ namespace SellaTix.BLL.ExpressPrint
                     reqeustDataList = reqeustDataList
                 };
                 OfflinePrintLogisticsNoUpdateResponse response = StringHelper.DeserializeJson<OfflinePrintLogisticsNoUpdateResponse>(HttpHelper.DoPost(StringHelper.SerializeJson(requestEntity), "offlineprint.logisticsno.update", LoginHelper.GetCompanyInfo(true)));
-                // A non-zero response code is ignored here. That order simply adds nothing to
-                // either the success or the error list.
+                // A non-zero response code records the order as failed.
                 if (response.Code == 0)
                 {
                     if (response.successData.Count != 0)
@@ -274,6 +273,10 @@ namespace SellaTix.BLL.ExpressPrint
                     {
                         updateError.AddRange(response.errorData);
                     }
+                }
+                else
+                {
+                    updateError.Add(new PrintError { BillNO = data.BillNO, FailReason = response.Message });
                 }
             }
 
@@ -396,13 +399,11 @@ namespace SellaTix.BLL.ExpressPrint
             //目前只有两个类型，先进行物流单号清空
             ResultData cancelResult = CancelLogisticNo(listCancel);
             List<PrintData> cancelSuccessList = (List<PrintData>)cancelResult.Data;
-            // AddRange appends listCancel to whatever the cancel call returned, so every order
-            // sent for cancellation ends up in the success list, even if the remote service
-            // reported it as failed. If cancelResult.Data was null, AddRange first replaces it
-            // with a new list.
-            AddRange(ref cancelSuccessList, listCancel);
+            // Only the orders the remote service reported as cancelled are in the success list.
+            // If cancelResult.Data was null, AddRange replaces it with a new list.
+            AddRange(ref cancelSuccessList, null);
 
-            List<PrintError> errorDataList = new List<PrintError>();
+            List<PrintError> errorDataList = (List<PrintError>)cancelResult.CustomData;
             if (errorDataList != null && errorDataList.Count > 0)
             {
                 result.ErrorCode = -1;
