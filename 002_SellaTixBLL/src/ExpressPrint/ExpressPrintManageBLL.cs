@@ -113,8 +113,8 @@ namespace SellaTix.BLL.ExpressPrint
             var model = new ReceiverAnalyzeBLL().AnalyzeReceiver(jxString, out CustomNode[] nodes, needReceiver, needMTel, true).Data as ReceiverAnalyzeModel;
             // AreaName is expected as "province-city-district"; fewer than three parts means the
             // address could not be split, and callers get null.
-            var detailAddress = model?.AreaName.Split('-');
-            if (detailAddress.Length < 3) { return null; }//省市区格式不能含有-
+            var detailAddress = model?.AreaName?.Split('-');
+            if (detailAddress == null || detailAddress.Length < 3) { return null; }//省市区格式不能含有-
             // Array layout is fixed by position, and callers index into it: 0 area ID, 1-3
             // province/city/district, 4 full area name, 5 street address, 6 post code, 7 receiver,
             // 8 phone.
@@ -167,7 +167,7 @@ namespace SellaTix.BLL.ExpressPrint
                                 // Other units take only whole multiples. For example, BaseQty 25
                                 // with a box of URate 12 and a base piece of URate 1 gives
                                 // int(25/12)=2 → "2箱", remainder 1, then 1/1=1 → "2箱1个".
-                                str = Convert.ToInt32(Convert.ToInt32(hbNum) / Convert.ToDecimal(drs["URate"]));
+                                str = decimal.Truncate(hbNum / Convert.ToDecimal(drs["URate"]));
 
                             }
                             // A unit with a zero count is left out of the text, so 5 pieces under
@@ -320,7 +320,7 @@ namespace SellaTix.BLL.ExpressPrint
             if (listData.Count == 0) { return result; }
             // Only interface-linked templates with isConfirm set are confirmed remotely; every
             // other template returns the query data as it is.
-            if (param.LogisticsMould.TypeID == (int)LogisticsMouldType.AssociationInterface && isConfirm)
+            if (param.LogisticsMould != null && param.LogisticsMould.TypeID == (int)LogisticsMouldType.AssociationInterface && isConfirm)
             {
                 OfflinePrintLogisticsNoConfirmEntity offlineConEntity = new OfflinePrintLogisticsNoConfirmEntity
                 {
@@ -429,7 +429,7 @@ namespace SellaTix.BLL.ExpressPrint
 
                 string updateUrl = "offlineprint.logisticsno.update";
                 var response = StringHelper.DeserializeJson<OfflinePrintLogisticsNoUpdateResponse>(HttpHelper.DoPost(StringHelper.SerializeJson(entity), updateUrl, LoginHelper.GetCompanyInfo(true)));
-                // A response with a non-zero code adds its row to neither list.
+                // A response with a non-zero code records its row as failed.
                 if (response.Code == 0)
                 {
                     if (response.successData.Count > 0)
@@ -440,6 +440,10 @@ namespace SellaTix.BLL.ExpressPrint
                     {
                         updateFailed.AddRange(response.errorData);
                     }
+                }
+                else
+                {
+                    updateFailed.Add(new PrintError { BillNO = info.BillNO, FailReason = response.Message });
                 }
             }
             needUpdate = updateFailed != null && updateFailed.Count > 0;
@@ -561,9 +565,7 @@ namespace SellaTix.BLL.ExpressPrint
             //调用取消单号接口
             var operateResult = CancelLogisticNo(listCancel);//需要取消快递平台上的单据
             var updateSuccessResult = (operateResult.Data as List<PrintData>);
-            // The queued cancel rows are added to the success list as well.
-            AddRange(ref updateSuccessResult, listCancel);
-            var report = new List<PrintError>();
+            var report = operateResult.CustomData as List<PrintError> ?? new List<PrintError>();
             //2.将调用物流公司取消单号，解绑单据失败的信息记录
             if (report != null && report.Count > 0)
             {
