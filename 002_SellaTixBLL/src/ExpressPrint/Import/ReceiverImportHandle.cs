@@ -36,9 +36,8 @@ namespace SellaTix.BLL.ExpressPrint.Import
                     Tel = item.GetValue<string>("Tel", string.Empty),
                     MTel = item.GetValue<string>("MTel", string.Empty)
                 };
-                // Throws if the 地址 column is missing or a cell is null, which aborts the rest of
-                // the import.
-                string addrStr = item["AnalyzeAddr"].ToString();
+                // A missing 地址 column or a null cell is read as an empty address.
+                string addrStr = item.GetValue<string>("AnalyzeAddr", string.Empty);
                 CustomNode[] nodes = null;
                 ResultData rd = new ReceiverAnalyzeBLL().AnalyzeReceiver(addrStr, out nodes, false, false, true);
                 ReceiverAnalyzeModel model = rd.Data as ReceiverAnalyzeModel;
