@@ -9,6 +9,7 @@ using D9.Cache;
 using SellaTix.BLL;
 using SellaTix.BLL.Base.Goods;
 using SellaTix.BLL.CompanyBind;
+using SellaTix.BLL.ExpressPrint;
 using SellaTix.BLL.Order;
 using SellaTix.BLL.SysSet;
 using SellaTix.BLL.TCBase;
@@ -18,6 +19,7 @@ using SellaTix.Model;
 using SellaTix.Model.Base.Goods;
 using SellaTix.Model.Entity.CompanyBind;
 using SellaTix.Model.Enumeration;
+using SellaTix.Model.ExpressPrint;
 using SellaTix.Model.SysSet;
 using SellaTix.Model.TCBase;
 using SellaTix.Utils;
@@ -142,6 +144,15 @@ namespace SellaTix.Tests
             {
                 HttpContext.Current = null;
             }
+        }
+
+        [Fact]
+        public void EmsNumbersEndWithTheirFiveDigitSerialRange()
+        {
+            var bills = new List<PrintData> { new PrintData() };
+            var param = new ExpressParam { BTypeCode = "EMS", StartNo = "EA123999990CN" };
+            var error = Assert.Throws<Exception>(() => new LogisticsNoBLL().GetLogisticsNo(bills, param));
+            Assert.Equal("物流单号生成失败：您所填写的起始物流单号不符合规则，请检查起始物流单号的正确性！", error.Message);
         }
     }
 }

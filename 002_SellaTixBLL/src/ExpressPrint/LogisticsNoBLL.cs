@@ -243,7 +243,7 @@ namespace SellaTix.BLL.ExpressPrint
             var billNum = param.StartNo.Substring(2, 8);
             var firstNum = param.StartNo.Substring(2, 3);
             // Only the last 5 serial digits change; the first 3 serial digits stay fixed, and a
-            // value leaving 0–99999 is not wrapped into them.
+            // value leaving 0–99999 is refused rather than wrapped into them.
             int midNum = Convert.ToInt32(billNum.Substring(3, 5));
             for (int i = 0; i < billData.Count + 1; i++)
             {
@@ -257,6 +257,10 @@ namespace SellaTix.BLL.ExpressPrint
                 {
 
                     int checkMidNum = midNum + (param.IsDesc ? -i : i) * param.Step;
+                    if (checkMidNum < 0 || checkMidNum > 99999)
+                    {
+                        throw new CallaRaException("您所填写的起始物流单号不符合规则，请检查起始物流单号的正确性！");
+                    }
                     billNum = string.Format("{0}{1}", firstNum, checkMidNum.ToString().PadLeft(5, '0'));
                     // Weighted mod-11 check digit with weights 8,6,4,2,3,5,9,7 over the 8 serial
                     // digits.
