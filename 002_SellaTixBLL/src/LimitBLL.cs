@@ -356,7 +356,7 @@ namespace SellaTix.BLL
                             accessHelper.CommitTransaction();
 
                         //清除权限缓存
-                        ClearCacheOper(SessionManager.UserID);
+                        ClearCacheOper(string.Empty);
                     }
 
                     result.CustomData = result.IsSuccess ? "角色权限保存成功" : "角色权限保存失败:角色不存在或已删除";
