@@ -197,7 +197,7 @@ namespace SellaTix.BLL.MemberIntegral
             var result = StringHelper.DeserializeJson<CustomerListResponse>(responseJson);
             if (result.Code == 0)
             {
-                return result.ReturnList;
+                return result.ReturnList ?? new List<EShopCustomerModel>();
             }
             // A non-zero code with no message is not treated as a failure. The returned list is
             // used, or an empty list when none came back.
