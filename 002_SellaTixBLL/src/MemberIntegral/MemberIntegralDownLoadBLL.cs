@@ -62,12 +62,11 @@ namespace SellaTix.BLL.MemberIntegral
                         {
                             if (!string.IsNullOrEmpty(m["MTel"].ToString()))
                             {
-                                // When there is no holder name, a label is built from the mobile
-                                // number reversed, taking its first four characters. For
-                                // "13800001234" that gives "4321", so the last four digits appear
-                                // in reverse order. A number shorter than four characters makes
-                                // Substring throw.
-                                m["CardHolder"] = "手机尾号" + string.Join("", m["MTel"].ToString().Reverse()).Substring(0, 4) + "用户";
+                                // When there is no holder name, a label is built from the last
+                                // four characters of the mobile number, or all of them when it is
+                                // shorter. For "13800001234" that gives "1234".
+                                var tel = m["MTel"].ToString();
+                                m["CardHolder"] = "手机尾号" + tel.Substring(Math.Max(0, tel.Length - 4)) + "用户";
                             }
                         }
                     }
@@ -338,7 +337,7 @@ namespace SellaTix.BLL.MemberIntegral
                 LoginHelper.GetCompanyInfo(true)));
             if (resRes.Code == 0)
             {
-                alldatas = resRes.ReturnList;
+                alldatas = resRes.ReturnList ?? new List<EShopCustomerPointsModel>();
                 // Paging stops once the total fits in one page. For example, a total of 20 with a
                 // page size of 20 stops, while a total of 21 keeps asking for more pages.
                 isStopDown = resRes.Total <= downParam.PageSize;
@@ -441,8 +440,6 @@ namespace SellaTix.BLL.MemberIntegral
                 var returnList = alldatas?.FindAll(x => x.Description.Contains("【全渠道积分处理】") == false);
 
                 int newSaved = 0;
-                // If alldatas came back null, returnList is null too and this line throws. The
-                // catch turns that into error code -1008.
                 if (returnList.Count > 0)
                 {
                     CreateDbHelper<MemberIntegralDownLoadBaseDAL>((db, dal) =>
@@ -495,7 +492,7 @@ namespace SellaTix.BLL.MemberIntegral
                         dal.SaveDownResult(memberShipId, list);
                         // The single record is saved first and then booked with its own
                         // description as the comment. Unlike the batch path, it is not filtered by
-                        // marker, and it is flagged done whether or not the booking succeeded.
+                        // marker, and it is flagged done only when the booking succeeded.
                         list = (list?.Where(a => a.LogID > 0)?.ToList()) ?? new List<EShopCustomerPointsModel>();
                         if (list.Any() && memberShipId > 0)
                         {
@@ -515,7 +512,6 @@ namespace SellaTix.BLL.MemberIntegral
                                 }).ToList();
                                 dal.PointsRecordLog(models, SessionManager.UserID, SessionManager.UserName);
                                 dal.UpdateState(models.Where(a => a.IsSuccess).Select(a => a.LogID));
-                                dal.UpdateState(list.Select(a => a.LogID));
                                 // A sync for the card runs only after the booking and the state
                                 // updates.
                                 new MemberIntegralUploadBLL().UpdateSync(new CustomerPointsIncreaseParam() { CardNum = cardNumber });
