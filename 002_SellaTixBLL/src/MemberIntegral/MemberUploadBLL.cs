@@ -44,9 +44,10 @@ namespace SellaTix.BLL.MemberIntegral
                     {
                         if (!string.IsNullOrEmpty(dr["MTel"].ToString()))
                         {
-                            // Reversing MTel and taking four characters gives its last four digits
-                            // in reverse order. For 13812345678 the result is 8765.
-                            dr["ShowName"] = "手机尾号" + string.Join("", dr["MTel"].ToString().Reverse()).Substring(0, 4) + "用户";
+                            // The last four characters of MTel are shown, or all of them when it
+                            // is shorter. For 13812345678 the result is 5678.
+                            var tel = dr["MTel"].ToString();
+                            dr["ShowName"] = "手机尾号" + tel.Substring(Math.Max(0, tel.Length - 4)) + "用户";
                         }
                     }
                 }
@@ -189,11 +190,17 @@ namespace SellaTix.BLL.MemberIntegral
                                 if (!string.IsNullOrEmpty(responseResult))
                                 {
                                     var response = StringHelper.DeserializeJson<CustomerUploadResponse>(responseResult);
-                                    // A non-zero code stops all remaining batches and returns the
-                                    // service message. The success flag stays unset.
+                                    // A non-zero code stops all remaining batches, rolls back every
+                                    // batch's flag updates and returns the service message. The
+                                    // success flag stays unset.
                                     if (response?.Code != 0)
                                     {
+                                        if (db.HasBegunTransaction)
+                                        {
+                                            db.RollbackTransaction();
+                                        }
                                         result.CustomData = response?.Message ?? string.Empty;
+                                        result.Data = errors;
                                         return;
                                     }
 
