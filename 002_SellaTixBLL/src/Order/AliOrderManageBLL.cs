@@ -355,27 +355,30 @@ namespace SellaTix.BLL.Order
                 re.Data = null;
                 return re;
             }
-            var preOrderGetMsg = new AliPreOrderGetEntity
-            {
-                EShopID = SysConfig.ConfigData.AlShopID.ToInt(),
-                Page = 1,
-                PageSize = 100,
-                OrderIDs = orderIds,
-                MarketName = SysConfig.ConfigData.AlMarketCode
-            };
-            var post = HttpHelper.DoPost(preOrderGetMsg.SerializeJson(),
-                                                "ali.preorder.get",
-                                                LoginHelper.GetCompanyInfo(true));
-            var serResult = post.DeserializeJson<AliPreOrderGetResponse>();
-
             var resultOK = new List<PreOrderInfo>();
             var resultError = new List<PreOrderInfo>();
-            if (serResult.PreOrders != null)
+            for (int i = 0; i < orderIds.Count; i += 20)
             {
-                // OrderID is converted with ToString before the blank check, so a blank OrderID is
-                // what marks an error entry.
-                resultOK = serResult.PreOrders.Where(x => !string.IsNullOrWhiteSpace(x.OrderID.ToString())).ToList();
-                resultError = serResult.PreOrders.Where(x => string.IsNullOrWhiteSpace(x.OrderID.ToString())).ToList();
+                var preOrderGetMsg = new AliPreOrderGetEntity
+                {
+                    EShopID = SysConfig.ConfigData.AlShopID.ToInt(),
+                    Page = 1,
+                    PageSize = 100,
+                    OrderIDs = orderIds.Skip(i).Take(20).ToList(),
+                    MarketName = SysConfig.ConfigData.AlMarketCode
+                };
+                var post = HttpHelper.DoPost(preOrderGetMsg.SerializeJson(),
+                                                    "ali.preorder.get",
+                                                    LoginHelper.GetCompanyInfo(true));
+                var serResult = post.DeserializeJson<AliPreOrderGetResponse>();
+
+                if (serResult.PreOrders != null)
+                {
+                    // OrderID is converted with ToString before the blank check, so a blank OrderID is
+                    // what marks an error entry.
+                    resultOK.AddRange(serResult.PreOrders.Where(x => !string.IsNullOrWhiteSpace(x.OrderID.ToString())));
+                    resultError.AddRange(serResult.PreOrders.Where(x => string.IsNullOrWhiteSpace(x.OrderID.ToString())));
+                }
             }
             re.IsSuccess = orderIds.Count > 0 && resultError.Count == 0;
             re.CustomData = string.Format("1688预定单获取{0}", re.IsSuccess ? "成功" : "失败");
