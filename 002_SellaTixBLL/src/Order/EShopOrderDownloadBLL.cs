@@ -63,12 +63,13 @@ namespace SellaTix.BLL.Order
             var onceCount = 1000;
             CreateDbHelper(db =>
             {
-                for (int i = 0; i < orders.Count; i += onceCount)
+                var source = orders.ToList();
+                for (int i = 0; i < source.Count; i += onceCount)
                 {
                     List<string> list = new List<string>();
-                    // The batch is taken from the caller's list, which the RemoveAll below shrinks
-                    // while the loop runs.
-                    list = orders.Skip(i).Take(onceCount).ToList();
+                    // The batch is taken from a copy of the caller's list, so the RemoveAll below
+                    // does not shift it while the loop runs.
+                    list = source.Skip(i).Take(onceCount).ToList();
                     dt = DAL.CheckExistOrder(list);
                     List<string> billNOs = new List<string>();
                     if (dt.Rows.Count > 0)
