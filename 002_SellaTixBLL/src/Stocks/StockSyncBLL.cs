@@ -273,9 +273,9 @@ namespace SellaTix.BLL.Stocks
         #region 库存同步接口(单据时)
 
         /// <summary>
-        /// Pushes current ERP stock for the goods on the given bills. The result depends only on
-        /// item errors in the replies, not on each batch's Code. Any error gives Code -1 with the
-        /// first error's message; otherwise Code is 0.
+        /// Pushes current ERP stock for the goods on the given bills. The result depends on item
+        /// errors in the replies and on each batch's Code. Any error or non-zero Code gives Code -1
+        /// with the first error's message, if any; otherwise Code is 0.
         /// </summary>
         internal PublicResponse ErpGoodsStockByBillMessage(IEnumerable<StockByBillMessage> message)
         {
@@ -323,9 +323,9 @@ namespace SellaTix.BLL.Stocks
                 data1.Stocks = all;
                 LogUtils.Info($"消息同步同步库存【结束】.");
 
-                if (all.Any())
+                if (all.Any() || !result)
                 {
-                    return new PublicResponse() { Code = -1, Message = all.FirstOrDefault()?.Message };
+                    return new PublicResponse() { Code = -1, Message = all.FirstOrDefault()?.Message ?? data1?.Message };
                 }
 
             }
@@ -480,8 +480,9 @@ namespace SellaTix.BLL.Stocks
                 LogUtils.Info(r);
 
             }
-            // The mark is written after all batches, whether or not they succeeded.
-            File.WriteAllText(fn, maxTs.ToString());
+            // The mark is written after all batches, only when every batch succeeded.
+            if (result && !all.Any())
+                File.WriteAllText(fn, maxTs.ToString());
             // The returned object is the last batch's response, with Stocks replaced by the item
             // errors from every batch. With no rows at all it stays Code -1 with an empty Stocks
             // list.
@@ -591,11 +592,11 @@ namespace SellaTix.BLL.Stocks
                    data1.Stocks = all;
                    LogUtils.Info($"消息同步同步库存【结束】.");
 
-                   // Only item errors decide the result; a batch's own Code does not.
-                   if (all.Any())
+                   // Item errors or a non-zero batch Code make the result a failure.
+                   if (all.Any() || !result)
 
                    {
-                       return new PublicResponse() { Code = -1, Message = all.FirstOrDefault()?.Message };
+                       return new PublicResponse() { Code = -1, Message = all.FirstOrDefault()?.Message ?? data1?.Message };
                    }
             }
             return new PublicResponse() { Code = 0 };
