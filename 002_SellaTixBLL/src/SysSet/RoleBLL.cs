@@ -316,8 +316,8 @@ namespace SellaTix.BLL.SysSet
                     result.CustomData = string.Format(result.IsSuccess ? "{0}成功" : "{0}失败，请稍后重试", tip);
                     if (result.IsSuccess)
                     {
-                        // Clears the cached operator permissions of the signed-in user only.
-                        LimitBLL.ClearCacheOper(SessionManager.UserID);//启用角色后，更新角色操作员缓存
+                        // Clears the cached operator permissions of every operator.
+                        LimitBLL.ClearCacheOper(string.Empty);//启用角色后，更新角色操作员缓存
                     }
                 }
                 catch (Exception ex)
@@ -372,7 +372,7 @@ namespace SellaTix.BLL.SysSet
                         // rebuilt from uncommitted rows.
                         if (result.IsSuccess)
                         {
-                            LimitBLL.ClearCacheOper(SessionManager.UserID);
+                            LimitBLL.ClearCacheOper(string.Empty);
                         }
                     }
                     catch (Exception ex)
