@@ -62,9 +62,8 @@ namespace SellaTix.BLL.WMS.AccountSync
             ResultData result = new ResultData();
             WMSAccountGetResponse response = StringHelper.DeserializeJson<WMSAccountGetResponse>(HttpHelper.DoPost(StringHelper.SerializeJson(queryParams), "erp.wms.account.get", LoginHelper.GetCompanyInfo(true)));
             DataTable dtResult = new DataTable();
-            // With ||, a response whose Code is not 0 still reads AccountList.Count, which throws
-            // when the list is null.
-            if (response.Code == 0 || response.AccountList.Count != 0)
+            // A response whose Code is not 0 reads AccountList.Count only when the list is present.
+            if (response.Code == 0 || (response.AccountList != null && response.AccountList.Count != 0))
             {
                 #region 列表处理
                 if (response.AccountList != null && response.AccountList.Count > 0)
