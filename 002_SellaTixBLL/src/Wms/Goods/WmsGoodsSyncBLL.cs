@@ -241,10 +241,10 @@ namespace SellaTix.BLL.WMS.Goods
 					successs.Add(erpId);
 				}
 			}
-			// Dereferenced without ?., so a null response throws here after the error has already
+			// Read with ?., so a null response logs empty values after the error has already
 			// been recorded.
-			LogUtils.InfoFormat("【WMS商品同步*请求*参数】：{0}", itemSync.RequestInfo);
-			LogUtils.InfoFormat("【WMS商品同步&响应&参数】：{0}", itemSync.ResponseInfo);
+			LogUtils.InfoFormat("【WMS商品同步*请求*参数】：{0}", itemSync?.RequestInfo);
+			LogUtils.InfoFormat("【WMS商品同步&响应&参数】：{0}", itemSync?.ResponseInfo);
 
 			return itemSync?.Code != 0;
 		}
