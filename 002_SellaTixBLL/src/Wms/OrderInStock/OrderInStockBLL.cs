@@ -326,6 +326,8 @@ namespace SellaTix.BLL.Wms.OrderInStock
                         }
                         orderStatus.DetailInfo.AddRange(newDetails);
                     }
+                    if (orderStatus.DetailInfo == null)
+                        orderStatus.DetailInfo = new List<OrderDetail>();
                     //合并相同行号的确认明细
                     if (orderStatus.DetailInfo.Any())
                     {
@@ -666,14 +668,21 @@ namespace SellaTix.BLL.Wms.OrderInStock
                     }
                 });
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LogUtils.ErrorFormat("WMS入库单同步错误：{0}", ex.ToString());
+                re.IsSuccess = false;
+                re.CustomData = ex.Message;
+                re.Data = errorList;
             }
             finally
             {
                 // The rows claimed by this call are released whatever the outcome, so a failed
                 // upload can be retried.
-                syncingList.RemoveAll(b => objList.Contains(b));
+                lock (lockOjb)
+                {
+                    syncingList.RemoveAll(b => objList.Contains(b));
+                }
             }
             return re;
         }
@@ -876,12 +885,19 @@ namespace SellaTix.BLL.Wms.OrderInStock
                     }
                 });
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LogUtils.ErrorFormat("WMS销售退货单同步错误：{0}", ex.ToString());
+                re.IsSuccess = false;
+                re.CustomData = ex.Message;
+                re.Data = errorList;
             }
             finally
             {
-                syncingReturnList.RemoveAll(b => objList.Contains(b));
+                lock (lockOjb)
+                {
+                    syncingReturnList.RemoveAll(b => objList.Contains(b));
+                }
             }
             return re;
         }
