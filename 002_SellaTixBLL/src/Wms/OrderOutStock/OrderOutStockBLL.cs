@@ -78,8 +78,8 @@ namespace SellaTix.BLL.Wms.OrderOutStock
             CustomNode[] jxList;
             var re = new ReceiverAnalyzeBLL().AnalyzeReceiver(jxString, out jxList, needReceiver, needMTel, true);
             var receiver = (ReceiverAnalyzeModel)re.Data;
-            var area = receiver?.AreaName.Split('-');
-            if (area.Length < 3)
+            var area = receiver?.AreaName?.Split('-');
+            if (area == null || area.Length < 3)
             {
                 return null;
             }
@@ -312,6 +312,8 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                         DAL.WMSUpdateQFBillDate(orderStatus.ConfirmTime, orderStatus.ErpOrderCode);
                     }
                 }
+                if (orderStatus.DetailInfo == null)
+                    orderStatus.DetailInfo = new List<SellaTix.Model.Response.Wms.OrderDetail>();
                 // Header detail quantities are rewritten from the callback only for HH and HHyk
                 // when OutStockUpdateCount is 1.
                 if (SysConfig.ConfigData.OutStockUpdateCount == 1 && (DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.HHyk))
@@ -867,15 +869,21 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                     }
                 });
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                LogUtils.ErrorFormat("WMS出库单同步错误：{0}", ex.Message);
+                re.IsSuccess = false;
+                re.CustomData = ex.Message;
+                re.Data = errorList;
             }
              finally
             {
                 // The claim is released in finally so that a failed upload does not block the same
                 // orders for good.
-                syncingList.RemoveAll(b => objList.Contains(b));
+                lock (lockOjb)
+                {
+                    syncingList.RemoveAll(b => objList.Contains(b));
+                }
             }
             return re;
         }
@@ -1161,12 +1169,19 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                     }
                 });
             }
-            catch
+            catch (Exception ex)
             {
+                LogUtils.ErrorFormat("WMS发货单同步错误：{0}", ex.Message);
+                re.IsSuccess = false;
+                re.CustomData = ex.Message;
+                re.Data = errorList;
             }
              finally
             {
-                syncingDeliveryList.RemoveAll(b => objList.Contains(b));
+                lock (lockDeliveryOjb)
+                {
+                    syncingDeliveryList.RemoveAll(b => objList.Contains(b));
+                }
             }
             
             return re;
@@ -1421,12 +1436,19 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                     }
                 });
             }
-            catch
+            catch (Exception ex)
             {
+                LogUtils.ErrorFormat("WMS采购退货单同步错误：{0}", ex.Message);
+                re.IsSuccess = false;
+                re.CustomData = ex.Message;
+                re.Data = errorList;
             }
              finally
             {
-                syncingReturnList.RemoveAll(b => objList.Contains(b));
+                lock (lockReturnOjb)
+                {
+                    syncingReturnList.RemoveAll(b => objList.Contains(b));
+                }
             }
            
             return re;
