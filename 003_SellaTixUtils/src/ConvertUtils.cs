@@ -718,7 +718,7 @@ namespace SellaTix.Utils
             }
             // The out slot is filled with a default instance so Invoke can write the parsed result
             // back into objArray[1].
-            object[] objArray = new object[] { ConvertValueToString(val), Activator.CreateInstance(propertyType) };
+            object[] objArray = new object[] { propertyType == typeof(bool) ? ConvertValueToBoolString(val) : ConvertValueToString(val), Activator.CreateInstance(propertyType) };
             bool flag = (bool)p.Invoke(null, objArray);
             if (!flag) return fieldInfo.GetValue(obj);
             return objArray[1];
@@ -753,7 +753,7 @@ namespace SellaTix.Utils
                 parseSuccess = false;
                 return null;
             }
-            object[] objArray = new object[] { ConvertValueToString(val), Activator.CreateInstance(propertyType) };
+            object[] objArray = new object[] { propertyType == typeof(bool) ? ConvertValueToBoolString(val) : ConvertValueToString(val), Activator.CreateInstance(propertyType) };
             bool flag = (bool)p.Invoke(null, objArray);
 
             if (!flag) return propertyInfo.GetValue(obj, null);
@@ -770,10 +770,19 @@ namespace SellaTix.Utils
             if (val is bool)
             {
                 // A bool becomes "1" or "0" before parsing, so true gives 1 for a numeric target;
-                // a bool target would fail to parse "1" and keep its value.
+                // a bool target maps "1" and "0" back to true and false.
                 return val.ToString().ToLower() == "true" ? "1" : "0";
             }
             return val.ToString();
+        }
+
+        /// <summary>
+        /// 将值转换为bool可解析的string类型
+        /// </summary>
+        private static string ConvertValueToBoolString(object val)
+        {
+            string str = ConvertValueToString(val);
+            return str == "1" ? "true" : str == "0" ? "false" : str;
         }
 
         /// <summary>
@@ -863,7 +872,7 @@ namespace SellaTix.Utils
                     {
                         // Any conversion error skips only that property; a null source into a
                         // value-type target fails here and is skipped.
-                        targetProperty.SetValue(tObj, Convert.ChangeType(val, typeSrc), null);
+                        targetProperty.SetValue(tObj, (val == null && Nullable.GetUnderlyingType(typeSrc) != null) ? null : Convert.ChangeType(val, Nullable.GetUnderlyingType(typeSrc) ?? typeSrc), null);
                     }
                 }
                 catch
