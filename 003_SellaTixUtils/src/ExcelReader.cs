@@ -41,7 +41,7 @@ namespace SellaTix.Utils
             if (sheet == null) return new HashObjectList();
 
             IRow headerRow = sheet.GetRow(titleIndex);
-            string[] headerRowTexts = null;
+            string[] headerRowTexts = new string[0];
             if (headerRow != null)
             {
                 headerRowTexts = new string[headerRow.LastCellNum];
