@@ -79,9 +79,9 @@ namespace SellaTix.Utils
                 // Any failure, including a non-success status thrown by GetResponse, yields an
                 // empty array, so callers cannot tell a failed download from an empty file.
                 HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
-                HttpWebResponse response = request.GetResponse() as HttpWebResponse;
-                Stream stream = response.GetResponseStream();
                 byte[] bytes = new byte[1024];
+                using (HttpWebResponse response = request.GetResponse() as HttpWebResponse)
+                using (Stream stream = response.GetResponseStream())
                 using (MemoryStream memoryStream = new MemoryStream())
                 {
                     int count = 0;
