@@ -126,9 +126,9 @@ namespace SellaTix.Utils
                 xmlWriter.Flush();
                 // 没加这句 SaveFileDialog 只能输出部分 XML
                 stream.Seek(0, SeekOrigin.Begin);
-                // StreamReader detects the encoding from any BOM and otherwise reads as UTF-8,
-                // which can differ from dstEncode.
-                using (StreamReader sr = new StreamReader(stream))
+                // StreamReader detects the encoding from any BOM and otherwise reads with the
+                // target encoding.
+                using (StreamReader sr = new StreamReader(stream, setting.Encoding))
                 {
                     return sr.ReadToEnd();
                 }
@@ -138,8 +138,8 @@ namespace SellaTix.Utils
 
         #region 生成令牌
         /// <summary>
-        /// A single shared Random is used by every caller; System.Random is not thread-safe when
-        /// called concurrently.
+        /// A single shared Random is used by every caller; calls lock it because System.Random
+        /// is not thread-safe.
         /// </summary>
         private static Random random = new Random();
         /// <summary>
@@ -149,7 +149,10 @@ namespace SellaTix.Utils
         public static string GetNonCryptoRandomDataAsBase64(int binaryLength)
         {
             Byte[] buf = new Byte[binaryLength];
-            random.NextBytes(buf);
+            lock (random)
+            {
+                random.NextBytes(buf);
+            }
             return System.Convert.ToBase64String(buf);
         }
         #endregion
