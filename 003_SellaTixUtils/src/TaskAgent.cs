@@ -121,9 +121,16 @@ namespace SellaTix.Utils
             System.Runtime.Remoting.Messaging.AsyncResult result = (System.Runtime.Remoting.Messaging.AsyncResult)ar;
             ExecuteHandler handler = (ExecuteHandler)result.AsyncDelegate;
 
-            // EndInvoke rethrows any exception from the handler; if it throws, isFinish is never
-            // set.
-            handler.EndInvoke(ar);
+            // EndInvoke rethrows any exception from the handler; it is recorded as a progress
+            // message and isFinish is still set.
+            try
+            {
+                handler.EndInvoke(ar);
+            }
+            catch (Exception ex)
+            {
+                AppendProgressMsg(ex.Message);
+            }
 
             isFinish = true;
         }
