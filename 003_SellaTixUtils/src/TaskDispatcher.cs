@@ -41,10 +41,11 @@ namespace SellaTix.Utils
             {
                 return true;
             }
+            bool success = true;
             if (taskParams.Length == 1)
             {
-                // A single task runs inline, and its result is ignored.
-                handler(taskParams[0]);
+                // A single task runs inline, and its result is returned.
+                success = handler(taskParams[0]);
             }
             else if (setThreadCount && workerCount == 1)
             {
@@ -52,27 +53,31 @@ namespace SellaTix.Utils
                 for (int i = 0; i < taskParams.Length; i++)
                 {
                     // When running sequentially, the first false result skips the remaining tasks,
-                    // but Execute still returns true.
+                    // and Execute returns false.
                     if (result)
                     {
                         result = handler(taskParams[i]);
                     }
                 }
+                success = result;
             }
             else if (setThreadCount && workerCount > 1)
             {
                 int maxThreadCount = Math.Min(workerCount, taskParams.Length);
-                // Handler results are discarded, and exceptions surface as an AggregateException.
+                // A false handler result makes Execute return false, and exceptions surface as an AggregateException.
                 Parallel.ForEach(taskParams, new ParallelOptions { MaxDegreeOfParallelism = maxThreadCount }, (o) =>
                     {
-                        handler(o);
+                        if (!handler(o))
+                        {
+                            success = false;
+                        }
                     });
             }
             else if (!setThreadCount)
             {
-                taskParams.AsParallel().Select(handler).ToList();
+                success = taskParams.AsParallel().Select(handler).ToList().All(r => r);
             }
-            return true;
+            return success;
         }
     }
 }
