@@ -183,7 +183,7 @@ namespace SellaTix.Tests
         public void OrderBillNoGetForwardsToTheGateway()
         {
             var answer = Bound(() => Erp("plugin.erp.order.billno.get", "", postParam: "{\"Count\":1}"));
-            Assert.Equal(-1, (int)answer["code"]);
+            Assert.Equal(-1008, (int)answer["code"]);
             Assert.Equal(0, (int)answer["Total"]);
         }
 

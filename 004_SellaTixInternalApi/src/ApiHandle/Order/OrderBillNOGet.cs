@@ -58,8 +58,8 @@ namespace SellaTix.InternalApi.ApiHandle.Order
                 //读取反馈信息   
                 using (HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse())
                 {
-                    // The reply is read but not used; the same empty response object is returned
-                    // whether the call succeeds or fails.
+                    // The reply is read but not used; an empty response object is returned
+                    // on success, and failures are logged and answered with code -1008.
                     StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream(), System.Text.Encoding.UTF8);
                     var ret = streamReader.ReadToEnd();
 
@@ -69,8 +69,8 @@ namespace SellaTix.InternalApi.ApiHandle.Order
             }
             catch (Exception e)
             {
-
-                return new OrderBillNOGetResponse();
+                LogUtils.ErrorFormat("生成出库单据编号接口发生错误。提示信息：{0}，详细错误信息：{1}", e.Message, e.ToString());
+                return new OrderBillNOGetResponse { Code = -1008, Message = "程序内部错误。原因：" + e.Message };
             }
         }
 
