@@ -119,7 +119,7 @@ namespace SellaTix.DAL.Base.BType
                 // is built. Two ids give "@BtypeCode1,@BtypeCode2".
                 tmpNos.AppendFormat(string.Format("@BtypeCode{0},", i));
             }
-            strWhere += string.Format(" AND btypeid IN (" + tmpNos.ToString().TrimEnd(',') + ") ");
+            strWhere += i == 0 ? " AND 1=0 " : string.Format(" AND btypeid IN (" + tmpNos.ToString().TrimEnd(',') + ") ");
 
             return Db.ExecuteSQL(string.Format(sql, strWhere));
         }
