@@ -170,7 +170,12 @@ namespace SellaTix.DAL.Base.Emp
                 }
             }
 
-            // If every ID is blank, the IN list is empty.
+            // If every ID is blank, there is nothing to update.
+            if (ids.Count == 0)
+            {
+                return 0;
+            }
+
             Db.AddParameter("@upFlag", upFlag);
             // Writes WdSyncFlag, the column GetList returns as UpFlag.
             string strSQL = string.Format("UPDATE dbo.employee SET WdSyncFlag=@upFlag WHERE Eid IN({0})", string.Join(",", ids));
