@@ -476,10 +476,9 @@ namespace SellaTix.DAL.Base.Goods
             b.barcode
             from PtypeSize as a 
             left join Size as b on a.sizeid = b.sizeid
-            LEFT JOIN Plu_WMSGoods WG ON WG.GoodsERPID=CAST(p.Rec AS VARCHAR) AND WG.WMSAccountID = @WMSAccountID
             left join ptype as c on a.ptypeid = c.typeid
-            where c.rec in({0})
-            order by a.ptypeid 
+            LEFT JOIN Plu_WMSGoods WG ON WG.GoodsERPID=CAST(c.Rec AS VARCHAR) AND WG.WMSAccountID = @WMSAccountID
+            where c.rec in({0}) {1}
             union all
             select
             c.rec,
@@ -490,15 +489,17 @@ namespace SellaTix.DAL.Base.Goods
             from PtypeColor as a 
             left join color as b on a.colorid = b.colorid
             left join ptype as c on a.ptypeid = c.typeid
-            where c.rec in({0})
-            order by a.ptypeid";
+            LEFT JOIN Plu_WMSGoods WG ON WG.GoodsERPID=CAST(c.Rec AS VARCHAR) AND WG.WMSAccountID = @WMSAccountID
+            where c.rec in({0}) {1}
+            order by ptypeid";
+            string UpWhere = string.Empty;
             if (queryParams.UpFlag == 0)
             {
-                SQL += " AND (WG.UPFLAG=@flag OR WG.UPFLAG IS NULL) ";
+                UpWhere = " AND (WG.UPFLAG=@flag OR WG.UPFLAG IS NULL) ";
             }
             else
             {
-                SQL += " AND WG.UPFLAG=@flag ";
+                UpWhere = " AND WG.UPFLAG=@flag ";
             }
 
             Db.AddParameter("@flag", queryParams.UpFlag);
@@ -512,7 +513,7 @@ namespace SellaTix.DAL.Base.Goods
                 Db.AddParameter("@ptypeid" + i, PTypeID);
             }
             Db.AddParameter("@WMSAccountID", queryParams.WMSAccountID);
-            return Db.ExecuteSQL(string.Format(SQL, string.Join(",", ptypeIDParmList)));
+            return Db.ExecuteSQL(string.Format(SQL, string.Join(",", ptypeIDParmList), UpWhere));
         }
 
         public virtual DataTable QueryGoods(Model.Base.Goods.GoodsSyncModel queryParams)
@@ -536,7 +537,11 @@ namespace SellaTix.DAL.Base.Goods
                             ) pr ON pr.Ptypeid=p.TypeID WHERE p.Rec IN ({0}) " + (Utils.DefaultSetting.Product == Model.Enumeration.ERPProduct.ValviLixNetPro ? "AND ifaudit=1" : "") + " ";
             if (queryParams.UpFlag > -1)
             {
-                if (queryParams.UpFlag == 0)
+                if (!queryParams.IsWMS)
+                {
+                    SQL += " AND p.UpFlag=@flag ";
+                }
+                else if (queryParams.UpFlag == 0)
                 {
                     SQL += " AND (WG.UPFLAG=@flag OR WG.UPFLAG IS NULL) ";
                 }
@@ -571,8 +576,9 @@ namespace SellaTix.DAL.Base.Goods
         {
 
             List<Model.WMS.Goods.WMSGoodsInfo> goodslist = new List<Model.WMS.Goods.WMSGoodsInfo>();
-            // The flag, the account and BarTypeId are written back onto the caller's queryParams
-            // object, so the caller sees these changes after this method returns.
+            // The flag, the account, the warehouse switch and BarTypeId are written back onto the
+            // caller's queryParams object, so the caller sees these changes after this method returns.
+            queryParams.IsWMS = true;
             queryParams.UpFlag = flag;
             queryParams.WMSAccountID = accountId;
             DataTable GoodsData = QueryGoods(queryParams);//查询商品档案
