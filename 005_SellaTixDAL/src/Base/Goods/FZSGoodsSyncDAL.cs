@@ -233,6 +233,7 @@ namespace SellaTix.DAL.Base.Goods
                 sql += " left join ptype as c on a.ptypeid = c.typeid";
                 sql += " where " + (queryParams.IsTypeId ? "c.typeid" : "c.rec")+ " in ({0})";
                 sql += " and a.bartypeid = @barTypeId";
+                Db.AddParameter("@barTypeId", queryParams.BarTypeId);
             }
             
             string[] goodnos = queryParams.PTypeID.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
@@ -292,7 +293,6 @@ namespace SellaTix.DAL.Base.Goods
             left join Size as b on a.sizeid = b.sizeid
             left join ptype as c on a.ptypeid = c.typeid
             where  " + (queryParams.IsTypeId ? "c.typeid" : "c.rec") + @" in({0})
-            order by a.ptypeid 
             union all
             select
             c.rec,
@@ -306,12 +306,11 @@ namespace SellaTix.DAL.Base.Goods
             where  " + (queryParams.IsTypeId ? "c.typeid" : "c.rec") + @" in({0})
             order by a.ptypeid";
 
-            // The SQL text here ends with an ORDER BY and no alias p, while the parameter @flag is
-            // added in both the branch and after it.
+            // The sync state filter goes into both WHERE clauses, before the ORDER BY, while the
+            // parameter @flag is added after the branch.
             if (queryParams.UpFlag > -1)
             {
-                sql += " AND p.UpFlag=@flag ";
-                Db.AddParameter("@flag", queryParams.UpFlag);
+                sql = sql.Replace(" in({0})", " in({0}) AND c.UpFlag=@flag ");
             }
             Db.AddParameter("@flag", queryParams.UpFlag);
 
