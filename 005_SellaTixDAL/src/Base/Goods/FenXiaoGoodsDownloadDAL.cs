@@ -98,11 +98,11 @@ namespace SellaTix.DAL.Base.Goods
                         drFreeItems["BarCode"] = item.GetValue<string>("BarCode", string.Empty);
                         drFreeItems["Weight"] = 0;
                         drFreeItems["Size"] = 0;
-                        drFreeItems["Price"] = item.GetValue<int>("Price", 0);
-                        drFreeItems["Price2"] = item.GetValue<int>("Price2", 0);
-                        drFreeItems["Price3"] = item.GetValue<int>("Price3", 0);
-                        drFreeItems["Price4"] = item.GetValue<int>("Price4", 0);
-                        drFreeItems["Price5"] = item.GetValue<int>("Price5", 0);
+                        drFreeItems["Price"] = item.GetValue<decimal>("Price", 0m);
+                        drFreeItems["Price2"] = item.GetValue<decimal>("Price2", 0m);
+                        drFreeItems["Price3"] = item.GetValue<decimal>("Price3", 0m);
+                        drFreeItems["Price4"] = item.GetValue<decimal>("Price4", 0m);
+                        drFreeItems["Price5"] = item.GetValue<decimal>("Price5", 0m);
                         dt_FreeItems.Rows.Add(drFreeItems);
 
 
