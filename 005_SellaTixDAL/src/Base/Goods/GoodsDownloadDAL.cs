@@ -217,22 +217,27 @@ namespace SellaTix.DAL.Base.Goods
                     DECLARE @str  VARCHAR(MAX)=@ptypeidList;
                     DECLARE @temp VARCHAR(50);
                     DECLARE @num INT = 0  ;
+                    DECLARE @seq INT = 0  ;
                     DECLARE @UpdateTag INT;
                     DECLARE @dbname VARCHAR(30);
                     WHILE @num<{pars.Count}
                     BEGIN 
-	                IF @parId='00000'
-			        	SELECT @index=dbo.PadLeft(CONVERT(VARCHAR,((soncount)+@num+1)),'0',5) FROM ptype WHERE ptypeid=@parId 
-                    ELSE 
-			        	SELECT @index=@parId+dbo.PadLeft(CONVERT(VARCHAR,((soncount)+@num+1)),'0',5) FROM ptype WHERE ptypeid=@parId 
                     IF(CHARINDEX(',',@str)>0)
 	                    SET @temp=LEFT(@str,CHARINDEX(',',@str)-1)
                     ELSE 
 	                    SET @temp=@str
                     SET @str=STUFF(@str,1,CHARINDEX(',',@str),'')
+                    IF NOT EXISTS(SELECT 1 FROM dbo.ptype WHERE Qqdid=@temp) AND @temp IN ({{0}}) AND NOT EXISTS(SELECT 1 FROM @ptypeTemp WHERE qqdid=@temp)
+                    BEGIN
+	                IF @parId='00000'
+			        	SELECT @index=dbo.PadLeft(CONVERT(VARCHAR,((soncount)+@seq+1)),'0',5) FROM ptype WHERE ptypeid=@parId 
+                    ELSE 
+			        	SELECT @index=@parId+dbo.PadLeft(CONVERT(VARCHAR,((soncount)+@seq+1)),'0',5) FROM ptype WHERE ptypeid=@parId 
                     SET @dbname='Ptype'
                     EXEC dbo.P_hh_XW_BaseUpdateTag @BaseType = @dbname, @UpdateTag = @UpdateTag OUTPUT
                     INSERT INTO @ptypeTemp(ptypeid,qqdid,updatetag) VALUES (@index,@temp,@UpdateTag)
+                    SET @seq = @seq + 1 ;
+                    END
                     SET @num = @num + 1 ;
                     END
 
@@ -311,8 +316,8 @@ namespace SellaTix.DAL.Base.Goods
                     // walks every id in @ptypeidList.
                     pars = GetParams(string.Join(",", temps.Select(a => a.PTypeID)), parId);
                     // @ptypeidList carries the whole comma-separated input, not just this batch.
-                    // The SQL loop peels one id per pass and assigns each a new local ptypeid
-                    // built from the parent's soncount plus the loop index.
+                    // The SQL loop peels one id per pass and assigns each new id of this batch a
+                    // local ptypeid built from the parent's soncount plus a running count.
                     Db.AddParameter("@ptypeidList", ptypeid);
                     // Only {0} is substituted by string.Format. Every doubled brace in the
                     // interpolated SQL above reaches this call as a single {0}, so the id list is
