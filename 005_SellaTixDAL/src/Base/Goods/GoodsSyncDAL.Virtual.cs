@@ -311,7 +311,7 @@ namespace SellaTix.DAL.Base.Goods
             // when ExecuteSQL runs.
             string whereStr = DoWhere(queryParams, isWms);
             string sql = @"DECLARE @type INT
-                           SELECT @type=SubValue FROM dbo.sysdata WHERE SubName='TRADEVERSION'
+                           SELECT @type=SubValue FROM dbo.sysdata WHERE SubName='TRADEVERSION';
                            WITH pdata AS(
                            SELECT p.ptypeid, 0 AS Mult,p.isStop,p.UpFlag,p.pfullname,p.UsefulLifeDay,p.pname,p.pusercode,p.Standard,p.Type,p.Area,p.pcomment,ISNULL(up1.Unit1,'') as BaseUnit,p.Ptypetype,ISNULL(up.preprice4,0) saleprice,ISNULL(up.preprice1,0) preprice1,ISNULL(up.preprice2,0) preprice2,ISNULL(up.preprice3,0) preprice3,ISNULL(up.barcode,'') barcode,ISNULL(p.qqdid,'') qqdid,p.pnamepy,
                            ISNULL((SELECT up2.URate FROM xw_PtypeUnit up2 WHERE up2.ptypeID=p.ptypeid AND up2.ordid = 1),0) AS FuZhuUnitQty,ISNULL(pp.ppfullname,'') ppfullname,ISNULL(pp.ppusercode,'') ppusercode,ISNULL(pp.pptypeid,'') pptypeid
@@ -469,7 +469,7 @@ namespace SellaTix.DAL.Base.Goods
                            WHERE (up.ptypeID IS NULL OR p.ptypeid=up.ptypeID) AND p.psonnum = 0 AND p.deleted = 0 AND (up.ucode IS NULL OR up.ucode = 0) AND p.pusercode <> '' 
                            ) 
                            SELECT p.*
-                           FROM pdata p WHERE p.Ptypeid IN ({0}) ";
+                           FROM pdata p WHERE p.ErpID IN ({0}) ";
             List<string> paramKeyList = new List<string>();
             // An empty list produces "IN ()", which SQL Server rejects.
             for (int i = 0; i < erpId.Count; i++)
