@@ -70,15 +70,15 @@ namespace SellaTix.DAL.Base.Goods
                     sku = new SkuInfo()
                     {
                         ERPID = dr["Rec"].ToString(),
-                        SkuCode = drSku["nUnit"].ToString(),
-                        SkuName = drSku["UnitName"].ToString(),
+                        SkuCode = drSku?["nUnit"].ToString(),
+                        SkuName = drSku?["UnitName"].ToString(),
                         Price1 = Convert.ToSingle(dr["saleprice"].ToString()),
                         Price2 = Convert.ToSingle(dr["preprice1"].ToString()),
                         Price3 = Convert.ToSingle(dr["preprice2"].ToString()),
                         Price4 = Convert.ToSingle(dr["preprice3"].ToString()),
                         Price5 = Convert.ToSingle(dr["preprice4"].ToString()),
                         Remark = string.Empty,
-                        BarCode = drSku["BarCode"].ToString(),
+                        BarCode = drSku?["BarCode"].ToString(),
                         Weight = 0,
                         Size = 0,
                     };
@@ -88,10 +88,10 @@ namespace SellaTix.DAL.Base.Goods
                     sku = new SkuInfo()
                     {
                         ERPID = dr["Rec"].ToString(),
-                        SkuCode = drSku["nUnit"].ToString(),
-                        SkuName = drSku["UnitName"].ToString(),
+                        SkuCode = drSku?["nUnit"].ToString(),
+                        SkuName = drSku?["UnitName"].ToString(),
                         Remark = string.Empty,
-                        BarCode = drSku["BarCode"].ToString(),
+                        BarCode = drSku?["BarCode"].ToString(),
                         Weight = 0,
                         Size = 0,
                     };
@@ -177,7 +177,7 @@ namespace SellaTix.DAL.Base.Goods
         public override DataTable GetGoodsUnit(string ptypeid)
         {
             // Unnamed unit slots are skipped, but the base unit is kept even if its name is empty.
-            string sql = @" SELECT PtypeId,nUnit,UnitName,UnitRate,BarCode,TradePrice1,TradePrice2,TradePrice3,TradePrice4,TradePrice5 FROM T_Jxc_PtypeUnit WHERE PtypeId = @ptypeid AND (UnitName <> '' OR nUnit = 1 )";
+            string sql = @" SELECT PtypeId,nUnit,UnitName,ISNULL(UnitRate,0) UnitRate,BarCode,ISNULL(TradePrice1,0) TradePrice1,ISNULL(TradePrice2,0) TradePrice2,ISNULL(TradePrice3,0) TradePrice3,ISNULL(TradePrice4,0) TradePrice4,ISNULL(TradePrice5,0) TradePrice5 FROM T_Jxc_PtypeUnit WHERE PtypeId = @ptypeid AND (UnitName <> '' OR nUnit = 1 )";
             Db.AddParameter("@ptypeid", ptypeid);
             return Db.ExecuteSQL(sql);
         }
