@@ -51,28 +51,23 @@ namespace SellaTix.DAL.Base.Operator
             // 单据查询条件
             if (!string.IsNullOrEmpty(query.TCSearchStr))
             {
-                // These three free-text filters refer to alias b, but GetList defines only a, c
-                // and e, so using them depends on that query supplying a b.
-                conditions.Add(" (b.FullName LIKE @OperatorCode OR b.UserCode LIKE @OperatorCode) AND (a.FullName LIKE @OperatorCode OR a.UserCode LIKE @OperatorCode) ");
-                // TCSearchStr, SearchStr, ExactSearchStr and the OperatorCode search all share the
-                // name @OperatorCode.
-                Db.AddParameter("@OperatorCode", string.Format("%{0}%", query.TCSearchStr));
+                // These three free-text filters match the name and code on the login row (alias a).
+                conditions.Add(" (a.FullName LIKE @TCSearchStr OR a.UserCode LIKE @TCSearchStr) ");
+                Db.AddParameter("@TCSearchStr", string.Format("%{0}%", query.TCSearchStr));
             }
             if (!string.IsNullOrEmpty(query.SearchStr))
             {
-                conditions.Add(" (b.FullName LIKE @OperatorCode OR b.UserCode LIKE @OperatorCode) AND (a.FullName LIKE @OperatorCode OR a.UserCode LIKE @OperatorCode) ");
-                Db.AddParameter("@OperatorCode", string.Format("%{0}%", query.SearchStr));
+                conditions.Add(" (a.FullName LIKE @SearchStr OR a.UserCode LIKE @SearchStr) ");
+                Db.AddParameter("@SearchStr", string.Format("%{0}%", query.SearchStr));
             }
             if (!string.IsNullOrEmpty(query.ExactSearchStr))
             {
-                conditions.Add(" (b.FullName LIKE @OperatorCode OR b.UserCode LIKE @OperatorCode) AND (a.FullName LIKE @OperatorCode OR a.UserCode LIKE @OperatorCode) ");
-                Db.AddParameter("@OperatorCode", string.Format("%{0}%", query.ExactSearchStr));
+                conditions.Add(" (a.FullName LIKE @ExactSearchStr OR a.UserCode LIKE @ExactSearchStr) ");
+                Db.AddParameter("@ExactSearchStr", string.Format("%{0}%", query.ExactSearchStr));
             }
             // 查询条件
             if (query.SearchField == Model.Enumeration.OperatorSyncQueryColumns.OperatorCode && !string.IsNullOrWhiteSpace(query.SearchText))
             {
-                // This filters on a.UserCode even when GetList reads the displayed code from the
-                // employee table.
                 conditions.Add("a.UserCode LIKE @OperatorCode");
                 Db.AddParameter("@OperatorCode", string.Format("%{0}%", query.SearchText));
             }
@@ -125,11 +120,12 @@ namespace SellaTix.DAL.Base.Operator
             bool existsUserCode = Db.ExecuteIntSQL("IF EXISTS (SELECT a.name FROM sys.columns a INNER JOIN sys.objects b ON a.object_id=b.object_id WHERE b.name='T_GBL_LoginUser' AND a.name='UserCode') SELECT 1 ELSE SELECT 0") == 1;
 
             // This must run before ExecuteSQL, because it registers the parameters the filter text
-            // uses.
+            // uses. Without a UserCode column on the login row, the code filters test the employee's.
             string whereClase = BuildWhere(queryParams);
+            if (!existsUserCode) whereClase = whereClase.Replace("a.UserCode", "e.UserCode");
 
-            // The WHERE still tests a.UserCode in both schema cases. RowCount is the unfiltered
-            // table total.
+            // The WHERE tests UserCode on the same row the code is read from. RowCount is the
+            // unfiltered table total.
             string sql = string.Format(@";
                         WITH Result AS (SELECT * FROM ( SELECT COUNT(1) AS [RowCount] FROM dbo.T_GBL_LoginUser ) A
                             CROSS JOIN (SELECT ROW_NUMBER() OVER (ORDER BY a.Rec) AS [ROWID],
@@ -148,10 +144,10 @@ namespace SellaTix.DAL.Base.Operator
                                             0 AS IsStop
                                         FROM    dbo.T_GBL_LoginUser a
                                             LEFT JOIN dbo.Department c ON a.DtypeId=c.typeid
-                                            " + (existsUserCode ? string.Empty : "INNER JOIN dbo.Employee AS e ON e.typeTd=a.etypeid") + @"
+                                            " + (existsUserCode ? string.Empty : "INNER JOIN dbo.Employee AS e ON e.typeid=a.etypeid") + @"
                                         WHERE   a.etypeid <> '00000' 
                                                 AND a.etypeid<>'00001' 
-                                                AND a.UserCode <> '' 
+                                                AND " + (existsUserCode ? "a" : "e") + @".UserCode <> '' 
                                                 " + whereClase + @"
                                         ) B
                                         --WHERE B.ROWID>(@PageNo-1)*@PageSize
