@@ -149,8 +149,8 @@ namespace SellaTix.DAL.Base.Whs
             {
                 // In TRADEVERSION 4 mode, quantity and position are taken in this order: location
                 // plus storage-position detail, then location only (position NULL), then storage
-                // position only, then the plain goods row. Because pt.deleted = 0 is in the WHERE
-                // clause, the LEFT JOIN to sltype behaves like an inner join. In the other mode
+                // position only, then the plain goods row. The pt.deleted = 0 test in the WHERE
+                // clause applies only to rows that have a storage position. In the other mode
                 // the query has two halves. The first covers warehouse/position pairs with a
                 // non-empty sltypeid and reads GoodsStocksSL. The second covers warehouses with no
                 // position and reads GoodsStocks, using '' as sltypeid so that the equality join
@@ -178,7 +178,7 @@ namespace SellaTix.DAL.Base.Whs
                                 LEFT JOIN sltype pt ON gssl.Sltypeid = pt.sltypeid
                                 LEFT JOIN sltype ptkw ON gdkdsl.SLtypeid = ptkw.sltypeid
                                 LEFT JOIN kwtype kw ON gskd.Kwtypeid = kw.kwtypeid 
-	                                WHERE s.kusercode = @WhsCode AND p.UpFlag = 1 AND pt.deleted = 0 AND p.soncount = 0 
+	                                WHERE s.kusercode = @WhsCode AND p.UpFlag = 1 AND (gssl.SLtypeid IS NULL OR pt.deleted = 0) AND p.soncount = 0 
                              ELSE
                              BEGIN
 	                            SELECT 0 AS Mult,GoodsErpID,ktypeid,GoodsName,GoodsCode,SUM(isnull(Qty,0))AS Qty,Sku_ErpID,Position_ErpID,WhsPtName FROM(
@@ -345,8 +345,8 @@ namespace SellaTix.DAL.Base.Whs
                             INNER JOIN Stock k ON inout.KTypeID=k.TypeID 
                             LEFT JOIN CargoType pt ON inout.CargoID = pt.CargoID 
                             WHERE p.isservice=0	and p.iscombinationproduct = 0 AND p.WdSyncFlag=1 AND k.WdSyncFlag=1 '+@WhereSql+' 
-                             AND NOT EXISTS(SELECT 1 FROM data WHERE data.PTypeid=PTypeid AND data.KtypeID=KtypeID AND data.CargoID=CargoID
-	                            AND data.ItemID=ItemID AND data.IsCombined=IsCombined)'+@InoutWhereSql+'
+                             AND NOT EXISTS(SELECT 1 FROM data WHERE data.PTypeid=inout.PTypeid AND data.KtypeID=inout.KtypeID AND data.CargoID=inout.CargoID
+	                            AND data.ItemID=inout.ItemID AND data.IsCombined=inout.IsCombined)'+@InoutWhereSql+'
                             GROUP BY PID,k.Kid,p.FullName,baseUnitId,ItemID,inout.IsCombined,Kid,inout.CargoID,crv.FullName,p.UserCode,pt.FullName
                             '
                             EXEC sp_executesql @Sql, N'@WhsCode NVARCHAR(MAX)', @WhsCode 
@@ -610,9 +610,9 @@ namespace SellaTix.DAL.Base.Whs
             {
                 return true;
             }
-                // Only 标准版 and 一体版 reach this point with a row loaded. Any value other than "1"
+                // Only 标准版 and 一体版 reach this point. A missing row or any value other than "1"
                 // counts as disabled.
-                if (hashObject["Value"].ToString() == "1")
+                if (hashObject != null && hashObject["Value"].ToString() == "1")
             {
                 value = true;
             }
