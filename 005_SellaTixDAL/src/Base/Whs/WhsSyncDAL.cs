@@ -618,7 +618,7 @@ namespace SellaTix.DAL.Base.Whs
 		                        --    INNER JOIN dbo.Stock s ON s.ktypeid = gs.KtypeId  
                                 --Where gs.ktypeid <> '00000' {0} 
                                -- GROUP BY s.ktypeid,gs.ptypeid,gs.PtypeId+'_0_' 
-                                       SELECT GoodsErpID + WhsErpID + Sku_ErpID AS StockID FROM(
+                                       SELECT WhsErpID + GoodsErpID + Sku_ErpID AS StockID FROM(
                                     SELECT
                                     CASE WHEN kw.Kwtypeid IS NULL THEN Whs.ktypeid ELSE WhsKw.ktypeid END AS WhsErpID,
                                     CASE WHEN ( CASE WHEN kw.Kwtypeid IS NULL THEN Stocks.Qty ELSE kw.Qty END) IS NULL THEN 0 ELSE (CASE WHEN kw.Kwtypeid IS NULL THEN Stocks.Qty ELSE kw.Qty END) END AS Qty,
@@ -861,7 +861,7 @@ namespace SellaTix.DAL.Base.Whs
                                 LEFT JOIN sltype pt ON gssl.Sltypeid = pt.sltypeid
                                 LEFT JOIN sltype ptkw ON gdkdsl.SLtypeid = ptkw.sltypeid
                                 Where gs.ktypeid <> '00000' 
-                                ) T WHERE WhsErpID + GoodsErpID + Sku_ErpID {0}
+                                ) T WHERE WhsErpID + GoodsErpID + Sku_ErpID + ISNULL(Position_ErpID,'') {0}
                              ELSE
                              BEGIN
                                 SELECT top 100 * FROM (
@@ -1260,7 +1260,7 @@ namespace SellaTix.DAL.Base.Whs
 						            '' AS Position_ErpID,0 AS Qty FROM dbo.T_GoodsStocksGlide gs 
 						            LEFT JOIN GoodsStocksKwDetail gskd ON gskd.GOODSORDERID = gs.GOODSORDERID
 						            INNER JOIN dbo.Stock Whs ON Whs.ktypeid = gs.KtypeId 
-						            Where gs.ktypeid <> '00000' AND gs.Qty = 0 and gs.ptypeid not in 
+						            Where gs.ktypeid <> '00000' AND gs.Qty = 0 {0} and gs.ptypeid not in 
 									( 
 										SELECT gs.ptypeid  FROM dbo.GoodsStocks gs 
 	                                        LEFT JOIN GoodsStocksKwDetail gskd ON gskd.GOODSORDERID = gs.GOODSORDERID
@@ -1452,8 +1452,8 @@ namespace SellaTix.DAL.Base.Whs
                                 INNER JOIN PType p ON inout.PTypeID=p.TypeID
                                 INNER JOIN Stock k ON inout.KTypeID=k.TypeID
                                 WHERE p.isservice=0	and p.iscombinationproduct = 0 AND p.WdSyncFlag=1 AND k.WdSyncFlag=1'+@WhereSql+'
-                                 AND NOT EXISTS(SELECT 1 FROM data WHERE data.PTypeid=PTypeid AND data.KtypeID=KtypeID AND data.CargoID=CargoID
-	                                AND data.ItemID=ItemID AND data.IsCombined=IsCombined)'+@InoutWhereSql+'
+                                 AND NOT EXISTS(SELECT 1 FROM data WHERE data.PTypeid=inout.PTypeid AND data.KtypeID=inout.KtypeID AND data.CargoID=inout.CargoID
+	                                AND data.ItemID=inout.ItemID AND data.IsCombined=inout.IsCombined)'+@InoutWhereSql+'
                                 GROUP BY PID,baseUnitId,ItemID,IsCombined,Kid,CargoID
                                 '
                                 EXEC(@sql)
@@ -1960,14 +1960,14 @@ GROUP BY a.PRec ,a.KRec,a.PRec,a.GRec,c.SN ) sn
             #region 查询条件
             string whereSql = this.DoWhere(queryParams);
 
-            // WG is joined for the given accountId only, and rows are kept when WG.UPFLAG equals
-            // @flag or no WG row exists. Unlike QueryListData, this reads UpFlag from Stock
+            // WG is joined for the given accountId only and, when an upload flag is given, rows are
+            // kept when WG.UPFLAG equals @flag or no WG row exists. Unlike QueryListData, this reads UpFlag from Stock
             // itself.
             string sql = "WITH kdata AS(\r\n" +
                             "                            SELECT 0 AS Mult,s.isStop,s.UpFlag,s.ktypeid,s.kfullname,s.kname,s.kusercode,kcomment,s.knamepy\r\n" +
                             "                            FROM Stock s  \r\n" +
                             "                           " + string.Format("LEFT JOIN Plu_WMSWhsInfo WG ON CAST(s.ktypeid AS VARCHAR) = WG.WhsERPID AND WG.WMSAccountID={0}", accountId) + @"
-                           WHERE s.ksonnum = 0 AND s.deleted = 0 AND s.kusercode <> ''  AND (WG.UPFLAG=@flag OR WG.UPFLAG IS NULL)  " + whereSql + @"
+                           WHERE s.ksonnum = 0 AND s.deleted = 0 AND s.kusercode <> '' " + (queryParams.UpFlag > -1 ? " AND (WG.UPFLAG=@flag OR WG.UPFLAG IS NULL)  " : " ") + whereSql + @"
                            ) 
                            SELECT k.* FROM kdata k  ";
             #endregion
