@@ -273,9 +273,9 @@ namespace SellaTix.DAL
             // INSERTED values are captured through OUTPUT into a temp table with its own identity
             // column. Ordering by that column returns the new keys in the order the rows were
             // written. The key column is declared BIGINT, so the primary key must fit in BIGINT.
-            string sql = string.Format(@"CREATE TABLE #temptable(ID INT IDENTITY(1,1),{0} BIGINT) 
+            string sql = string.Format(@"CREATE TABLE #temptable(TempRowNo INT IDENTITY(1,1),{0} BIGINT) 
                                         INSERT INTO {1}({2}) OUTPUT INSERTED.{0} INTO #temptable  VALUES {3} 
-                                        SELECT * FROM #temptable ORDER BY id  DROP TABLE #temptable", primaryKey, tableName, sbPro.ToString().TrimEnd(','), sbValue.ToString().TrimEnd(','));
+                                        SELECT * FROM #temptable ORDER BY TempRowNo  DROP TABLE #temptable", primaryKey, tableName, sbPro.ToString().TrimEnd(','), sbValue.ToString().TrimEnd(','));
            return dal.Db.ExecuteSQL(sql);
             
         }
