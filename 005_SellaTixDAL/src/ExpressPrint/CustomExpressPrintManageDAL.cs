@@ -220,7 +220,7 @@ namespace SellaTix.DAL.ExpressPrint
 
                 if (string.IsNullOrEmpty(printData.LogistBillCode))
                 {
-                    DBUtils.Delete<ExpressPackage>(this, "Plu_FreePrintPackage", new ExpressPackage() { ExpressID = printData.BillNO }, "ExpressID");
+                    DBUtils.Delete<ExpressPackage>(this, "Plu_FreePrintPackage", new ExpressPackage() { ExpressID = billNO }, "ExpressID");
                 }
 
 
@@ -235,8 +235,8 @@ namespace SellaTix.DAL.ExpressPrint
         /// <param name="buyerInfo"></param>
         public void SaveBuyInfo(BuyerSaveModel buyerInfo, string operatorID)
         {
-            // Exceptions are caught and not rethrown, so the caller gets no signal when the update
-            // or the log insert fails.
+            // Exceptions are rethrown, so the caller learns when the update or the log insert
+            // fails.
             try
             {
                 string sql = @" UPDATE Plu_FreePrintBill SET AreaID = @AreaID,Province = @Province,City = @City,District = @District,
@@ -264,7 +264,7 @@ namespace SellaTix.DAL.ExpressPrint
             }
             catch (Exception)
             {
-
+                throw;
             }
 
         }
@@ -277,7 +277,7 @@ namespace SellaTix.DAL.ExpressPrint
         /// <param name="remarkInfo"></param>
         public void SaveRemark(RemarkSaveModel remarkInfo, string operatorID)
         {
-            // Exceptions are caught and not rethrown, as in SaveBuyInfo.
+            // Exceptions are rethrown, as in SaveBuyInfo.
             try
             {
                 string sql = @" UPDATE Plu_FreePrintBill SET Remark = @Remark,Remark2 = @Remark2 
@@ -294,8 +294,7 @@ namespace SellaTix.DAL.ExpressPrint
             }
             catch (Exception)
             {
-
-
+                throw;
             }
 
         }
@@ -394,11 +393,11 @@ namespace SellaTix.DAL.ExpressPrint
             StringBuilder strList = new StringBuilder("INSERT INTO @BillNOList VALUES");
             foreach (long billNo in billNos)
             {
-                // queryParam is dereferenced without a null check, despite its default, so callers
-                // must pass it. PackageCount 0 adds each bill once. A count of N adds it N times,
+                // A null queryParam counts as PackageCount 0. PackageCount 0 adds each bill once.
+                // A count of N adds it N times,
                 // so the join returns N rows per bill: bills 5 and 6 with PackageCount 2 give four
                 // rows.
-                if (queryParam.PackageCount == 0)
+                if (queryParam == null || queryParam.PackageCount == 0)
                 {
                     strList.AppendFormat("({0}),", billNo);
                 }
@@ -440,7 +439,7 @@ namespace SellaTix.DAL.ExpressPrint
             string temp = string.Empty;
             // Each tracking code gets its own numbered parameter: @LogisticsCode0,
             // @LogisticsCode1, and so on. No code text is placed in the SQL itself.
-            if (queryParam.logisticsCode != null && queryParam.logisticsCode.Count > 0)
+            if (queryParam != null && queryParam.logisticsCode != null && queryParam.logisticsCode.Count > 0)
             {
                 int codeIndex = 0;
                 foreach (string item in queryParam.logisticsCode)
@@ -456,8 +455,8 @@ namespace SellaTix.DAL.ExpressPrint
             // one row per match. Otherwise the left join pairs each bill with the package that
             // carries its main code, if there is one. The isGetData path needs at least one code,
             // or the IN list is empty.
-            string condition = queryParam.isGetData ? " and Pack.PackAgeCode in ( " + temp + " ) " : string.Empty;
-            string str = queryParam.isGetData ? " Inner Join Plu_FreePrintPackage Pack on express.billno=Pack.billno" : " Left Join Plu_FreePrintPackage Pack on express.billno=Pack.billno and express.LogistBillCode=Pack.PackAgeCode";
+            string condition = queryParam != null && queryParam.isGetData ? " and Pack.PackAgeCode in ( " + temp + " ) " : string.Empty;
+            string str = queryParam != null && queryParam.isGetData ? " Inner Join Plu_FreePrintPackage Pack on express.billno=Pack.billno" : " Left Join Plu_FreePrintPackage Pack on express.billno=Pack.billno and express.LogistBillCode=Pack.PackAgeCode";
             sql += str + condition;
 
             DataTable dt = new DataTable();
@@ -951,6 +950,7 @@ namespace SellaTix.DAL.ExpressPrint
             catch (Exception)
             {
                 Db.RollbackTransaction();
+                throw;
             }
 
             return result;
