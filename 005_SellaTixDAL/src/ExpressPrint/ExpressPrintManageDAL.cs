@@ -2107,11 +2107,11 @@ INNER JOIN dbo.Plu_BTypeAreaInfo areainfo ON areainfo.BTypeID = bill.btypeid
                 {
                     Db.ExecuteNonQuerySQL(updateSql);
                 }
-                // With no waybill number, parcels whose ExpressID equals printData.BillNO are also
+                // With no waybill number, parcels whose ExpressID equals this billNO are also
                 // removed.
                 if (string.IsNullOrEmpty(printData.LogistBillCode))
                 {
-                    DBUtils.Delete(this, "Plu_OrderExpressPackage", new ExpressPackage() { ExpressID = printData.BillNO },
+                    DBUtils.Delete(this, "Plu_OrderExpressPackage", new ExpressPackage() { ExpressID = billNO },
                         new string[] { "ExpressID" });
                 }
             }
@@ -2204,7 +2204,9 @@ INNER JOIN dbo.Plu_BTypeAreaInfo areainfo ON areainfo.BTypeID = bill.btypeid
                 Db.ExecuteNonQuerySQL(sql);
             }
             catch (Exception)
-            { }
+            {
+                throw;
+            }
         }
 
         /// <summary>
@@ -3124,10 +3126,12 @@ INNER JOIN dbo.Plu_BTypeAreaInfo areainfo ON areainfo.BTypeID = bill.btypeid
                 Db.AddParameter("@OperatorID", operatorID);
                 Db.ExecuteNonQuerySQL(insertLogSql);
                 Db.CommitTransaction();
+                result.IsSuccess = true;
             }
             catch (Exception)
             {
                 Db.RollbackTransaction();
+                throw;
             }
 
             return result;
