@@ -52,9 +52,10 @@ namespace SellaTix.DAL.MemberIntegral
         /// <param name="cardNum"></param>
         public override DataRow GetCardType(string cardNum)
         {
-            // GetCardTypeID returns null for an unknown card number, and .Value then throws
-            // InvalidOperationException before the query runs.
+            // GetCardTypeID returns null for an unknown card number, and then no row is
+            // returned.
             int? cardTypeId = GetCardTypeID(cardNum);
+            if (!cardTypeId.HasValue) return null;
             Db.AddParameter("@CardTypeId", cardTypeId.Value);
             // Only GiveCent is selected here; the overload taking a date also computes ValidDate.
             string strCmdText = "SELECT TOP 1 GiveCent FROM nVipCardSet WHERE deleted<>'1' AND VipCardTypeID=@CardTypeId";
