@@ -134,6 +134,7 @@ namespace SellaTix.DAL.MemberIntegral
                         var name = Encoding.Default.GetBytes(model.Name);
                         var entity = new MemberDownLoadModel
                         {
+                            EShopID = eshopId,
                             CardNumber = model.CardID,
                             ShowName = model.ShowName,
                             CardHolder = Encoding.Default.GetString(name,0,name.Length>100?100:name.Length),
@@ -161,9 +162,9 @@ namespace SellaTix.DAL.MemberIntegral
                                                     "IsMember"
                                                     };
                         if (string.IsNullOrEmpty(model.MTel))
-                            where = new string[] { "CardNumber" };
+                            where = new string[] { "EShopID", "CardNumber" };
                         else
-                            where = new string[] { "MTel" };
+                            where = new string[] { "EShopID", "MTel" };
                         DBUtils.UpdateAppoint(this, "Plu_MemberShip", entity, updateFields, where);
                         this.Db.CommitTransaction();
                         r++;
@@ -269,9 +270,9 @@ namespace SellaTix.DAL.MemberIntegral
                 this.Db.AddParameter(valueName, value.MemberShipID);
                 var valueName1 = "@ErrMsg" + i.ToString();
                 this.Db.AddParameter(valueName1, value.Message);
-                // Each error becomes one VALUES tuple, "(@ErrMsg2,@MemberShipID2)"; the join below
-                // puts "),(" between the tuples.
-                paramNameList1.Add(valueName1+","+valueName);
+                // Each error becomes one VALUES tuple, "(CAST(@ErrMsg2 AS VARCHAR(200)),@MemberShipID2)";
+                // the join below puts "),(" between the tuples.
+                paramNameList1.Add("CAST(" + valueName1 + " AS VARCHAR(200))," + valueName);
                 i++;
             }
             var sql = string.Empty;
