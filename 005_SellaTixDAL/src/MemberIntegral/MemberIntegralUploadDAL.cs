@@ -179,9 +179,9 @@ case when acpe>0 then '+'+CAST(CONVERT(float, acpe) as varchar(20)) else CAST(CO
         /// </summary>
         public override void InitUpdateSync(CustomerPointsIncreaseParam model)
         {
-            // The card number is parsed straight to a card id; when it does not parse to a
-            // non-zero value, nothing is updated.
-            int cardID = model.CardNum.ToInt();
+            // The card number is looked up to find its card id; when no card is found,
+            // nothing is updated.
+            int cardID = GetCard(model.CardNum);
 
             if (cardID == 0)
                 return;
