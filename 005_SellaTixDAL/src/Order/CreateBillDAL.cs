@@ -174,7 +174,7 @@ namespace SellaTix.DAL.Order
                             SELECT billID,@OperateTime,'单据过账' FROM dbo.Plu_EShopBillRelation r
                             INNER JOIN @DraftIDList l ON r.LCBillNO=l.billNO AND(l.BillType=0 OR LCBillType=l.BillType)
                             --财贸实仓单据
-                            IF NOT EXISTS(SELECT 1 FROM Plu_EShopStockBillRelation r INNER JOIN @DraftIDList l ON r.LCBillNO=l.OldBillNO AND(l.BillType=0 OR LCBillType=l.BillType))
+                            IF NOT EXISTS(SELECT 1 FROM Plu_EShopStockBillRelation r INNER JOIN @DraftIDList l ON r.LCBillNO IN(l.OldBillNO,l.billNO) AND(l.BillType=0 OR LCBillType=l.BillType))
                                 RETURN
                             UPDATE r SET LCBillNO=billNO FROM dbo.Plu_EShopStockBillRelation r  
                             INNER JOIN @DraftIDList l ON r.LCBillNO=l.OldBillNO AND(l.BillType=0 OR LCBillType=l.BillType) WHERE OldBillNO<>0 AND billNO<>OldBillNO
