@@ -165,8 +165,8 @@ namespace SellaTix.DAL.Order
                         char separator = dashProducts.Contains(DefaultSetting.Product) ? '-' : '_';
 
                         // An SKU ID without the separator leaves the array empty. The KM25C相宜本草
-                        // and KM22V162 branch then indexes [1] and [2] and throws, which fails the
-                        // whole save. This also happens if the ID has fewer than three parts.
+                        // and KM22V162 branch then leaves ItemID and ItemID2 at the model default.
+                        // This also happens if the ID has fewer than three parts.
                         if (skuErpID.Contains(separator))
                         {
                             detailItemIDArray = skuErpID.Split(separator);
@@ -181,8 +181,11 @@ namespace SellaTix.DAL.Order
                         }
                         else if (DefaultSetting.Product == ERPProduct.KM25C相宜本草 || DefaultSetting.Product == ERPProduct.KM22V162)
                         {
-                            detailModel.ItemID = detailItemIDArray[1].ToString();
-                            detailModel.ItemID2 = detailItemIDArray[2].ToString();
+                            if (detailItemIDArray.Length >= 3)
+                            {
+                                detailModel.ItemID = detailItemIDArray[1].ToString();
+                                detailModel.ItemID2 = detailItemIDArray[2].ToString();
+                            }
                         }
                         else if (DefaultSetting.Product == ERPProduct.KM24V157 || DefaultSetting.Product == ERPProduct.KM24V158)
                         {
