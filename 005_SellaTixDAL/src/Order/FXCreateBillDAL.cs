@@ -93,10 +93,10 @@ namespace SellaTix.DAL.Order
                             break;
                     }
                     // The join is added once any chosen field lives in the buyer-info table. It is
-                    // an INNER JOIN, so an order with no buyer-info row yields no values and the
-                    // defaults stay.
+                    // a LEFT JOIN, so an order with no buyer-info row still yields its header and
+                    // the buyer-info fields read as NULL.
                     if (hasBuyInfoTable) {
-                        tableNameAlisa = " INNER JOIN Plu_EShopOrderBuyInfo bi ON b.BillID=bi.BillID ";
+                        tableNameAlisa = " LEFT JOIN Plu_EShopOrderBuyInfo bi ON b.BillID=bi.BillID ";
                     }
                 }
                 // The fields are joined with ';', e.g. BuyerMessage+';'+Remark. A NULL field makes
@@ -254,7 +254,7 @@ namespace SellaTix.DAL.Order
                     }
                     if (hasBuyInfoTable)
                     {
-                        tableNameAlisa = " INNER JOIN Plu_EShopOrderBuyInfo bi ON b.BillID=bi.BillID ";
+                        tableNameAlisa = " LEFT JOIN Plu_EShopOrderBuyInfo bi ON b.BillID=bi.BillID ";
                     }
                 }
                 summarySql = string.Format(",@Total=Total+BuyFreight,@Privilege=Privilege,@Summary={0}", summaryFields.Count == 0 ? "''" : string.Join("+';'+", summaryFields));
