@@ -83,8 +83,8 @@ namespace SellaTix.DAL.Order
             if (billIDs.Count > 1)//多张网店订单汇总生成
             {
                 sqlOther = string.Format(@"DECLARE @vchNumber INT=0
-                                    EXEC dbo.p_hh_GetVchNumber 2,0,0,11, @BillDate,'',@vchNumber OUT,''
-                                    SELECT @BillCode = dbo.f_getbillnumber(11, @BillDate, @vchNumber, '')
+                                    EXEC dbo.p_hh_GetVchNumber 2,0,0,@billType, @BillDate,'',@vchNumber OUT,''
+                                    SELECT @BillCode = dbo.f_getbillnumber(@billType, @BillDate, @vchNumber, '')
                                     SELECT @Total=SUM(Total)+SUM(BuyFreight) FROM Plu_EShopOrderBill WHERE BillID IN({0})", string.Join(",", billIDs));
             }
             else//按规则拼接
@@ -130,11 +130,11 @@ namespace SellaTix.DAL.Order
                         needJoin = true;
                     }
                     // needJoin is never reset, so once any field from the buyer-info table is
-                    // chosen the join stays in place; the join is INNER, so an order with no
-                    // Plu_EShopOrderBuyInfo row selects nothing and the variables keep their
-                    // defaults.
+                    // chosen the join stays in place; the join is LEFT, so an order with no
+                    // Plu_EShopOrderBuyInfo row still selects its header and those fields read as
+                    // NULL.
                     if (needJoin)
-                        deptSql = " INNER JOIN Plu_EShopOrderBuyInfo bi ON b.BillID=bi.BillID ";
+                        deptSql = " LEFT JOIN Plu_EShopOrderBuyInfo bi ON b.BillID=bi.BillID ";
                 }
                 // Fields are concatenated in SQL with ';' between them, e.g.
                 // BuyerMessage+';'+Remark; a NULL field makes the whole summary NULL under default
@@ -255,7 +255,7 @@ namespace SellaTix.DAL.Order
                         needJoin = true;
                     }
                     if (needJoin)
-                        deptSql = " INNER JOIN Plu_EShopOrderBuyInfo bi ON b.BillID=bi.BillID ";
+                        deptSql = " LEFT JOIN Plu_EShopOrderBuyInfo bi ON b.BillID=bi.BillID ";
                 }
                 summary = string.Format(",@Total=Total+BuyFreight,@Summary={0}", way.Count == 0 ? "''" : string.Join("+';'+", way));
             }
@@ -561,7 +561,8 @@ namespace SellaTix.DAL.Order
                             SELECT @vchcode,r.LCDID, d.GoodsID,@WhsID,@Date,s.Serial,RANK()OVER(PARTITION BY R.LCDID ORDER BY s.DSerialID)" + (wmsSn ? ",WhsPtID" : string.Empty) + @" 
                             FROM @DetailRelation r
                             INNER JOIN Plu_EShopOrderDetail d ON d.GoodsID = r.GoodsID AND d.UnitID = r.UnitID AND d.IsGift = r.IsGift AND d.Remark = r.Remark AND d.Price = r.Price
-                            INNER JOIN  dbo.Plu_EShopOrderDetail_Serial s ON s.DID = d.DID  WHERE d.BillID IN({0}) 
+                            INNER JOIN  dbo.Plu_EShopOrderDetail_Serial s ON s.DID = d.DID
+                            INNER JOIN " + orderTable + @" ld ON ld.DlyOrder = r.LCDID AND ld.kwtypeid = d.ItemID" + (wmsSn ? " AND ld.sltypeid = WhsPtID" : string.Empty) + @"  WHERE d.BillID IN({0}) 
                         END
                         ELSE
                         BEGIN
@@ -581,7 +582,8 @@ namespace SellaTix.DAL.Order
                             SELECT @vchcode,r.LCDID, d.GoodsID,@WhsID,@Date,s.Serial,RANK()OVER(PARTITION BY R.LCDID ORDER BY s.DSerialID)" + (wmsSn ? ",WhsPtID" : string.Empty) + @" 
                             FROM @DetailRelation r
                             INNER JOIN Plu_EShopOrderDetail d ON d.GoodsID = r.GoodsID AND d.UnitID = r.UnitID AND d.IsGift = r.IsGift AND d.Remark = r.Remark
-                            INNER JOIN  dbo.Plu_EShopOrderDetail_Serial s ON s.DID = d.DID  WHERE d.BillID IN({0})
+                            INNER JOIN  dbo.Plu_EShopOrderDetail_Serial s ON s.DID = d.DID
+                            INNER JOIN " + orderTable + @" ld ON ld.DlyOrder = r.LCDID AND ld.kwtypeid = d.ItemID" + (wmsSn ? " AND ld.sltypeid = WhsPtID" : string.Empty) + @"  WHERE d.BillID IN({0})
                         END 
                         ";
             }
