@@ -407,8 +407,8 @@ SELECT PID AS GoodsERPID,
 INNER JOIN PType p ON inout.PTypeID=p.TypeID
 INNER JOIN Stock k ON inout.KTypeID=k.TypeID
 WHERE p.isservice=0	and p.iscombinationproduct = 0 AND p.WdSyncFlag=1 AND k.WdSyncFlag=1 {whereSql} /*'+@WhereSql+'*/
- AND NOT EXISTS(SELECT 1 FROM data WHERE data.PTypeid=PTypeid AND data.KtypeID=KtypeID AND data.CargoID=CargoID
-	AND data.ItemID=ItemID AND data.IsCombined=IsCombined) {inoutwheresql} /*'+@InoutWhereSql+'*/
+ AND NOT EXISTS(SELECT 1 FROM data WHERE data.PTypeid=inout.PTypeid AND data.KtypeID=inout.KtypeID AND data.CargoID=inout.CargoID
+	AND data.ItemID=inout.ItemID AND data.IsCombined=inout.IsCombined) {inoutwheresql} /*'+@InoutWhereSql+'*/
 GROUP BY PID,baseUnitId,ItemID,IsCombined,Kid,CargoID
 ";
                 #endregion
