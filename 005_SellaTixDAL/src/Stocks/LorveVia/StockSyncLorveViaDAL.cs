@@ -165,7 +165,7 @@ SELECT T.GoodsErpID, T.WhsErpID, T.ErpQty,T.SKUErpID
 SELECT GoodsErpID,WhsErpID,SUM(ErpQty)AS ErpQty,SKUErpID,MAX(Unit1) AS BaseUnitName FROM(
 SELECT
 CASE WHEN kw.Kwtypeid IS NULL THEN Whs.ktypeid ELSE WhsKw.ktypeid END AS WhsErpID,
-isnull(CASE WHEN kw.Kwtypeid IS NULL THEN Stocks.Qty ELSE kw.Qty END,0) AS ErpQty,
+isnull(CASE WHEN kw.Kwtypeid IS NOT NULL THEN kw.Qty WHEN isnull(kwd.Kwtypeid,'') <> '' THEN 0 ELSE Stocks.Qty END,0) AS ErpQty,
 Goods.ptypeid GoodsErpID,
 Goods.PtypeId+'_0_'+isnull(kwd.Kwtypeid,'') AS SKUErpID,
 pu.Unit1
