@@ -97,7 +97,7 @@ WHERE e.deleted= 0 AND e.typeid NOT IN ('00000','00001','00003','00007','99999')
 	inner join ptypesize as h on c.typeid = h.ptypeid
 	inner join stock as e on s.ktypeid = e.typeid and  e.deleted= 0 AND e.typeid NOT IN ('00000','00001','00003','00007','99999') AND LEFT (e.TypeID,5)<> '00004' AND LEFT (e.TypeID,5)<> '00003'
 	LEFT join GoodsStockdetail as b on b.orderid = s.orderid and b.sizeid = h.sizeid and b.colorid =  g.colorid
-	WHERE 1=1 {(string.IsNullOrWhiteSpace(queryParams.WhsErpID) ? string.Empty : " AND s.ktypeid = @WhsErpID ")};";
+	WHERE 1=1 {(string.IsNullOrWhiteSpace(queryParams.WhsErpID) ? string.Empty : " AND e.rec = @WhsErpID ")};";
             // Re-added for the count query, matching the pattern in the main query.
             Db.AddParameter("@WhsErpID", queryParams.WhsErpID);
 
