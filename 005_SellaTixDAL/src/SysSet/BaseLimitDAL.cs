@@ -51,7 +51,7 @@ namespace SellaTix.DAL.SysSet
         }
 
         /// <summary>
-        /// Writes one column per item into SS_Role for this role. Column names come from LimitTag
+        /// Writes one column per item into Plu_SS_Role for this role. Column names come from LimitTag
         /// and are bracket-quoted, while the values are parameters. An empty list yields "SET "
         /// with no columns, and that SQL fails.
         /// </summary>
@@ -69,7 +69,7 @@ namespace SellaTix.DAL.SysSet
             }
             Db.AddParameter("@RoleID", model.RoleID);
 
-            string sql = string.Format("UPDATE SS_Role SET {0} WHERE RoleID = @RoleID ", values.ToString());
+            string sql = string.Format("UPDATE Plu_SS_Role SET {0} WHERE RoleID = @RoleID ", values.ToString());
             return Db.ExecuteNonQuerySQL(sql) > 0;
         }
 
@@ -111,7 +111,7 @@ namespace SellaTix.DAL.SysSet
             // CurrentOperLimit is 1 when any role linked to the operator with Stt = 1 grants the
             // shop. The GROUP BY gives one Curr row per shop, so shops are not duplicated.
             string sql = @"SELECT e.EShopID, e.EShopName AS Name, e.EShopTypeID, CASE WHEN j.EShopID IS NULL THEN 0 ELSE 1 END AS HasLimit, ISNULL(Curr.HasLimit, 0) CurrentOperLimit 
-FROM BD_EShop e LEFT JOIN SS_EShop_Jur j 
+FROM BD_EShop e LEFT JOIN Plu_SS_EShop_Jur j 
   ON e.EShopID = j.EShopID AND j.RoleID = @RoleID
 LEFT JOIN ( 
            SELECT e.EShopID, CASE WHEN MAX (j.EShopID) IS NULL THEN 0 ELSE 1 END AS HasLimit FROM BD_EShop e 
