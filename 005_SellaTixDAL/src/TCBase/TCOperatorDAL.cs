@@ -15,7 +15,7 @@ namespace SellaTix.DAL.TCBase
         public System.Data.DataTable QueryListData(OperatorDbQueryModel queryParams)
         {
             var sbl = new StringBuilder();
-            // The three search fields all use the same @OperatorCode name. Each non-empty field
+            // Each of the three search fields uses its own parameter name. Each non-empty field
             // adds its own clause to the query.
             if (!string.IsNullOrEmpty(queryParams.TCSearchStr))
             {
@@ -25,14 +25,14 @@ namespace SellaTix.DAL.TCBase
             }
             if (!string.IsNullOrEmpty(queryParams.SearchStr))
             {
-                sbl.Append(" AND (lgn.FullName LIKE @OperatorCode OR lgn.UserCode LIKE @OperatorCode) ");
-                Db.AddParameter("@OperatorCode",
+                sbl.Append(" AND (lgn.FullName LIKE @SearchStr OR lgn.UserCode LIKE @SearchStr) ");
+                Db.AddParameter("@SearchStr",
                     string.Format("%{0}%", queryParams.SearchStr));
             }
             if (!string.IsNullOrEmpty(queryParams.ExactSearchStr))
             {
-                sbl.Append(" AND (lgn.FullName LIKE @OperatorCode OR lgn.UserCode LIKE @OperatorCode) ");
-                Db.AddParameter("@OperatorCode",
+                sbl.Append(" AND (lgn.FullName LIKE @ExactSearchStr OR lgn.UserCode LIKE @ExactSearchStr) ");
+                Db.AddParameter("@ExactSearchStr",
                     string.Format("%{0}%", queryParams.ExactSearchStr));
             }
 
