@@ -23,10 +23,12 @@ namespace SellaTix.DAL.TCBase
                     END
                     ELSE
                     BEGIN
-                        SELECT typeid AS GoodsID,fullname AS GoodsName,usercode AS GoodsCode From ptype WHERE sonnum = 0 and deleted = 0 And Stop = 0 {0}
+                        EXEC sp_executesql N'SELECT typeid AS GoodsID,fullname AS GoodsName,usercode AS GoodsCode From ptype WHERE sonnum = 0 and deleted = 0 And Stop = 0 {0}' {1}
                     END
                     ";
             string strWhere = string.Empty;
+            string paramDecl = string.Empty;
+            string paramArgs = string.Empty;
 
             if (model.SearchFW == true)
             {
@@ -40,15 +42,20 @@ namespace SellaTix.DAL.TCBase
             {
                 this.Db.AddParameter("@SearchStr", "%" + model.SearchStr + "%");
                 strWhere += " AND ( fullname like @SearchStr OR usercode like @SearchStr ) ";
+                paramDecl += ",@SearchStr nvarchar(max)";
+                paramArgs += ",@SearchStr";
             }
 
             if (!string.IsNullOrWhiteSpace(model.ExactSearchStr))
             {
                 this.Db.AddParameter("@ExactSearchStr", "%" + model.ExactSearchStr + "%");
                 strWhere += " AND ( fullname like @ExactSearchStr OR usercode like @ExactSearchStr ) ";
+                paramDecl += ",@ExactSearchStr nvarchar(max)";
+                paramArgs += ",@ExactSearchStr";
             }
             this.Db.AddParameter("@SearchFW", model.SearchFW);
-            return this.Db.ExecuteSQL(string.Format(sql, strWhere));
+            string execTail = paramDecl.Length == 0 ? string.Empty : string.Format(", N'{0}'{1}", paramDecl.Substring(1), paramArgs);
+            return this.Db.ExecuteSQL(string.Format(sql, strWhere, execTail));
         }
     }
 }
