@@ -803,10 +803,11 @@ left join Plu_BTypeAreaInfo a on btype.Rec = a.btypeid  Where 1 = 1 {0} ";
             /// </summary>
             public void DeleteAreaInfo(BTypeAreaModel areaInfo, DbHelper db)
             {
-                // The filter is only on BTypeID, so this removes the rows for every Type of that
-                // ID in one statement, not only the Type given in areaInfo.
-                string sql = @" DELETE Plu_BTypeAreaInfo WHERE BTypeID = @BTypeID ";
+                // The filter is on BTypeID together with Type, matching the key used by
+                // SaveAreaInfo, so only the row for the Type given in areaInfo is removed.
+                string sql = @" DELETE Plu_BTypeAreaInfo WHERE BTypeID = @BTypeID AND Type = @Type ";
                 db.AddParameter("@BTypeID", areaInfo.BTypeID);
+                db.AddParameter("@Type", areaInfo.Type);
                 db.ExecuteNonQuerySQL(sql);
             }
         }
