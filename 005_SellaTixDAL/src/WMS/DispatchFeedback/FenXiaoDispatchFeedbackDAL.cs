@@ -62,9 +62,9 @@ namespace SellaTix.DAL.Wms.DispatchFeedback
                 StringBuilder executeSql = new StringBuilder();
                 // Optimistic check: the write only happens if Comment still equals the value read
                 // above; otherwise RAISERROR aborts with a fixed message.
-                executeSql.AppendLine("IF EXISTS( SELECT 1 FROM BillIndex WHERE BillNumberId=@BillNumberId AND BillType=@BillType AND Comment=@OldSummary ) BEGIN ");
+                executeSql.AppendLine("IF EXISTS( SELECT 1 FROM BillIndex WHERE BillNumberId=@BillNumberId AND BillType=@BillType AND ISNULL(Comment,'')=@OldSummary ) BEGIN ");
                 //如果上一个语句影响了行，则说明摘要未被修改
-                executeSql.AppendLine("    UPDATE dbo.BillIndex SET Comment=@NewSummary WHERE BillNumberId=@BillNumberId AND Comment=@OldSummary");
+                executeSql.AppendLine("    UPDATE dbo.BillIndex SET Comment=@NewSummary WHERE BillNumberId=@BillNumberId AND ISNULL(Comment,'')=@OldSummary");
                 // The log row is written in the same batch and transaction as the update, so both
                 // commit or neither.
                 executeSql.AppendLine("    INSERT INTO dbo.Plu_WMSOrderLog ( BillNO, BillType, LogDate, Content, OperatorID ) VALUES ( @BillNumberId, @BillType, @LogDate, @Content, @OperatorID ) ");
