@@ -61,9 +61,9 @@ namespace SellaTix.DAL.Wms.DispatchFeedback
                 StringBuilder executeSql = new StringBuilder();
                 // The update runs only if summary still matches what was read; otherwise RAISERROR
                 // signals a concurrent edit.
-                executeSql.AppendLine("IF EXISTS( SELECT 1 FROM Dlyndx WHERE Vchcode=@Vchcode AND VchType=@VchType AND summary=@OldSummary ) BEGIN ");
+                executeSql.AppendLine("IF EXISTS( SELECT 1 FROM Dlyndx WHERE Vchcode=@Vchcode AND VchType=@VchType AND ISNULL(summary,'')=@OldSummary ) BEGIN ");
                 //如果上一个语句影响了行，则说明摘要未被修改
-                executeSql.AppendLine("    UPDATE dbo.Dlyndx SET summary=@NewSummary WHERE Vchcode=@Vchcode AND summary=@OldSummary");
+                executeSql.AppendLine("    UPDATE dbo.Dlyndx SET summary=@NewSummary WHERE Vchcode=@Vchcode AND ISNULL(summary,'')=@OldSummary");
                 executeSql.AppendLine("    INSERT INTO dbo.Plu_WMSOrderLog ( BillNO, BillType, LogDate, Content, OperatorID ) VALUES ( @Vchcode, @VchType, @LogDate, @Content, @OperatorID ) ");
                 executeSql.AppendLine("END ");
                 executeSql.AppendLine("ELSE BEGIN ");
