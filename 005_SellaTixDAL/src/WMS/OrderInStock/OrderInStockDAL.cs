@@ -1138,7 +1138,7 @@ namespace SellaTix.DAL.Wms.OrderInStock
             // means no source.
             string strBackbill = @"AND (A.BillType<>45 OR NOT EXISTS(SELECT 1 FROM vSaleBill WHERE billid=a.billid AND oldbillcode='' ) 
                                     AND EXISTS(SELECT 1 FROM vSaleBill WHERE billid=a.billid AND oldbillcode<>'' Having COUNT(DISTINCT(oldbillcode))=1)
-                                    AND EXISTS(SELECT 1 FROM vSaleBill SB INNER JOIN Plu_WMSOutOrder PW ON SB.billid = PW.BillNO WHERE billid=a.billid AND PW.Status = 1))";
+                                    AND EXISTS(SELECT 1 FROM vSaleBill SB INNER JOIN vbillindex VB ON SB.oldbillcode = VB.BillCode INNER JOIN Plu_WMSOutOrder PW ON VB.BillId = PW.BillNO WHERE SB.billid=a.billid AND PW.Status = 1))";
             //如果是销售出库后自由组单WMS下传，则无以下条件限制
             if (queryModel.AftWMSFree == 1)
             {
@@ -1388,7 +1388,7 @@ namespace SellaTix.DAL.Wms.OrderInStock
                 // These products keep the bill header in Dlyndx.summary. FZAPPLICATION and
                 // FZINSIGHTS use a Comment column in other tables, handled below. Any product not
                 // listed writes nothing.
-                if (DefaultSetting.Product == Model.Enumeration.ERPProduct.FZWEBIIS_ERP2
+                if (DefaultSetting.Product == Model.Enumeration.ERPProduct.FZWEBIIS_ERP
                     || DefaultSetting.Product == Model.Enumeration.ERPProduct.FZWEBIIS_ERP2
                     || DefaultSetting.Product == Model.Enumeration.ERPProduct.FZERPNET
                     || DefaultSetting.Product == Model.Enumeration.ERPProduct.FZCSERPNET
@@ -1416,7 +1416,7 @@ namespace SellaTix.DAL.Wms.OrderInStock
                     // The UPDATE only matches while the summary still equals the value read above.
                     // If the bill was edited in between, no row changes, but the log row is still
                     // inserted.
-                    strSqlCommend = @" UPDATE dbo.Dlyndx SET summary=@NewSummary WHERE Vchcode=@Vchcode AND summary=@OldSummary
+                    strSqlCommend = @" UPDATE dbo.Dlyndx SET summary=@NewSummary WHERE Vchcode=@Vchcode AND ISNULL(summary,'')=@OldSummary
                              INSERT INTO dbo.Plu_WMSOrderLog ( BillNO, BillType, LogDate, Content, OperatorID ) 
                             VALUES ( @Vchcode, @VchType, @LogDate, @Content, @OperatorID )";
                     Db.AddParameter("@Vchcode", vchcode);
@@ -1443,7 +1443,7 @@ namespace SellaTix.DAL.Wms.OrderInStock
                     }
                     chComment = "WMS同步订单号:" + wmsOrderCode + ";" + chComment;
 
-                    strSqlCommend = @" UPDATE dbo.billindex SET Comment=@NewSummary WHERE BillNumberId=@Vchcode AND Comment = @OldSummary
+                    strSqlCommend = @" UPDATE dbo.billindex SET Comment=@NewSummary WHERE BillNumberId=@Vchcode AND ISNULL(Comment,'') = @OldSummary
                              INSERT INTO dbo.Plu_WMSOrderLog ( BillNO, BillType, LogDate, Content, OperatorID ) 
                             VALUES ( @Vchcode, @VchType, @LogDate, @Content, @OperatorID )";
                     Db.AddParameter("@Vchcode", vchcode);
@@ -1470,7 +1470,7 @@ namespace SellaTix.DAL.Wms.OrderInStock
                     }
                     chSummary = "WMS同步订单号:" + wmsOrderCode + ";" + chSummary;
 
-                    strSqlCommend = @" UPDATE billindex SET Comment=@NewSummary WHERE BillId=@Vchcode AND Comment = @OldSummary
+                    strSqlCommend = @" UPDATE billindex SET Comment=@NewSummary WHERE BillId=@Vchcode AND ISNULL(Comment,'') = @OldSummary
                              INSERT INTO dbo.Plu_WMSOrderLog ( BillNO, BillType, LogDate, Content, OperatorID ) 
                             VALUES ( @Vchcode, @VchType, @LogDate, @Content, @OperatorID )";
                     Db.AddParameter("@Vchcode", vchcode);
