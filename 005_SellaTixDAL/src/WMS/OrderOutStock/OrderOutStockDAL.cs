@@ -280,6 +280,9 @@ namespace SellaTix.DAL.Wms.OrderOutStock
                     case 6:
                         strTableName = @" DlyBuy ";
                         break;
+                    case 9://报损单
+                        strTableName = @" dlyother ";
+                        break;
                     default:
                         strTableName = @" dlysale ";
                         break;
@@ -1730,8 +1733,7 @@ select @type = VchType from dlyndx where Vchcode = @Vchcode
                 }
             }
             string innerSql = string.Empty;
-            // CreateQFWhereSql filters on A.Number, which this variant selects under that name
-            // only as an alias of BillCode.
+            // CreateQFWhereSql filters on A.BillCode, which this variant selects as Number.
             var sqlwhere = CreateQFWhereSql(queryModel, ref innerSql);
             Db.AddParameter("@StartTime", queryModel.StartDate);
             Db.AddParameter("@EndTime", queryModel.EndDate);
@@ -1756,7 +1758,7 @@ select @type = VchType from dlyndx where Vchcode = @Vchcode
             var companyInfo = sysdao.CompanyInfo();
             if (companyInfo?.AppKey == "YOUR_APP_KEY")//电商类客户，不看电商单
             {
-                strSql.Append(" AND CHARINDEX('EC',A.Number)=0 ");
+                strSql.Append(" AND CHARINDEX('EC',A.BillCode)=0 ");
             }
             if (!string.IsNullOrEmpty(queryParams.BTypeID))
             {
@@ -1802,14 +1804,14 @@ select @type = VchType from dlyndx where Vchcode = @Vchcode
         /// </summary>
         public DataTable QueryQFWMSDetail(string orderCode)
         {
-            // This reads the inbound confirm table keyed by InOrderCode.
+            // This reads the outbound confirm table keyed by OutOrderCode.
             var sql = @" select b.FullName AS GoodsName,b.UserCode AS GoodsCode,b.Name AS SName,A.Qty 
                                 ,B.Fullname ,A.DetailID ,A.EnQty 
-                                from Plu_WMSInOrderDetail4Confirm A 
+                                from Plu_WMSOutOrderDetail4Confirm A 
 	                            Inner JOIN ptype B ON A.ptypeid = b.Rec                            
                                 --LEFT JOIN PType_Units U ON b.baseUnitId= U.UnitsID 
-                             where InOrderCode = @InOrderCode ";
-            Db.AddParameter("@InOrderCode", orderCode);
+                             where OutOrderCode = @OutOrderCode ";
+            Db.AddParameter("@OutOrderCode", orderCode);
             return Db.ExecuteSQL(sql);
         }
         /// <summary>
@@ -1828,7 +1830,7 @@ select @type = VchType from dlyndx where Vchcode = @Vchcode
 	                        ,A.ord AS DetailID ,WD.Qty AS EnQty 
                             --,A.IsCombined,A.ItemID 
                             from {0} A Inner JOIN ptype B ON A.PRec = b.Rec                            
-                            LEFT JOIN Plu_WMSInOrderDetail WD ON A.ord = WD.DetailID AND a.BillId = WD.BillNO 
+                            LEFT JOIN Plu_WMSOutOrderDetail WD ON A.ord = WD.DetailID AND a.BillId = WD.BillNO 
                                 where BillId = @BillNumberId ";
             string tableName = " vSaleBill ";
             string priceName = " saleprice AS Price ";
@@ -1998,8 +2000,8 @@ select @type = billType from vbillindex where BillID = @Vchcode
         /// </summary>
         public void WMSUpdateQFBillDate(string confirmTime, string erpOrderCode)
         {
-            // Here the row is matched on InOrderCode rather than OutOrderCode.
-            var sql = " UPDATE BillIndex SET BillDate = @confirmTime FROM BillIndex A\r\n\t            INNER JOIN Plu_WMSOutOrder B ON A.BillId = B.BillNO AND A.BillType = B.BillType \r\n\t            WHERE B.InOrderCode = @erpOrderCode AND B.Status = 1  ";
+            // Here the row is matched on OutOrderCode.
+            var sql = " UPDATE BillIndex SET BillDate = @confirmTime FROM BillIndex A\r\n\t            INNER JOIN Plu_WMSOutOrder B ON A.BillId = B.BillNO AND A.BillType = B.BillType \r\n\t            WHERE B.OutOrderCode = @erpOrderCode AND B.Status = 1  ";
             Db.AddParameter("@confirmTime", confirmTime);
             Db.AddParameter("@erpOrderCode", erpOrderCode);
             Db.ExecuteNonQuerySQL(sql);
@@ -2304,7 +2306,7 @@ select @type = billType from vbillindex where BillID = @Vchcode
                 var dbVersion = DefaultSetting.Product;
                 // Dlyndx-based products keep the code in summary. FZ and QF use the Comment column
                 // of their index tables.
-                if (dbVersion == ERPProduct.HHNew || dbVersion == ERPProduct.HHNew || dbVersion == ERPProduct.XHH ||
+                if (dbVersion == ERPProduct.LorveVia || dbVersion == ERPProduct.HHNew || dbVersion == ERPProduct.XHH ||
                     dbVersion == ERPProduct.WRXZ || dbVersion == ERPProduct.NetV5 || dbVersion == ERPProduct.NetV6)
                 {
                     Db.AddParameter("@Vchcode", vchcode);
@@ -2325,7 +2327,7 @@ select @type = billType from vbillindex where BillID = @Vchcode
                     newSummary = $"WMS同步订单号:" + $@"{wmsOrderCode}" + ";" + newSummary;
                     // The WHERE includes the old summary, so if the text changed since it was
                     // read, no row is updated. The log row is still written.
-                    sql = @" UPDATE dbo.Dlyndx SET summary=@NewSummary WHERE Vchcode=@Vchcode AND summary=@OldSummary
+                    sql = @" UPDATE dbo.Dlyndx SET summary=@NewSummary WHERE Vchcode=@Vchcode AND ISNULL(summary,'')=@OldSummary
                              INSERT INTO dbo.Plu_WMSOrderLog ( BillNO, BillType, LogDate, Content, OperatorID ) 
                             VALUES ( @Vchcode, @VchType, @LogDate, @Content, @OperatorID )";
                     Db.AddParameter("@Vchcode", vchcode);
@@ -2350,7 +2352,7 @@ select @type = billType from vbillindex where BillID = @Vchcode
                         newSummary = newSummary.Replace(item.Value, string.Empty);
                     }
                     newSummary = $"WMS同步订单号:" + $@"{wmsOrderCode}" + ";" + newSummary;
-                    sql = @" UPDATE dbo.billindex SET Comment=@NewSummary WHERE BillNumberId=@Vchcode AND Comment = @OldSummary
+                    sql = @" UPDATE dbo.billindex SET Comment=@NewSummary WHERE BillNumberId=@Vchcode AND ISNULL(Comment,'') = @OldSummary
                              INSERT INTO dbo.Plu_WMSOrderLog ( BillNO, BillType, LogDate, Content, OperatorID ) 
                             VALUES ( @Vchcode, @VchType, @LogDate, @Content, @OperatorID )";
                     Db.AddParameter("@Vchcode", vchcode);
@@ -2375,7 +2377,7 @@ select @type = billType from vbillindex where BillID = @Vchcode
                         newSummary = newSummary.Replace(item.Value, string.Empty);
                     }
                     newSummary = $"WMS同步订单号:" + $@"{wmsOrderCode}" + ";" + newSummary;
-                    sql = @" UPDATE billindex SET Comment=@NewSummary WHERE BillId=@Vchcode AND Comment = @OldSummary
+                    sql = @" UPDATE billindex SET Comment=@NewSummary WHERE BillId=@Vchcode AND ISNULL(Comment,'') = @OldSummary
                              INSERT INTO dbo.Plu_WMSOrderLog ( BillNO, BillType, LogDate, Content, OperatorID ) 
                             VALUES ( @Vchcode, @VchType, @LogDate, @Content, @OperatorID )";
                     Db.AddParameter("@Vchcode", vchcode);
@@ -2801,6 +2803,8 @@ select @type = billType from vbillindex where BillID = @Vchcode
             }
             catch (Exception ex)
             {
+                LogUtils.ErrorFormat("保存买家信息SaveBuyInfo，异常{0}", ex.Message.ToString());
+                throw;
             }
         }
 
