@@ -40,8 +40,9 @@ namespace SellaTix.DAL.Wms.Whs
                 });
 
             var sql =
-                 "TRUNCATE TABLE Plu_WMSWhs;\r\n"
-                + $"INSERT INTO [Plu_WMSWhs] ([WhsERPID],[WMSAccountID],[WMSWhsCode],[PaymentAccount]) VALUES {string.Join(",", valsSqlS)};";
+                 "BEGIN TRY\r\nBEGIN TRAN;\r\nTRUNCATE TABLE Plu_WMSWhs;\r\n"
+                + $"INSERT INTO [Plu_WMSWhs] ([WhsERPID],[WMSAccountID],[WMSWhsCode],[PaymentAccount]) VALUES {string.Join(",", valsSqlS)};\r\n"
+                + "COMMIT TRAN;\r\nEND TRY\r\nBEGIN CATCH\r\nIF @@TRANCOUNT > 0 ROLLBACK TRAN;\r\nDECLARE @Error NVARCHAR(4000)=ERROR_MESSAGE();\r\nRAISERROR(@Error,16,1);\r\nEND CATCH";
             Db.ExecuteNonQuerySQL(sql);
         }
     }
