@@ -72,8 +72,10 @@ namespace CallaRa.WinServiceOrder.Manager
                 return;
             }
             isExcute = true;
-
+            try
+            {
             EShopOrderDownloadBLL bll = new EShopOrderDownloadBLL();
+            bool downFailed = false;
 
             DateTime lastEndTime = GetLastEndTime();
             // The window starts 15 minutes before the previous end so orders arriving late near
@@ -98,6 +100,7 @@ namespace CallaRa.WinServiceOrder.Manager
             catch (Exception ex)
             {
                 LogUtils.ErrorFormat("自动下载发货单失败：{0}，参数：{1}", ex.Message, StringHelper.SerializeJson(entity));
+                downFailed = true;
             }
             //售后单
             entity = new OrderBillNOGetEntity() {
@@ -112,14 +115,21 @@ namespace CallaRa.WinServiceOrder.Manager
             catch (Exception ex)
             {
                 LogUtils.ErrorFormat("自动下载售后单失败：{0}，参数：{1}", ex.Message, StringHelper.SerializeJson(entity));
+                downFailed = true;
             }
 
-            // The end time is saved even if both downloads failed, so a failed window is only
-            // partly retried through the 15-minute overlap.
-            SaveEndTime(endTime);
-            // Any exception outside the two try blocks leaves this flag set, and every later tick
-            // then returns early.
-            isExcute = false;
+            // The end time is saved only when both downloads succeed, so a failed window is
+            // retried in full.
+            if (!downFailed)
+            {
+                SaveEndTime(endTime);
+            }
+            }
+            finally
+            {
+                // The flag is always cleared so later ticks can run again.
+                isExcute = false;
+            }
         }
 
         /// <summary>
