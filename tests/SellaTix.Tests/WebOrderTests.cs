@@ -291,6 +291,7 @@ namespace SellaTix.Tests
             var page = Ok(Get("/MemberIntegral/PointsDown.gspx"));
             Assert.Equal(DateTime.DaysInMonth(DateTime.Now.Year, DateTime.Now.Month), (int)page["Days"]);
             Assert.Equal(DateTime.Now.AddDays(-6).ToShortDateString(), (string)page["DataSource"]["StartTime"]);
+            Assert.Equal(DateTime.Now.ToShortDateString() + " 23:59:59", (string)page["Today"]);
             Assert.Empty(page["EShopItems"]);
 
             const string url = "/MemberIntegral/PointsDown.gspx";

@@ -46,7 +46,7 @@ namespace SellaTix.MemberIntegral
             int days = cal.GetDaysInMonth(DateTime.Now.Year, DateTime.Now.Month);
             Context["Days"] = days;
 
-            Context["Today"] = DateTime.Now.Date + " 23:59:59";
+            Context["Today"] = DateTime.Now.ToShortDateString() + " 23:59:59";
             // The earliest selectable date is that many days before today.
             Context["MinDate"] = DateTime.Now.AddDays(0 - days).Date;
         }
