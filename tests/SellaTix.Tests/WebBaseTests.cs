@@ -256,7 +256,7 @@ namespace SellaTix.Tests
                     Assert.Equal("", (string)none["LoginQqdUrl"]);
                     var json = PageHost.Get("/QqdMenu/QQdMenuEntry.gspx?menu=OFFLINE_PRINT_LIMIT_LOGISTICS", user).Json;
                     Assert.Equal("物流公司维护", (string)json["title"]);
-                    Assert.StartsWith("http://www.sync-center.example/RedirectERPLogin.gspx?timestamp=", (string)json["LoginQqdUrl"]);
+                    Assert.StartsWith("https://www.sync-center.example/RedirectERPLogin.gspx?timestamp=", (string)json["LoginQqdUrl"]);
                     Assert.EndsWith("&redirect=Base%2fLogistics%2fLogisticsList.gspx%3fisofflineprint%3d1&width=1000&height=700&title="
                         + HttpUtility.UrlEncode("物流公司维护") + "&isofflineprint=1&isFirst=1", (string)json["LoginQqdUrl"]);
                 });

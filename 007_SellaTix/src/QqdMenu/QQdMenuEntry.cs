@@ -79,7 +79,7 @@ namespace SellaTix.QqdMenu
             ho["v"] = "1.0";
             var sign = CryptoUtils.CreateSign(ho, companyInfo.AppSecret);
             var url = string.Format(@"{0}/RedirectERPLogin.gspx?timestamp={1}&code={2}&app_key={3}&v=1.0&sign={4}&redirect={5}",
-                  HttpHelper.qqdUrl.Replace("https", "http"),
+                  HttpHelper.qqdUrl,
                   HttpUtility.UrlEncode(timestamp),
                   HttpUtility.UrlEncode(CryptoUtils.RSADefualtEncrypt(myUserCode, Encoding.UTF8)),//加密
                   companyInfo.AppKey,
