@@ -25,11 +25,17 @@ namespace SellaTix
 
                 if (!string.IsNullOrWhiteSpace(cookies))
                 {
-                    var block = cookies.Split(';').ToList();
+                    var values = context.Response.Headers.GetValues("Set-Cookie");
+                    context.Response.Headers.Remove("Set-Cookie");
 
-                    block.RemoveAll(x => x?.Trim()?.StartsWith("SameSite", StringComparison.OrdinalIgnoreCase) == true);
+                    foreach (var cookie in values)
+                    {
+                        var block = cookie.Split(';').ToList();
 
-                    context.Response.Headers["Set-Cookie"] = string.Join(";", block);
+                        block.RemoveAll(x => x?.Trim()?.StartsWith("SameSite", StringComparison.OrdinalIgnoreCase) == true);
+
+                        context.Response.Headers.Add("Set-Cookie", string.Join(";", block));
+                    }
                 }
             }
         }
