@@ -164,10 +164,10 @@ namespace SellaTix.Tests
         [Fact]
         public void InStockUploadRoutesBeforeTheSettings()
         {
-            // Purchase (17) and prescription orders go to the store upload, whose database failure is swallowed;
+            // Purchase (17) and prescription orders go to the store upload, whose database failure fails the result;
             // any other order first reads the AftWMSFree setting.
             var store = Run("/WMS/OrderInStock/OrderInStockManage.gspx", "Upload", "{objList:[{vchType:17,WMSTypeID:1,WMSOutOrderID:''},{vchType:45,WMSTypeID:11,WMSOutOrderID:''}]}").Json;
-            Assert.Equal(new object[] { true, JTokenType.Null }, new object[] { (bool)store["IsSuccess"], store["Data"].Type });
+            Assert.Equal(new object[] { false, JTokenType.Array }, new object[] { (bool)store["IsSuccess"], store["Data"].Type });
             Assert.Equal(NoDb, Run("/WMS/OrderInStock/OrderInStockManage.gspx", "Upload", "{objList:[{vchType:45,WMSTypeID:1,WMSOutOrderID:''}]}").Error);
         }
 

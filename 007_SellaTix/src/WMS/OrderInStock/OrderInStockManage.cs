@@ -216,9 +216,9 @@ namespace SellaTix.WMS.OrderInStock
             {
                 Messages.AddRange((List<BatchErrorMessage>)returnData.Data);
             }
-            // The call counts as failed only when some error message was collected, so a failure
-            // that carries null Data is not reported.
-            if (Messages.Count > 0)
+            // The call fails when some error message was collected or an upload failed, even
+            // one that carries null Data.
+            if (Messages.Count > 0 || (storeObjList.Count != 0 && !storeData.IsSuccess) || (returnObjList.Count != 0 && !returnData.IsSuccess))
             {
                 result.IsSuccess = false;
                 result.Data = Messages;
@@ -234,18 +234,37 @@ namespace SellaTix.WMS.OrderInStock
         public ResultData CallBack(List<HashObject> objList)
         {
             List<HashObject> storeObjList = new List<HashObject>();
+            List<HashObject> otherObjList = new List<HashObject>();
             foreach (var item in objList)
             {
-                // When even one prescription order is selected, only those orders go to
-                // CallBack4RTWms, and the rest of the selection is dropped in this call.
+                // Prescription orders go to CallBack4RTWms, and the rest of the selection goes
+                // to CallBack in the same call.
                 if ((WMSType)Enum.ToObject(typeof(WMSType), Convert.ToInt32(item["WMSTypeID"])) == WMSType.WMS是处方单)//处方单作为入库
                 {
                     storeObjList.Add(item);
                 }
+                else
+                {
+                    otherObjList.Add(item);
+                }
             }
             if (storeObjList.Count != 0)
             {
-                return new OrderInStockBLL().CallBack4RTWms(storeObjList);
+                ResultData storeData = new OrderInStockBLL().CallBack4RTWms(storeObjList);
+                if (otherObjList.Count == 0)
+                {
+                    return storeData;
+                }
+                ResultData otherData = new OrderInStockBLL().CallBack(otherObjList);
+                if (storeData.IsSuccess)
+                {
+                    return otherData;
+                }
+                if (!otherData.IsSuccess && storeData.Data is List<BatchErrorMessage> && otherData.Data is List<BatchErrorMessage>)
+                {
+                    ((List<BatchErrorMessage>)storeData.Data).AddRange((List<BatchErrorMessage>)otherData.Data);
+                }
+                return storeData;
             }
             else
             {
