@@ -174,10 +174,10 @@ namespace SellaTix.Tests
         [Fact]
         public void OutStockUploadRoutesBeforeTheSettings()
         {
-            // Sales (17) and purchase returns (6 at WMS type 3) go straight to their uploads; a sale of type 11
-            // first reads the WMSBillSyncType setting.
+            // Sales (17) and purchase returns (6 at WMS type 3) go straight to their uploads, whose failures
+            // make the result fail; a sale of type 11 first reads the WMSBillSyncType setting.
             var sent = Run("/WMS/OrderOutStock/OrderOutStockManage.gspx", "Upload", "{objList:[{vchType:17,WMSTypeID:1},{vchType:6,WMSTypeID:3}],logistInfo:{}}").Json;
-            Assert.Equal(new object[] { true, JTokenType.Null }, new object[] { (bool)sent["IsSuccess"], sent["Data"].Type });
+            Assert.Equal(new object[] { false, JTokenType.Array }, new object[] { (bool)sent["IsSuccess"], sent["Data"].Type });
             Assert.Equal(NoDb, Run("/WMS/OrderOutStock/OrderOutStockManage.gspx", "Upload", "{objList:[{vchType:11,WMSTypeID:1}]}").Error);
         }
 

@@ -177,8 +177,7 @@ namespace SellaTix.WMS.OrderOutStock
             List<HashObject> salesList = new List<HashObject>();//销售订单
             List<HashObject> buyReturnList = new List<HashObject>();//采购退货
             List<HashObject> deliveryList = new List<HashObject>();
-            // An item can land in both the buy-return and sales lists: vchType 6 with WMSTypeID 6
-            // matches both the first and second tests.
+            // vchType 6 with WMSTypeID 6 goes only to the buy-return list, not to the sales list.
             foreach (var item in objList)
             {
                 if ((Convert.ToInt32(item["WMSTypeID"]) == 3 || Convert.ToInt32(item["WMSTypeID"]) == 6) && Convert.ToInt32(item["vchType"]) == 6)
@@ -191,7 +190,7 @@ namespace SellaTix.WMS.OrderOutStock
                     (Convert.ToInt32(item["vchType"]) == 17 || Convert.ToInt32(item["vchType"]) == 21
                     || (Convert.ToInt32(item["vchType"]) == 11 && SysConfig.ConfigData.WMSBillSyncType == 1)
                     || Convert.ToInt32(item["vchType"]) == 222
-                    || Convert.ToInt32(item["vchType"]) == 6
+                    || (Convert.ToInt32(item["vchType"]) == 6 && Convert.ToInt32(item["WMSTypeID"]) != 6)
                     || Convert.ToInt32(item["vchType"]) == 187
                     || Convert.ToInt32(item["vchType"]) == 188
                     || Convert.ToInt32(item["vchType"]) == 202
@@ -232,8 +231,11 @@ namespace SellaTix.WMS.OrderOutStock
             {
                 deliveryResult = new OrderOutStockBLL().UploadDelivery(deliveryList, logistInfo);
             }
-            // Failures from all three uploads are merged into one list, and a failure with null
-            // Data adds nothing, so the overall result can still succeed.
+            // Failures from all three uploads are merged into one list; a failure with null
+            // Data adds nothing to the list but still makes the overall result fail.
+            bool uploadFailed = (salesList.Count != 0 && !SalesResult.IsSuccess)
+                || (buyReturnList.Count != 0 && !result.IsSuccess)
+                || (deliveryList.Count != 0 && !deliveryResult.IsSuccess);
             if (!SalesResult.IsSuccess && SalesResult.Data!=null)
             {
                 errMsgList.AddRange((List<BatchErrorMessage>)SalesResult.Data);
@@ -246,7 +248,7 @@ namespace SellaTix.WMS.OrderOutStock
             {
                 errMsgList.AddRange((List<BatchErrorMessage>)deliveryResult.Data);
             }
-            if (errMsgList.Count > 0)
+            if (errMsgList.Count > 0 || uploadFailed)
             {
                 topResult.IsSuccess = false;
                 topResult.Data = errMsgList;
