@@ -63,7 +63,7 @@ namespace SellaTix.Model.Base.Emp
         public string ClerkName {
             // Names of 20 characters or more are stored as their first 20 characters.
             set {
-                if (value.Length >= 20)
+                if (value != null && value.Length >= 20)
                     clerkName = value.Substring(0, 20);
                 else
                     clerkName = value;
@@ -101,7 +101,7 @@ namespace SellaTix.Model.Base.Emp
             // 20.
             set
             {
-                if (value.Length >= 20)
+                if (value != null && value.Length >= 20)
                     remark = value.Substring(0, 20);
                 else
                     remark = value;
