@@ -66,7 +66,7 @@ namespace SellaTix.Model.Base.Emp
             // Operator names are cut to their first 20 characters in the same way.
             set
             {
-                if (value.Length >= 20)
+                if (value != null && value.Length >= 20)
                     operatorName = value.Substring(0, 20);
                 else
                     operatorName = value;
@@ -93,7 +93,7 @@ namespace SellaTix.Model.Base.Emp
             // Remarks of 20 characters or more keep only their first 20 characters.
             set
             {
-                if (value.Length >= 20)
+                if (value != null && value.Length >= 20)
                     remark = value.Substring(0, 20);
                 else
                     remark = value;
