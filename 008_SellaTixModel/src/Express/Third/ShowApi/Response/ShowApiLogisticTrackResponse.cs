@@ -101,8 +101,8 @@ namespace SellaTix.Model.Express.Third.ShowApi.Response
 
         /// <summary>
         /// Orders DeliveryEntry items by Time for the SortedSet in Data. Because a SortedSet keeps
-        /// only one of any items that compare equal, two entries with exactly the same Time keep
-        /// just one, even if their Context differs.
+        /// only one of any items that compare equal, entries with the same Time are then ordered
+        /// by Context, so only entries that match in both Time and Context keep just one.
         /// </summary>
         public class DeliveryEntrySortComparer : IComparer<DeliveryEntry>
         {
@@ -135,17 +135,19 @@ namespace SellaTix.Model.Express.Third.ShowApi.Response
             /// </summary>
             public int Compare(DeliveryEntry x, DeliveryEntry y)
             {
+                int result;
                 if (this.desc)
                 {
                     // Arguments are swapped so that later times sort first. For example, 10:00
                     // comes before 09:00.
-                    return caseiComp.Compare(y.Time, x.Time);
+                    result = caseiComp.Compare(y.Time, x.Time);
                 }
                 else
                 {
                     // Natural order, so 09:00 comes before 10:00.
-                    return caseiComp.Compare(x.Time, y.Time);
+                    result = caseiComp.Compare(x.Time, y.Time);
                 }
+                return result != 0 ? result : string.CompareOrdinal(x.Context, y.Context);
             }
 
         }
