@@ -564,6 +564,11 @@ namespace SellaTix.Model.Model
                 return new EnumDescription[0];
             }
 
+            if (sortType != SortType.Default)
+            {
+                cachedValues = (EnumDescription[])cachedValues.Clone();
+            }
+
             //对枚举描述实例集合进行：升序排序
             for (int i = 0; i < cachedValues.Length; i++)
             {
