@@ -1,6 +1,7 @@
 using SellaTix.Model.Model;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace SellaTix.Model.SysSet
 {
@@ -78,9 +79,18 @@ namespace SellaTix.Model.SysSet
                     {
                         return false;
                     }
-                    // List properties compare by reference, so two separate lists with the same
-                    // items are treated as not equal.
-                    if (!v1.Equals(v2))
+                    // List properties compare item by item, so two separate lists with the same
+                    // items are treated as equal.
+                    System.Collections.IList l1 = v1 as System.Collections.IList;
+                    System.Collections.IList l2 = v2 as System.Collections.IList;
+                    if (l1 != null && l2 != null)
+                    {
+                        if (!l1.Cast<object>().SequenceEqual(l2.Cast<object>()))
+                        {
+                            return false;
+                        }
+                    }
+                    else if (!v1.Equals(v2))
                     {
                         return false;
                     }
