@@ -29,8 +29,8 @@ namespace SellaTix.DAL.TCBase
             }
             if (!string.IsNullOrWhiteSpace(model.ExactSearchStr))
             {
-                this.Db.AddParameter("@SearchStr", "%" + model.ExactSearchStr + "%");
-                strWhere = " AND (ShowName LIKE @SearchStr OR FieldName LIKE @SearchStr ) ";
+                this.Db.AddParameter("@ExactSearchStr", "%" + model.ExactSearchStr + "%");
+                strWhere = " AND (ShowName LIKE @ExactSearchStr OR FieldName LIKE @ExactSearchStr ) ";
             }
 
             DataTable dt = Db.ExecuteSQL(string.Format(sqlFormat, strWhere));

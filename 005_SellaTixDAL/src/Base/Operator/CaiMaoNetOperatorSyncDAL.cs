@@ -54,24 +54,22 @@ namespace SellaTix.DAL.Base.Operator
             // 单据查询条件
             if (!string.IsNullOrEmpty(query.TCSearchStr))
             {
-                // The TCSearchStr, SearchStr, ExactSearchStr and OperatorCode search all reuse the
-                // name @OperatorCode, so when more than one is set they share one parameter name.
-                conditions.Add(" (a.FullName LIKE @OperatorCode OR a.UserCode LIKE @OperatorCode) ");
+                conditions.Add(" (a.FullName LIKE @TCSearchStr OR a.UserCode LIKE @TCSearchStr) ");
                 // The text is wrapped in % on both sides, so "ab" matches any name or code that
                 // contains "ab".
-                Db.AddParameter("@OperatorCode", string.Format("%{0}%", query.TCSearchStr));
+                Db.AddParameter("@TCSearchStr", string.Format("%{0}%", query.TCSearchStr));
             }
             if (!string.IsNullOrEmpty(query.SearchStr))
             {
-                conditions.Add(" (a.FullName LIKE @OperatorCode OR a.UserCode LIKE @OperatorCode) ");
-                Db.AddParameter("@OperatorCode", string.Format("%{0}%", query.SearchStr));
+                conditions.Add(" (a.FullName LIKE @SearchStr OR a.UserCode LIKE @SearchStr) ");
+                Db.AddParameter("@SearchStr", string.Format("%{0}%", query.SearchStr));
             }
             if (!string.IsNullOrEmpty(query.ExactSearchStr))
             {
                 // ExactSearchStr is matched with the same contains-style LIKE as the other search
                 // strings.
-                conditions.Add(" (a.FullName LIKE @OperatorCode OR a.UserCode LIKE @OperatorCode) ");
-                Db.AddParameter("@OperatorCode", string.Format("%{0}%", query.ExactSearchStr));
+                conditions.Add(" (a.FullName LIKE @ExactSearchStr OR a.UserCode LIKE @ExactSearchStr) ");
+                Db.AddParameter("@ExactSearchStr", string.Format("%{0}%", query.ExactSearchStr));
             }
             // 查询条件
             if (query.SearchField == Model.Enumeration.OperatorSyncQueryColumns.OperatorCode && !string.IsNullOrWhiteSpace(query.SearchText))

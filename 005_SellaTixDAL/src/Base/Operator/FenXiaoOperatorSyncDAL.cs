@@ -51,18 +51,18 @@ namespace SellaTix.DAL.Base.Operator
             }
             if (!string.IsNullOrEmpty(query.TCSearchStr))
             {
-                lstSql.Add(" (b.FullName LIKE @OperatorCode OR b.UserCode LIKE @OperatorCode) ");
-                Db.AddParameter("@OperatorCode", string.Format("%{0}%", query.TCSearchStr));
+                lstSql.Add(" (b.FullName LIKE @TCSearchStr OR b.UserCode LIKE @TCSearchStr) ");
+                Db.AddParameter("@TCSearchStr", string.Format("%{0}%", query.TCSearchStr));
             }
             if (!string.IsNullOrEmpty(query.SearchStr))
             {
-                lstSql.Add(" (b.FullName LIKE @OperatorCode OR b.UserCode LIKE @OperatorCode) ");
-                Db.AddParameter("@OperatorCode", string.Format("%{0}%", query.SearchStr));
+                lstSql.Add(" (b.FullName LIKE @SearchStr OR b.UserCode LIKE @SearchStr) ");
+                Db.AddParameter("@SearchStr", string.Format("%{0}%", query.SearchStr));
             }
             if (!string.IsNullOrEmpty(query.ExactSearchStr))
             {
-                lstSql.Add(" (b.FullName LIKE @OperatorCode OR b.UserCode LIKE @OperatorCode) ");
-                Db.AddParameter("@OperatorCode", string.Format("%{0}%", query.ExactSearchStr));
+                lstSql.Add(" (b.FullName LIKE @ExactSearchStr OR b.UserCode LIKE @ExactSearchStr) ");
+                Db.AddParameter("@ExactSearchStr", string.Format("%{0}%", query.ExactSearchStr));
             }
             // SearchText filters only the column chosen by SearchField. Text that is only
             // whitespace adds no filter.

@@ -50,18 +50,18 @@ namespace SellaTix.DAL.Base.Operator
             }
             if (!string.IsNullOrEmpty(query.TCSearchStr))
             {
-                lstSql.Add(" (b.efullname LIKE @OperatorCode OR b.eusercode LIKE @OperatorCode) ");
-                Db.AddParameter("@OperatorCode", string.Format("%{0}%", query.TCSearchStr));
+                lstSql.Add(" (b.efullname LIKE @TCSearchStr OR b.eusercode LIKE @TCSearchStr) ");
+                Db.AddParameter("@TCSearchStr", string.Format("%{0}%", query.TCSearchStr));
             }
             if (!string.IsNullOrEmpty(query.SearchStr))
             {
-                lstSql.Add(" (b.efullname LIKE @OperatorCode OR b.eusercode LIKE @OperatorCode) ");
-                Db.AddParameter("@OperatorCode", string.Format("%{0}%", query.SearchStr));
+                lstSql.Add(" (b.efullname LIKE @SearchStr OR b.eusercode LIKE @SearchStr) ");
+                Db.AddParameter("@SearchStr", string.Format("%{0}%", query.SearchStr));
             }
             if (!string.IsNullOrEmpty(query.ExactSearchStr))
             {
-                lstSql.Add(" (b.efullname LIKE @OperatorCode OR b.eusercode LIKE @OperatorCode) ");
-                Db.AddParameter("@OperatorCode", string.Format("%{0}%", query.ExactSearchStr));
+                lstSql.Add(" (b.efullname LIKE @ExactSearchStr OR b.eusercode LIKE @ExactSearchStr) ");
+                Db.AddParameter("@ExactSearchStr", string.Format("%{0}%", query.ExactSearchStr));
             }
             if (query.SearchField == OperatorSyncQueryColumns.OperatorCode && !string.IsNullOrWhiteSpace(query.SearchText))
             {

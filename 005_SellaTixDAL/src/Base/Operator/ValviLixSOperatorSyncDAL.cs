@@ -51,19 +51,18 @@ namespace SellaTix.DAL.Base.Operator
             // 单据查询条件
             if (!string.IsNullOrEmpty(query.TCSearchStr))
             {
-                // The free-text searches and the code search share @OperatorCode.
-                conditions.Add(" (b.FullName LIKE @OperatorCode OR b.UserCode LIKE @OperatorCode) ");
-                Db.AddParameter("@OperatorCode", string.Format("%{0}%", query.TCSearchStr));
+                conditions.Add(" (b.FullName LIKE @TCSearchStr OR b.UserCode LIKE @TCSearchStr) ");
+                Db.AddParameter("@TCSearchStr", string.Format("%{0}%", query.TCSearchStr));
             }
             if (!string.IsNullOrEmpty(query.SearchStr))
             {
-                conditions.Add(" (b.FullName LIKE @OperatorCode OR b.UserCode LIKE @OperatorCode) ");
-                Db.AddParameter("@OperatorCode", string.Format("%{0}%", query.SearchStr));
+                conditions.Add(" (b.FullName LIKE @SearchStr OR b.UserCode LIKE @SearchStr) ");
+                Db.AddParameter("@SearchStr", string.Format("%{0}%", query.SearchStr));
             }
             if (!string.IsNullOrEmpty(query.ExactSearchStr))
             {
-                conditions.Add(" (b.FullName LIKE @OperatorCode OR b.UserCode LIKE @OperatorCode) ");
-                Db.AddParameter("@OperatorCode", string.Format("%{0}%", query.ExactSearchStr));
+                conditions.Add(" (b.FullName LIKE @ExactSearchStr OR b.UserCode LIKE @ExactSearchStr) ");
+                Db.AddParameter("@ExactSearchStr", string.Format("%{0}%", query.ExactSearchStr));
             }
             // 查询条件
             if (query.SearchField == Model.Enumeration.OperatorSyncQueryColumns.OperatorCode && !string.IsNullOrWhiteSpace(query.SearchText))
