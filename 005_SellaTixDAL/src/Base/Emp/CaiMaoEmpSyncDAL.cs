@@ -174,7 +174,12 @@ namespace SellaTix.DAL.Base.Emp
                 }
             }
 
-            // If every ID was blank, the IN list is empty.
+            // If every ID was blank, there is nothing to update.
+            if (ids.Count == 0)
+            {
+                return 0;
+            }
+
             Db.AddParameter("@upFlag", upFlag);
             string strSQL = string.Format("UPDATE dbo.Employee SET UpFlag=@upFlag WHERE Rec IN({0})", string.Join(",", ids));
             return Db.ExecuteNonQuerySQL(strSQL);

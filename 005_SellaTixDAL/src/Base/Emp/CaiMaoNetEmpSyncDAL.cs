@@ -149,8 +149,7 @@ namespace SellaTix.DAL.Base.Emp
         public override int Update(List<string> erpIds, int upFlag)
         {
             List<string> idIds = new List<string>();
-            // Only non-blank ids are bound. If every id is blank, the SQL ends in "IN()", which
-            // the database rejects.
+            // Only non-blank ids are bound. If every id is blank, nothing is updated.
             for (int i = 0; i < erpIds.Count; i++)
             {
                 if (!string.IsNullOrWhiteSpace(erpIds[i]))
@@ -158,6 +157,10 @@ namespace SellaTix.DAL.Base.Emp
                     idIds.Add("@ErpId" + i);
                     Db.AddParameter("@ErpId" + i, erpIds[i]);
                 }
+            }
+            if (idIds.Count == 0)
+            {
+                return 0;
             }
             Db.AddParameter("@upFlag", upFlag);
             string sql = string.Format("UPDATE dbo.Employee SET UpFlag=@upFlag WHERE Rec IN({0})", string.Join(",", idIds));

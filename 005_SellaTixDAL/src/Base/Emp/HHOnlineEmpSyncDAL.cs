@@ -169,7 +169,12 @@ namespace SellaTix.DAL.Base.Emp
                 }
             }
 
-            // If every ID is blank, the IN list is empty.
+            // If every ID is blank, there is nothing to update.
+            if (ids.Count == 0)
+            {
+                return 0;
+            }
+
             Db.AddParameter("@upFlag", upFlag);
             string strSQL = string.Format("UPDATE dbo.employee SET UpFlag=@upFlag WHERE etypeid IN({0})", string.Join(",", ids));
             return Db.ExecuteNonQuerySQL(strSQL);

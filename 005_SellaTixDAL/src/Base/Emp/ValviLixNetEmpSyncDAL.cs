@@ -168,7 +168,12 @@ namespace SellaTix.DAL.Base.Emp
                 }
             }
 
-            // With no usable IDs the IN list is empty.
+            // With no usable IDs there is nothing to update.
+            if (ids.Count == 0)
+            {
+                return 0;
+            }
+
             Db.AddParameter("@upFlag", upFlag);
             string strSQL = string.Format("UPDATE dbo.Employee SET UpFlag=@upFlag WHERE Rec IN({0})", string.Join(",", ids));
             return Db.ExecuteNonQuerySQL(strSQL);
