@@ -147,10 +147,10 @@ namespace SellaTix.DAL.Order
                     }
                     // Fields such as receiver, phone, address and logistics live in the buyer-info
                     // table, so that table is joined only when one of them is chosen. The join is
-                    // inner, so an order without a buyer-info row yields no header.
+                    // a LEFT JOIN, so an order without a buyer-info row still yields its header.
                     if (flag)
                     {
-                        str4 = " INNER JOIN Plu_EShopOrderBuyInfo bi ON b.BillID=bi.BillID ";
+                        str4 = " LEFT JOIN Plu_EShopOrderBuyInfo bi ON b.BillID=bi.BillID ";
                     }
                 }
                 // The fields are joined with ';'. With none chosen, the comment is an empty
