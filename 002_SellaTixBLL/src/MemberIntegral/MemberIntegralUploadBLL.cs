@@ -145,11 +145,10 @@ using System.Linq;
                         {
                             if (!String.IsNullOrEmpty(dr["HolderTel"].ToString()))
                             {
-                                // Takes the last four digits by reversing the phone number and
-                                // taking the first four characters, so they come out in reverse
-                                // order: "13800001234" becomes "4321". A number shorter than four
-                                // characters throws here.
-                                dr["HolderName"] = "手机尾号" + String.Join("", dr["HolderTel"].ToString().Reverse()).Substring(0, 4) + "用户";
+                                // Takes the last four characters of the phone number, or all of
+                                // them when it is shorter: "13800001234" becomes "1234".
+                                var tel = dr["HolderTel"].ToString();
+                                dr["HolderName"] = "手机尾号" + tel.Substring(Math.Max(0, tel.Length - 4)) + "用户";
                             }
                         }
                     }
