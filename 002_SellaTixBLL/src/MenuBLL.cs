@@ -603,9 +603,7 @@ namespace SellaTix.BLL
                     }
                     else if (menu.MenuName == "Sync_Stock")
                     {
-                        // This cast requires the config object to be a SysSetModel; any other type
-                        // throws here.
-                        if (((SysSetModel)SysConfig.ConfigData).StockType != 2 || DefaultSetting.Product == ERPProduct.Ak)
+                        if (SysConfig.ConfigData.StockType != 2 || DefaultSetting.Product == ERPProduct.Ak)
                         {
                             parNode.AddChild(findNode);
                         }

@@ -169,7 +169,7 @@ namespace SellaTix.BLL.Order
             switch (orderType)
             {
                 case (int)OrderType.Delivered:
-                    goPost = ((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.SaleBillPost);
+                    goPost = SysConfig.ConfigData.BillCreateHandleWay.Contains(BillCreateHandleWay.SaleBillPost);
                     // SaleBillType 1 creates sales-order bills. Any other value creates sales
                     // bills.
                     if(SysConfig.ConfigData.SaleBillType == 1)
@@ -183,11 +183,11 @@ namespace SellaTix.BLL.Order
                     break;
                 case (int)OrderType.Return:
                 case (int)OrderType.Exchange:
-                    goPost = ((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.RefundBillPost);
+                    goPost = SysConfig.ConfigData.BillCreateHandleWay.Contains(BillCreateHandleWay.RefundBillPost);
                     postBills = CreateSaleBackBill(data, billIDs, goPost);
                     break;
                 case (int)OrderType.Refund:
-                    goPost = ((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.RefundFeeBillPost);
+                    goPost = SysConfig.ConfigData.BillCreateHandleWay.Contains(BillCreateHandleWay.RefundFeeBillPost);
                     postBills = CreateExpenseBill(data, billIDs, goPost);
                     break;
             }
@@ -203,7 +203,7 @@ namespace SellaTix.BLL.Order
             {
                 // With AutoSplit set to 1, posting runs on the caller's thread before the method
                 // returns. Otherwise it runs in a background task.
-                if (((SysSetModel)SysConfig.ConfigData).AutoSplit == 1)
+                if (SysConfig.ConfigData.AutoSplit == 1)
                 {
                     BatchPost(postBills);
                 }
@@ -331,7 +331,7 @@ namespace SellaTix.BLL.Order
             createModel.GoPost = goPost;
             // StockType 3 means the handler returns a list of post data for each call. Otherwise
             // it returns a single item.
-            createModel.StockBill = ((SysSetModel)SysConfig.ConfigData).StockType == 3;
+            createModel.StockBill = SysConfig.ConfigData.StockType == 3;
             if (isGather)
             {
                 createModel.BillIDs = billIDs;
@@ -381,7 +381,7 @@ namespace SellaTix.BLL.Order
             List<BillPostData> result = new List<BillPostData>();
             BillCreateModel createModel = new BillCreateModel();
             createModel.GoPost = goPost;
-            createModel.StockBill = ((SysSetModel)SysConfig.ConfigData).StockType == 3;
+            createModel.StockBill = SysConfig.ConfigData.StockType == 3;
             foreach (long id in billIDs)
             {
                 createModel.BillID = id;
@@ -516,7 +516,7 @@ namespace SellaTix.BLL.Order
                                 // Each background task gets its own copy of the list, because
                                 // postedBills is cleared right after the tasks are started.
                                 Task.Factory.StartNew(Delivery, postedBills.Take(postedBills.Count).ToList());
-                                if (((SysSetModel)SysConfig.ConfigData).StockSyncWay.Contains(StockSyncWay.PushGoodsInfo))
+                                if (SysConfig.ConfigData.StockSyncWay.Contains(StockSyncWay.PushGoodsInfo))
                                 {
                                     Log.ErrorFormat("自动调同步库存002!");
                                     Task.Factory.StartNew(StockSync, postedBills.Take(postedBills.Count).ToList());
@@ -548,7 +548,7 @@ namespace SellaTix.BLL.Order
                 if (postedBills.Count > 0)
                 {
                     Task.Factory.StartNew(Delivery, postedBills.Take(postedBills.Count).ToList());
-                    if (((SysSetModel)SysConfig.ConfigData).StockSyncWay.Contains(StockSyncWay.PushGoodsInfo))
+                    if (SysConfig.ConfigData.StockSyncWay.Contains(StockSyncWay.PushGoodsInfo))
                     {
                         Log.ErrorFormat("自动调同步库存003!");
                         Task.Factory.StartNew(StockSync, postedBills.Take(postedBills.Count).ToList());
@@ -760,7 +760,7 @@ namespace SellaTix.BLL.Order
         {
             if (orderType == (int)OrderType.Delivered)
             {
-                if (((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.BillReport))
+                if (SysConfig.ConfigData.BillCreateHandleWay.Contains(BillCreateHandleWay.BillReport))
                 {
                     List<GatherBillInfo> bills = new List<GatherBillInfo>();
                     this.CreateDbHelper(db =>
@@ -792,7 +792,7 @@ namespace SellaTix.BLL.Order
                         }
                     }
                 }
-                else if (((SysSetModel)SysConfig.ConfigData).AutoSplit == 1 && ((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.SaleBillPost))
+                else if (SysConfig.ConfigData.AutoSplit == 1 && SysConfig.ConfigData.BillCreateHandleWay.Contains(BillCreateHandleWay.SaleBillPost))
                 {
                     // When posting is on and AutoSplit is 1, each order gets its own CreateBill
                     // call. Because CreateBill then posts on the same thread, each order is posted
@@ -820,7 +820,7 @@ namespace SellaTix.BLL.Order
                             group c by c.OrderType;
                 foreach (var item in types)
                 {
-                    if (((SysSetModel)SysConfig.ConfigData).AutoSplit == 1 && ((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.RefundBillPost))
+                    if (SysConfig.ConfigData.AutoSplit == 1 && SysConfig.ConfigData.BillCreateHandleWay.Contains(BillCreateHandleWay.RefundBillPost))
                     {
                         foreach (long id in item.Select(b => b.BillID).ToList())
                         {

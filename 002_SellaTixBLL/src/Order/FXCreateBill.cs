@@ -105,7 +105,7 @@ namespace SellaTix.BLL.Order
             DAL.SysConfig = SysConfig.ConfigData;
 
             //赠品单价是否为空
-            bool giftNoPrice = ((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.NonPriceAsGift);
+            bool giftNoPrice = SysConfig.ConfigData.BillCreateHandleWay.Contains(BillCreateHandleWay.NonPriceAsGift);
 
             CreateDbHelper(db =>
             {
@@ -170,7 +170,7 @@ namespace SellaTix.BLL.Order
             DAL.SysConfig = SysConfig.ConfigData;
 
             //赠品单价是否为空
-            bool giftNoPrice = ((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.NonPriceAsGift);
+            bool giftNoPrice = SysConfig.ConfigData.BillCreateHandleWay.Contains(BillCreateHandleWay.NonPriceAsGift);
 
             CreateDbHelper(db =>
             {
@@ -236,7 +236,7 @@ namespace SellaTix.BLL.Order
             DAL.SysConfig = SysConfig.ConfigData;
 
             //赠品单价是否为空
-            bool giftNoPrice = ((SysSetModel)SysConfig.ConfigData).BillCreateHandleWay.Contains(BillCreateHandleWay.NonPriceAsGift);
+            bool giftNoPrice = SysConfig.ConfigData.BillCreateHandleWay.Contains(BillCreateHandleWay.NonPriceAsGift);
 
             // Filled by SaveOrderAccount through ref. It stays null if that call never runs, so no
             // receipt bill is raised in that case.

@@ -78,7 +78,7 @@ namespace SellaTix.BLL.Order
 
                     List<long> billIDs = new List<long>();
                     billIDs.Add(createModel.BillID);
-                    long vchCode = DAL.SaveBillIndex(billIDs, billType, SessionManager.IsLogin ? SessionManager.UserID : "00000", ((SysSetModel)SysConfig.ConfigData).BillCreateSummary);
+                    long vchCode = DAL.SaveBillIndex(billIDs, billType, SessionManager.IsLogin ? SessionManager.UserID : "00000", SysConfig.ConfigData.BillCreateSummary);
                     // A zero code means no index row was created. The transaction is rolled back,
                     // and IsSuccess stays false.
                     if (vchCode == 0)
@@ -127,7 +127,7 @@ namespace SellaTix.BLL.Order
                 {
                     db.BeginTransaction();
                     long vchCode = DAL.SaveBillIndex(createModel.BillIDs, billType, SessionManager.IsLogin ? SessionManager.UserID : "00000",
-                        ((SysSetModel)SysConfig.ConfigData).BillCreateSummary);
+                        SysConfig.ConfigData.BillCreateSummary);
                     if (vchCode == 0)
                     {
                         db.RollbackTransaction();
@@ -319,7 +319,7 @@ namespace SellaTix.BLL.Order
                 {
                     db.BeginTransaction();
                     
-                    long vchCode = DAL.SaveOrderIndex(createModel.BillIDs, billType, SessionManager.IsLogin ? SessionManager.UserID : "00000", ((SysSetModel)SysConfig.ConfigData).BillCreateSummary);
+                    long vchCode = DAL.SaveOrderIndex(createModel.BillIDs, billType, SessionManager.IsLogin ? SessionManager.UserID : "00000", SysConfig.ConfigData.BillCreateSummary);
                     if (vchCode == 0)
                     {
                         db.RollbackTransaction();

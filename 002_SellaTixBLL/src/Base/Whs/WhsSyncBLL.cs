@@ -129,7 +129,7 @@ namespace SellaTix.BLL.Base.Whs
                                 // && binds tighter than ||. BY, YST and JDI always sync locations
                                 // here, while KD and XT sync them only when StockType is 3.
                                 if (
-                                    (DefaultSetting.Product == ERPProduct.BY || DefaultSetting.Product == ERPProduct.YST || DefaultSetting.Product == ERPProduct.JDI) || (DefaultSetting.Product == ERPProduct.KD || DefaultSetting.Product == ERPProduct.XT) && ((SysSetModel)SysConfig.ConfigData).StockType == 3)
+                                    (DefaultSetting.Product == ERPProduct.BY || DefaultSetting.Product == ERPProduct.YST || DefaultSetting.Product == ERPProduct.JDI) || (DefaultSetting.Product == ERPProduct.KD || DefaultSetting.Product == ERPProduct.XT) && SysConfig.ConfigData.StockType == 3)
                                 {
                                     // Locations are synced only after their warehouses are
                                     // accepted and marked, so each location's Whs_ErpID already
@@ -293,7 +293,7 @@ namespace SellaTix.BLL.Base.Whs
                                 // Flag 0 records that the warehouse was synced by delete.
                                 this.DAL.UpdateWhsData(listitem, 0);
                                 if (
-                                    (DefaultSetting.Product == ERPProduct.BY || DefaultSetting.Product == ERPProduct.YST || DefaultSetting.Product == ERPProduct.JDI) || (DefaultSetting.Product == ERPProduct.KD || DefaultSetting.Product == ERPProduct.XT) && ((SysSetModel)SysConfig.ConfigData).StockType == 3)
+                                    (DefaultSetting.Product == ERPProduct.BY || DefaultSetting.Product == ERPProduct.YST || DefaultSetting.Product == ERPProduct.JDI) || (DefaultSetting.Product == ERPProduct.KD || DefaultSetting.Product == ERPProduct.XT) && SysConfig.ConfigData.StockType == 3)
                                 {
                                     var resultDataIn = WhsPtSync(listitem, "delete");
                                     re.IsSuccess = resultDataIn.IsSuccess && list.Count == 0;
@@ -475,7 +475,7 @@ namespace SellaTix.BLL.Base.Whs
             {
                 // KD and XT without StockType 3 do not keep locations on the platform. The call
                 // returns success with an empty error list and makes no request.
-                if ((DefaultSetting.Product == ERPProduct.KD || DefaultSetting.Product == ERPProduct.XT) && ((SysSetModel)SysConfig.ConfigData).StockType != 3) 
+                if ((DefaultSetting.Product == ERPProduct.KD || DefaultSetting.Product == ERPProduct.XT) && SysConfig.ConfigData.StockType != 3) 
                 {
                     re.IsSuccess = true;
                     re.Data = errorList;
@@ -599,7 +599,7 @@ namespace SellaTix.BLL.Base.Whs
                 var dt = new DataTable();
                 CreateDbHelper(db =>
                 {
-                    dt = this.DAL.GetStockData(objList, ((SysSetModel)SysConfig.ConfigData).StockType);
+                    dt = this.DAL.GetStockData(objList, SysConfig.ConfigData.StockType);
                     // When no rows are found, the method returns failure with a text message and
                     // sends no request.
                     if (dt.Rows.Count == 0)
@@ -704,7 +704,7 @@ namespace SellaTix.BLL.Base.Whs
                 var dt = new DataTable();
                 CreateDbHelper(db =>
                 {
-                    dt = this.DAL.GetStockByStockID(objList, ((SysSetModel)SysConfig.ConfigData).StockType);
+                    dt = this.DAL.GetStockByStockID(objList, SysConfig.ConfigData.StockType);
                     if (dt.Rows.Count == 0)
                     {
                         re.IsSuccess = false;
@@ -783,7 +783,7 @@ namespace SellaTix.BLL.Base.Whs
                     var item = new SerialData();
                     var items = new List<SerialData>();
                     var list = new List<BatchErrorMessage>();
-                    dt = this.DAL.GetSerialNumData(objList, ((SysSetModel)SysConfig.ConfigData).StockType);
+                    dt = this.DAL.GetSerialNumData(objList, SysConfig.ConfigData.StockType);
                     foreach (DataRow dr in dt.Rows)
                     {
                         items.Add(item = new SerialData()
@@ -870,7 +870,7 @@ namespace SellaTix.BLL.Base.Whs
                         // The action depends on local state. A serial that still exists locally is
                         // sent as addorupdate, and a missing one is sent as delete. This lets one
                         // message path cover both additions and removals.
-                        bool IsExist = this.DAL.CheckSerialIsExist(seriaItem.Serial, ((SysSetModel)SysConfig.ConfigData).StockType);
+                        bool IsExist = this.DAL.CheckSerialIsExist(seriaItem.Serial, SysConfig.ConfigData.StockType);
                         
                         // items holds exactly one serial per request and is reset at the end of
                         // the loop body.
@@ -944,7 +944,7 @@ namespace SellaTix.BLL.Base.Whs
             var serialNum = new List<string>();
             CreateDbHelper(db =>
             {
-                serialNum = this.DAL.GetSerialNumByWhsCode(objList, ((SysSetModel)SysConfig.ConfigData).StockType);
+                serialNum = this.DAL.GetSerialNumByWhsCode(objList, SysConfig.ConfigData.StockType);
                 re.Data = serialNum;
                 re.IsSuccess = serialNum.Count > 0 ? true : false;
             });
@@ -966,7 +966,7 @@ namespace SellaTix.BLL.Base.Whs
                     var item = new SerialData();
                     var items = new List<SerialData>();
                     var list = new List<BatchErrorMessage>();
-                    dt = this.DAL.GetSerialNumDataBySerial(objList, ((SysSetModel)SysConfig.ConfigData).StockType);
+                    dt = this.DAL.GetSerialNumDataBySerial(objList, SysConfig.ConfigData.StockType);
                     foreach (DataRow dr in dt.Rows)
                     {
                         items.Add(item = new SerialData()

@@ -513,10 +513,10 @@ namespace SellaTix.BLL.Wms.OrderInStock
                     // completely. The chosen fields are joined in configuration order, each
                     // followed by a full-width semicolon. Example: user remark "A" then summary
                     // "B" gives "A；B；".
-                    if (((SysSetModel)(SysConfig.ConfigData)).InStock.Count > 0)
+                    if (SysConfig.ConfigData.InStock.Count > 0)
                     {
                         string tmp = string.Empty;
-                        foreach (var item_2 in ((SysSetModel)(SysConfig.ConfigData)).InStock)
+                        foreach (var item_2 in SysConfig.ConfigData.InStock)
                         {
                             if (item_2 == InStockRemark.InStockElyName)
                             {
@@ -767,10 +767,10 @@ namespace SellaTix.BLL.Wms.OrderInStock
                     // PreDeliveryOrderCode is always read from OutOrderCode.
                     createModel.PreDeliveryOrderId = (obj["WMSOutOrderID"] == null) ? String.Empty : obj["WMSOutOrderID"].ToString();
                     createModel.PreDeliveryOrderCode = obj["OutOrderCode"].ToString();
-                    if (((SysSetModel)(SysConfig.ConfigData)).InStock.Count > 0)
+                    if (SysConfig.ConfigData.InStock.Count > 0)
                     {
                         string tmp = string.Empty;
-                        foreach (var item_2 in ((SysSetModel)(SysConfig.ConfigData)).InStock)
+                        foreach (var item_2 in SysConfig.ConfigData.InStock)
                         {
                             if (item_2 == InStockRemark.InStockElyName)
                             {
