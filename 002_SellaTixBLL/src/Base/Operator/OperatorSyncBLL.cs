@@ -360,10 +360,10 @@ namespace SellaTix.BLL.Base.Operator
                 return result;
             }
 
-            int pageCount = (int)(data.Count - 1) / pageSize + 1;
+            int pageCount = (data.Count - 1) / pageSize + 1;
             for (int i = 1; i <= pageCount; i++)
             {
-                result.Add(data.Skip(((int)i - 1) * pageSize).Take(pageSize).ToList());
+                result.Add(data.Skip((i - 1) * pageSize).Take(pageSize).ToList());
             }
             return result;
         }

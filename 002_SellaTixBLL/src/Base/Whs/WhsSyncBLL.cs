@@ -223,7 +223,7 @@ namespace SellaTix.BLL.Base.Whs
 
                 });
                 // The list is copied so that the reply does not share the list this method built.
-                messageRe.ErrorItems = (IEnumerable<object>)new List<BaseResponse>(messageErrors);
+                messageRe.ErrorItems = new List<BaseResponse>(messageErrors);
                 re.CustomData = messageRe;
             }
             catch (Exception ex)
@@ -570,7 +570,7 @@ namespace SellaTix.BLL.Base.Whs
                         }
                         messageRe.Message = msg.Message;
                     }
-                    messageRe.ErrorItems = (IEnumerable<object>)new List<BaseResponse>(messageErrors);
+                    messageRe.ErrorItems = new List<BaseResponse>(messageErrors);
                 });
 
                 // Per-item errors and a batch that failed as a whole both make the result fail.
@@ -921,7 +921,7 @@ namespace SellaTix.BLL.Base.Whs
 
                     }
                     re.IsSuccess = errorList.Count > 0 ? false : true;
-                    messageRe.ErrorItems = (IEnumerable<object>)new List<BaseResponse>(messageErrors);
+                    messageRe.ErrorItems = new List<BaseResponse>(messageErrors);
                     re.CustomData = messageRe;
                     re.Data = errorList;
                 });
