@@ -532,12 +532,12 @@ namespace SellaTix.Utils
                 }
                 try
                 {
-                    if (string.IsNullOrEmpty(GetHashValue(data, p)))
+                    if (string.IsNullOrEmpty(GetHashKey(data, p)))
                     {
                         continue;
                     }
 
-                    object val = data[GetHashValue(data, p)];
+                    object val = data[GetHashKey(data, p)];
 
                     if (val == null || val.GetType() == typeof(DBNull))
                     {
@@ -608,7 +608,7 @@ namespace SellaTix.Utils
                 }
                 try
                 {
-                    string key = GetHashValue(data, p);
+                    string key = GetHashKey(data, p);
                     if (string.IsNullOrEmpty(key))
                     {
                         continue;
@@ -791,7 +791,7 @@ namespace SellaTix.Utils
         /// <param name="data">存放数据的hashobject对象</param>
         /// <param name="fieldinfo">获得字段的字段数组</param>
         /// <returns></returns>
-        private static string GetHashValue(IHashObject data, MemberInfo fieldinfo)
+        private static string GetHashKey(IHashObject data, MemberInfo fieldinfo)
         {
             if (data.ContainsKey(fieldinfo.Name))
             {
@@ -839,40 +839,40 @@ namespace SellaTix.Utils
                 try
                 {
                     object val = item.GetValue(fObj, null);//源属性值
-                    Type typeSrc = targetProperty.PropertyType;
+                    Type targetType = targetProperty.PropertyType;
                     Type fPropertyType = item.PropertyType;
                     //日期类型特殊处理。
-                    if (fPropertyType == typeof(DateTime) && typeSrc == typeof(string))
+                    if (fPropertyType == typeof(DateTime) && targetType == typeof(string))
                     {
                         //日期格式为yyyy-MM-dd
                         targetProperty.SetValue(tObj, Convert.ToDateTime(val).ToString("yyyy-MM-dd"), null);
                     }
                     else if (fPropertyType == typeof(DateTime?))
                     {
-                        if (typeSrc == typeof(string))
+                        if (targetType == typeof(string))
                         {
                             // A null nullable date becomes an empty string; into a DateTime
                             // target, a null is skipped so the old value stays.
                             targetProperty.SetValue(tObj, (val == null ? string.Empty : Convert.ToDateTime(val).ToString("yyyy-MM-dd")), null);
                         }
-                        else if (typeSrc == typeof(DateTime) && val != null)
+                        else if (targetType == typeof(DateTime) && val != null)
                         {
                             targetProperty.SetValue(tObj, Convert.ToDateTime(val), null);
                         }
-                        else if (typeSrc == typeof(DateTime?))
+                        else if (targetType == typeof(DateTime?))
                         {
                             targetProperty.SetValue(tObj, val, null);
                         }
                     }
-                    else if (typeSrc.IsEnum)
+                    else if (targetType.IsEnum)
                     {
-                        targetProperty.SetValue(tObj, Enum.ToObject(typeSrc, val), null);
+                        targetProperty.SetValue(tObj, Enum.ToObject(targetType, val), null);
                     }
                     else
                     {
                         // Any conversion error skips only that property; a null source into a
                         // value-type target fails here and is skipped.
-                        targetProperty.SetValue(tObj, (val == null && Nullable.GetUnderlyingType(typeSrc) != null) ? null : Convert.ChangeType(val, Nullable.GetUnderlyingType(typeSrc) ?? typeSrc), null);
+                        targetProperty.SetValue(tObj, (val == null && Nullable.GetUnderlyingType(targetType) != null) ? null : Convert.ChangeType(val, Nullable.GetUnderlyingType(targetType) ?? targetType), null);
                     }
                 }
                 catch

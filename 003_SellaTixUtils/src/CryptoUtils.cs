@@ -55,7 +55,7 @@ namespace SellaTix.Utils
         /// </summary>
         public static string MD5Encoding(string rawPass)
         {
-            StringBuilder log = new StringBuilder();
+            StringBuilder hex = new StringBuilder();
 
             using (MD5 md5Hash = MD5.Create())
             {
@@ -63,10 +63,10 @@ namespace SellaTix.Utils
                 byte[] hash = md5Hash.ComputeHash(data);
                 foreach (byte t in hash)
                 {
-                    log.Append(t.ToString("x2"));
+                    hex.Append(t.ToString("x2"));
                 }
             }
-            return log.ToString().ToUpper();
+            return hex.ToString().ToUpper();
         }
 
         /// <summary>

@@ -61,8 +61,8 @@ namespace SellaTix.Utils
 
                 for (int j = 0; j < headerRowTexts.Length; j++)
                 {
-                    ICell headerCell = row.GetCell(j);
-                    if (headerCell != null)
+                    ICell cell = row.GetCell(j);
+                    if (cell != null)
                     {
                         var title = headerRowTexts[j];
                         var keys = map?.Where(x => x.Value == title);
@@ -70,12 +70,12 @@ namespace SellaTix.Utils
                         {
                             foreach (var key in keys)
                             {
-                                order[key.Key] = headerCell + "";
+                                order[key.Key] = cell + "";
                             }
                         }
                         else
                         {
-                            order[title] = headerCell + "";
+                            order[title] = cell + "";
                         }
                     }
                 }

@@ -31,60 +31,60 @@ namespace SellaTix.Utils
             string linkNulTemplate = "<font style='color:{0}'>{1}</font>";
             string onlyText = "<div style='background-color:{0};padding: 0px {3}px;text-align:center;{4}{5}'><font style='color:{1}'>{2}</font></div>";
             // The first column decides vertical or horizontal layout for all buttons; the "{0}"
-            // left in tmp is filled with each button's extra class.
-            string tmp = string.Format("{0} {1}", (listColumn[0].IsVert) ? "GridDynamicButtonVert" : "GridDynamicButtonHorz", "{0}");
+            // left in classTemplate is filled with each button's extra class.
+            string classTemplate = string.Format("{0} {1}", (listColumn[0].IsVert) ? "GridDynamicButtonVert" : "GridDynamicButtonHorz", "{0}");
             string spliterClass = (listColumn[0].IsVert) ? "GridDynamicButtonVertSpilt SplitLink" : "GridDynamicButtonHorzSpilt SplitLink";
             string initClass = "GridDynamicButtonButton";
-            var strdynamobj = new StringBuilder();
+            var jsonArray = new StringBuilder();
             for (int i = 0; i < listColumn.Count; i++)
             {
                 DynamicColumnModel column = listColumn[i];
                 // The last button drops the direction-specific separator class and keeps only
                 // SplitLink.
                 spliterClass = (i == listColumn.Count - 1) ? "SplitLink" : spliterClass;
-                string sb;
+                string buttonHtml;
                 string hint = !string.IsNullOrWhiteSpace(column.Hint) ? column.Hint : column.Title;
                 string style = string.Format("{0}px", column.FontSize);
                 switch (column.DynamicType)
                 {
                     case (int)DynamicType.Link:
-                        sb = string.Format(linkTemplate, string.Format(tmp, spliterClass), column.Url, hint, column.Font, style, column.Title);
+                        buttonHtml = string.Format(linkTemplate, string.Format(classTemplate, spliterClass), column.Url, hint, column.Font, style, column.Title);
                         break;
                     case (int)DynamicType.Picture:
                         // Relative image paths are served through the resource handler under
                         // SellaTix/; paths already pointing to R.axd are kept. Note this writes back
                         // into the caller's model.
                         column.Url = (column.Url.Contains("R.axd?")) ? column.Url : string.Format("R.axd?v=252409410&r=SellaTix/{0}", column.Url);
-                        sb = string.Format(linkClick, string.Format(tmp, column.IsNeedMargin ? spliterClass : string.Empty), i, column.Title, hint, column.Font, style, string.Format(defaultImageTemplate, column.Url));
+                        buttonHtml = string.Format(linkClick, string.Format(classTemplate, column.IsNeedMargin ? spliterClass : string.Empty), i, column.Title, hint, column.Font, style, string.Format(defaultImageTemplate, column.Url));
                         break;
                     case (int)DynamicType.Color:
-                        sb = string.Format(linkClick, string.Format(tmp, initClass), i, column.Title, hint, column.Font, style, string.Format(linkNulTemplate, column.TextColor, column.Title));
+                        buttonHtml = string.Format(linkClick, string.Format(classTemplate, initClass), i, column.Title, hint, column.Font, style, string.Format(linkNulTemplate, column.TextColor, column.Title));
                         break;
                     case (int)DynamicType.OnlyFont:
                         // SplitLink is added unless the button needs no margin and is not the
                         // first one.
-                        sb = string.Format(linkClick, string.Format(tmp, !(!column.IsNeedMargin && i != 0) ? " SplitLink " : string.Empty), i, column.Title, hint, column.Font, style, string.Format(onlyText, column.BackColor, column.TextColor, column.Title, column.FontDivPadding, (column.FontDivWidth > 0) ? string.Format("width:{0}px;", column.FontDivWidth) : string.Empty, column.FontDivOtherStyle));
+                        buttonHtml = string.Format(linkClick, string.Format(classTemplate, !(!column.IsNeedMargin && i != 0) ? " SplitLink " : string.Empty), i, column.Title, hint, column.Font, style, string.Format(onlyText, column.BackColor, column.TextColor, column.Title, column.FontDivPadding, (column.FontDivWidth > 0) ? string.Format("width:{0}px;", column.FontDivWidth) : string.Empty, column.FontDivOtherStyle));
                         break;
 
                     default:
-                        sb = string.Format(linkClick, string.Format(tmp, spliterClass), i, column.Title, hint, column.Font, style, string.Format(linkNulTemplate, string.Empty, column.Title));
+                        buttonHtml = string.Format(linkClick, string.Format(classTemplate, spliterClass), i, column.Title, hint, column.Font, style, string.Format(linkNulTemplate, string.Empty, column.Title));
                         break;
                 }
                 // A single column returns its bare HTML, not a JSON array; callers get two
                 // different shapes.
                 if (listColumn.Count == 1)
                 {
-                    return sb;
+                    return buttonHtml;
                 }
                 IHashObject obj = new HashObject();
-                obj[i.ToString()] = sb;
+                obj[i.ToString()] = buttonHtml;
                 // Each button becomes a one-key JSON object keyed by its index, e.g.
                 // [{"0":"<a...>"},{"1":"<a...>"}].
-                strdynamobj.AppendFormat("{0}{1}", strdynamobj.Length > 0 ? "," : string.Empty, Carpa.Web.Ajax.JavaScriptSerializer.SerializeInternal(obj));
+                jsonArray.AppendFormat("{0}{1}", jsonArray.Length > 0 ? "," : string.Empty, Carpa.Web.Ajax.JavaScriptSerializer.SerializeInternal(obj));
             }
-            strdynamobj.Insert(0, "[");
-            strdynamobj.Insert(strdynamobj.Length, "]");
-            return strdynamobj.ToString();
+            jsonArray.Insert(0, "[");
+            jsonArray.Insert(jsonArray.Length, "]");
+            return jsonArray.ToString();
 
         }
     }
