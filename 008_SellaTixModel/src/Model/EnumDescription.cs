@@ -624,7 +624,7 @@ namespace SellaTix.Model.Model
         public static string GetDropdownList(Type enumType, bool isShowAll = false)
         {
             // No SortType is given, so entries appear in the cached order.
-            EnumDescription[] kk = GetAllFields(enumType);
+            EnumDescription[] fields = GetAllFields(enumType);
 
             List<string> list = new List<string>();
 
@@ -634,14 +634,14 @@ namespace SellaTix.Model.Model
                 list.Add(string.Format("{0}={1}", 0, "全部"));
             }
 
-            if (kk != null)
+            if (fields != null)
             {
-                foreach (EnumDescription kkf in kk)
+                foreach (EnumDescription field in fields)
                 {
                     // Produces value=text pairs joined by commas. For example, members 1 "A" and 2
                     // "B" with isShowAll give "0=全部,1=A,2=B". A text containing ',' or '=' makes
                     // the pairs ambiguous.
-                    list.Add(string.Format("{0}={1}", kkf.EnumValue, kkf.EnumDisplayText));
+                    list.Add(string.Format("{0}={1}", field.EnumValue, field.EnumDisplayText));
                 }
             }
 
