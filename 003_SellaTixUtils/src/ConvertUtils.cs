@@ -103,7 +103,6 @@ namespace SellaTix.Utils
         /// </summary>  
         public string GetBase64FromBitmap(System.Drawing.Bitmap bmp)
         {
-            string strbaser64 = string.Empty;
             MemoryStream memory = new MemoryStream();
             // The image is always re-encoded as JPEG, whatever its source format.
             bmp.Save(memory, System.Drawing.Imaging.ImageFormat.Jpeg);
@@ -111,8 +110,7 @@ namespace SellaTix.Utils
             memory.Position = 0;
             memory.Read(bytes, 0, (int)memory.Length);
             memory.Close();
-            strbaser64 = Convert.ToBase64String(bytes);
-            return strbaser64;
+            return Convert.ToBase64String(bytes);
         }
 
         /// <summary>
@@ -894,8 +892,7 @@ namespace SellaTix.Utils
             PropertyInfo p = type.GetProperty(propertyName);
             if (p != null)
             {
-                object val = p.GetValue(entity, null);
-                return val;
+                return p.GetValue(entity, null);
             }
             return null;
         }

@@ -303,8 +303,7 @@ namespace SellaTix.Utils
             {
                 return null;
             }
-            HttpCookie cookie = request.Cookies[atiCookie];
-            return cookie;
+            return request.Cookies[atiCookie];
         }
 
         /// <summary>
@@ -637,10 +636,9 @@ namespace SellaTix.Utils
             // reads below throw.
             GetParameters(data, parameters);
             //创建null验证后的请求字典对象
-            ApiDictionary dictionary = new ApiDictionary(parameters);
             // validated_dic wraps the same parameters; removals on it and on parameters are kept
             // separate, so both must drop appsercret and postParam before the sign is added.
-            ApiDictionary validated_dic = dictionary;
+            ApiDictionary validated_dic = new ApiDictionary(parameters);
             //请求参数去掉appsercret
             validated_dic.Remove("appsercret");
             string postData = string.Empty;

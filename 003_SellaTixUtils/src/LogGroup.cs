@@ -42,8 +42,7 @@ namespace SellaTix.Utils
             // string.Format throws on braces in format that do not match args, so raw text with
             // "{" must be passed as an argument, not as the format.
             string content = string.Format(format, args);
-            string msg = string.Format("日志分组：{0}，{1}", GroupId, content);
-            return msg;
+            return string.Format("日志分组：{0}，{1}", GroupId, content);
         }
 
         /// <summary>

@@ -93,8 +93,7 @@ namespace SellaTix.Utils
             // element do not stop parsing; null input throws.
             using (var sr = new StringReader(str.Trim()))
             {
-                var info = (T)xs.Deserialize(sr);
-                return info;
+                return (T)xs.Deserialize(sr);
             }
         }
 
