@@ -49,10 +49,10 @@ namespace SellaTix.Utils
             // Seconds become milliseconds; a negative due time becomes -1 (Timeout.Infinite), so
             // the timer is created but never fires until Change is called. Example: dueTime 5
             // gives 5000 ms.
-            dueTime = dueTime >= 0 ? dueTime * 1000 : -1;
+            dueTime = dueTime >= 0 ? dueTime * 1000 : Timeout.Infinite;
             // A period of zero or less becomes -1, which makes the timer fire once only. Example:
             // period 30 gives a tick every 30000 ms.
-            period = period > 0 ? period * 1000 : -1;
+            period = period > 0 ? period * 1000 : Timeout.Infinite;
 
             this.isAllowSync = isAllowSync;
             // The reference to the Timer is held in a field; if it were dropped, the timer could
@@ -94,7 +94,7 @@ namespace SellaTix.Utils
         public void Stop()
         {
             // Both -1 values suspend the timer without disposing it, so Change can start it again.
-            stateTimer.Change(-1, -1);
+            stateTimer.Change(Timeout.Infinite, Timeout.Infinite);
         }
 
         /// <summary>
@@ -107,8 +107,8 @@ namespace SellaTix.Utils
         {
             // Same seconds-to-milliseconds rule as the constructor: a negative due time or a
             // non-positive period means no further ticks of that kind.
-            dueTime = dueTime >= 0 ? dueTime * 1000 : -1;
-            period = period > 0 ? period * 1000 : -1;
+            dueTime = dueTime >= 0 ? dueTime * 1000 : Timeout.Infinite;
+            period = period > 0 ? period * 1000 : Timeout.Infinite;
             stateTimer.Change(dueTime, period);
         }
     }
