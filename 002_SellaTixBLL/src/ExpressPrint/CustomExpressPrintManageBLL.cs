@@ -21,6 +21,7 @@ namespace SellaTix.BLL.ExpressPrint
     using System.Data.OleDb;
     using SellaTix.Model.SysSet;
     using SellaTix.BLL.Report;
+    using SellaTix.Model.Enumeration;
 
     [PluggableAttribute("CustomExpressPrintManage")]
     [AutoCreateDAL]
@@ -171,7 +172,7 @@ namespace SellaTix.BLL.ExpressPrint
 
             // Only TypeID 2 templates confirm numbers remotely, and only when isConfirm is set.
             // Otherwise the queried print data is returned without any remote call.
-            if (param.LogisticsMould != null && param.LogisticsMould.TypeID == 2 && isConfirm)
+            if (param.LogisticsMould != null && param.LogisticsMould.TypeID == (int)LogisticsMouldType.AssociationInterface && isConfirm)
             {
                 OfflinePrintLogisticsNoConfirmEntity reqeustEntity = new OfflinePrintLogisticsNoConfirmEntity()
                 {
@@ -238,7 +239,7 @@ namespace SellaTix.BLL.ExpressPrint
                 // Orders other than TypeID 2 are skipped when they have no tracking number or no
                 // template, because there is nothing remote to update. They are collected but
                 // never reported.
-                if (data.TypeID != 2 && (string.IsNullOrWhiteSpace(data.LogistBillCode) || data.ExpressModel == null || data.ExpressModel.TemplateID == 0))
+                if (data.TypeID != (int)LogisticsMouldType.AssociationInterface && (string.IsNullOrWhiteSpace(data.LogistBillCode) || data.ExpressModel == null || data.ExpressModel.TemplateID == 0))
                 {
                     uneffectedOrder.Add(data);
                     continue;
@@ -756,8 +757,8 @@ namespace SellaTix.BLL.ExpressPrint
 
                 // Types other than 0 and 1 get their numbers from the remote service. Types 0 and
                 // 1 get locally generated numbers from a stored starting number.
-                if (expressParam.LogisticsMould.TypeID != 0 &&
-                    !(expressParam.LogisticsMould.TypeID == 1))
+                if (expressParam.LogisticsMould.TypeID != (int)LogisticsMouldType.MyLogisticsTempalte &&
+                    !(expressParam.LogisticsMould.TypeID == (int)LogisticsMouldType.CNLogisticsTemplate))
                 {
                     List<PrintData> reqeustDataList = DAL.QueryPrintList(expressParam.ListBillNo, queryParam);
                     foreach (PrintData item in reqeustDataList)

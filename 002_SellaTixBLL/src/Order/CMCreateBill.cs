@@ -13,6 +13,7 @@ using SellaTix.Model.Entity.Order;
 using SellaTix.Model.Api.Callara;
 using SellaTix.Model.Model;
 using SellaTix.Model.Response;
+using SellaTix.Model.SysSet;
 
 
 namespace SellaTix.BLL.Order
@@ -330,7 +331,7 @@ namespace SellaTix.BLL.Order
         public List<OrderBatchInfo> GetDeliveryInfo(List<long> bills, int type)
         {
             // SaleBillType 1 switches the delivery queries to order bills instead of sales bills.
-            bool isOrder = SysConfig.ConfigData.SaleBillType == 1;
+            bool isOrder = SysConfig.ConfigData.SaleBillType == (int)SaleBillType.SellOrder;
             List<OrderBatchInfo> orders = new List<OrderBatchInfo>();
             CreateDbHelper((db) =>
             {
@@ -342,7 +343,7 @@ namespace SellaTix.BLL.Order
 
         public List<long> GetDeliveryBills()
         {
-            bool isOrder = SysConfig.ConfigData.SaleBillType == 1;
+            bool isOrder = SysConfig.ConfigData.SaleBillType == (int)SaleBillType.SellOrder;
             List<long> deliveryBills = new List<long>();
             
             CreateDbHelper((db) =>

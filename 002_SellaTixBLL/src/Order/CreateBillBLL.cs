@@ -172,7 +172,7 @@ namespace SellaTix.BLL.Order
                     goPost = SysConfig.ConfigData.BillCreateHandleWay.Contains(BillCreateHandleWay.SaleBillPost);
                     // SaleBillType 1 creates sales-order bills. Any other value creates sales
                     // bills.
-                    if(SysConfig.ConfigData.SaleBillType == 1)
+                    if(SysConfig.ConfigData.SaleBillType == (int)SaleBillType.SellOrder)
                     {
                         postBills = CreateSaleOrderBill(data, billIDs, isGather, goPost);
                     }

@@ -283,13 +283,13 @@ namespace SellaTix.BLL.Order
             //1普通订单2换货订单3退货单4退款单5售后订单
             switch (type)
             {
-                case 1:
+                case (int)OrderType.Delivered:
                     return "delivered";
-                case 3:
+                case (int)OrderType.Return:
                     return "return";
-                case 4:
+                case (int)OrderType.Refund:
                     return "refund";
-                case 2:
+                case (int)OrderType.Exchange:
                     return "exchange";
                 // Any code other than 1 to 4, including 5 for after-sale orders, maps to
                 // "aftsaleall".

@@ -21,7 +21,7 @@ namespace SellaTix.BLL.Order
         public override void QueryListData(EShopOrderManageModel param, Model.Model.ResultData result)
         {
             // Whether the list shows orders depends on the SaleBillType setting being 1.
-            param.IsOrder = SysConfig.ConfigData.SaleBillType == 1;
+            param.IsOrder = SysConfig.ConfigData.SaleBillType == (int)SaleBillType.SellOrder;
             // The list query is chosen per product. Products not named here use the FX query.
             if (DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.HH_HaiWai)
             {

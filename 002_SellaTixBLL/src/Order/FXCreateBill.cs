@@ -393,7 +393,7 @@ namespace SellaTix.BLL.Order
         public List<OrderBatchInfo> GetDeliveryInfo(List<long> bills,int type)
         {
             List<OrderBatchInfo> orders = new List<OrderBatchInfo>();
-            bool isOrder = SysConfig.ConfigData.SaleBillType == 1;
+            bool isOrder = SysConfig.ConfigData.SaleBillType == (int)SaleBillType.SellOrder;
 
             CreateDbHelper(db =>
             {
@@ -409,7 +409,7 @@ namespace SellaTix.BLL.Order
         public List<long> GetDeliveryBills()
         {
             List<long> deliveryBills = new List<long>();
-            bool isOrder = SysConfig.ConfigData.SaleBillType == 1;
+            bool isOrder = SysConfig.ConfigData.SaleBillType == (int)SaleBillType.SellOrder;
 
             CreateDbHelper(db =>
             {

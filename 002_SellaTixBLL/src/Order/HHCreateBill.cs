@@ -203,7 +203,7 @@ namespace SellaTix.BLL.Order
         /// <returns></returns>
         public List<OrderBatchInfo> GetDeliveryInfo(List<long> bills,int type)
         {
-            bool isOrder = SysConfig.ConfigData.SaleBillType == 1;
+            bool isOrder = SysConfig.ConfigData.SaleBillType == (int)SaleBillType.SellOrder;
             List<OrderBatchInfo> orders = new List<OrderBatchInfo>();
             CreateDbHelper(db =>
             {
@@ -218,7 +218,7 @@ namespace SellaTix.BLL.Order
         /// <returns></returns>
         public List<long> GetDeliveryBills()
         {
-            bool isOrder = SysConfig.ConfigData.SaleBillType == 1;
+            bool isOrder = SysConfig.ConfigData.SaleBillType == (int)SaleBillType.SellOrder;
             List<long> deliveryBills = new List<long>();
             CreateDbHelper(db =>
             {

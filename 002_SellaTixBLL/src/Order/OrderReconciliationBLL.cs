@@ -10,6 +10,7 @@ using SellaTix.Utils;
 using SellaTix.Model.Model;
 using SellaTix.BLL.SysSet;
 using SellaTix.Model.Enumeration;
+using SellaTix.Model.SysSet;
 
 
 namespace SellaTix.BLL.Order
@@ -32,7 +33,7 @@ namespace SellaTix.BLL.Order
         {
             // SaleBillType 1 selects order statistics; any other value selects sale-bill
             // statistics.
-            param.IsOrder = SysConfig.ConfigData.SaleBillType == 1;
+            param.IsOrder = SysConfig.ConfigData.SaleBillType == (int)SaleBillType.SellOrder;
             // Products with no explicit branch fall through to the FX query.
             if (DefaultSetting.Product == ERPProduct.HHOnline || DefaultSetting.Product == ERPProduct.EShopII)
             {

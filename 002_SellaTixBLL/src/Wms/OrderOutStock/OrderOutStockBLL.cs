@@ -356,7 +356,7 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                                 // products. In every other case the warehouse is expected to send
                                 // DetailIDs directly as OrderLineNo.
                                 if (orderStatus.DetailInfo != null)
-                                if ((wmsType == 6 || wmsVendor == 101) && ((DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.HHyk) || DefaultSetting.Product == ERPProduct.FenXiao || DefaultSetting.Product== ERPProduct.CaiMao))
+                                if ((wmsType == (int)WMSType.JDCH || wmsVendor == (int)WMSVendor.TSDZ) && ((DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.HHyk) || DefaultSetting.Product == ERPProduct.FenXiao || DefaultSetting.Product== ERPProduct.CaiMao))
                                 {
                                     List<SellaTix.Model.Response.Wms.OrderDetail> returnDetail = new List<SellaTix.Model.Response.Wms.OrderDetail>();
                                     foreach (var line in orderStatus.DetailInfo)
