@@ -96,7 +96,7 @@ namespace SellaTix.DAL.ExpressPrint
                 Db.AddParameter("@MTel", queryParams.MTel);
             }
             // IsPrint 2 means "any"; any other value filters on the printed flag.
-            if (queryParams.IsPrint != 2)
+            if (queryParams.IsPrint != (int)E_ExpressPrintStatus.AllStatus)
             {
                 where.Append(@" AND IsLogisticsPrint = @IsPrint ");
                 Db.AddParameter("@IsPrint", queryParams.IsPrint);
@@ -318,7 +318,7 @@ namespace SellaTix.DAL.ExpressPrint
 
                 // Type 0 only records a tracking code, so bills are marked printed only for types
                 // 1 and 2.
-                if (printData.ExpressPrintType != 0)
+                if (printData.ExpressPrintType != (int)E_ExpressPrintType.Logistics)
                 {
                     string spSql = @" Update Plu_FreePrintBill Set IsLogisticsPrint = 1 WHERE BillNO IN ({0}) ";
 
@@ -335,16 +335,16 @@ namespace SellaTix.DAL.ExpressPrint
                     // front.
                     printTypeTxt = item.IsRepeat ? printData.RepeatPrintReason : "";
                     mutTxt = printData.IsMult ? "一单多包裹" : "";
-                    if (printData.ExpressPrintType == 0)
+                    if (printData.ExpressPrintType == (int)E_ExpressPrintType.Logistics)
                     {
 
                         content = printTypeTxt + string.Format("{2} 【{0}】仅填写物流单号【{1}】", item.LogistBTypeName, item.LogistBillCode, mutTxt);
                     }
-                    if (printData.ExpressPrintType == 1)
+                    if (printData.ExpressPrintType == (int)E_ExpressPrintType.LogisticsPrint)
                     {
                         content = printTypeTxt + string.Format("{2} 【{0}】填写物流单号并打印【{1}】", item.LogistBTypeName, item.LogistBillCode, mutTxt);
                     }
-                    if (printData.ExpressPrintType == 2)
+                    if (printData.ExpressPrintType == (int)E_ExpressPrintType.Print)
                     {
                         content = printTypeTxt + string.Format("{2} 【{0}】仅打印物流单【{1}】", item.LogistBTypeName, item.LogistBillCode, mutTxt);
                     }
@@ -635,7 +635,7 @@ namespace SellaTix.DAL.ExpressPrint
 
                 // Print-only runs (type 2) and calls without queryParam never touch the package
                 // table.
-                if (queryParam != null && expressPrintType != 2)
+                if (queryParam != null && expressPrintType != (int)E_ExpressPrintType.Print)
                 {
                     // Single-package bills drop all their package rows here, so AddLogistBillCode
                     // can insert exactly one.

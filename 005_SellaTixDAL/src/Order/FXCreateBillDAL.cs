@@ -343,7 +343,7 @@ namespace SellaTix.DAL.Order
         /// <returns></returns>
         public void SaveBillDetail(List<long> billIDs, long billNumberID,int billType, bool giftNoPrice = false)
         {
-            bool isOrder = billType == 300;
+            bool isOrder = billType == (int)FXBillType.SaleOrder;
             int espriceHasTax = SysConfig.EShopPriceHasTax;
             int taxType = SysConfig.EShopPriceHasTaxType;
             string sql = "SELECT PRTypeID FROM  Plu_SS_BillCreateCfg WHERE EShopID=(SELECT EShopID FROM Plu_EShopOrderBill WHERE BillID=@billID)";
@@ -365,7 +365,7 @@ namespace SellaTix.DAL.Order
                         SELECT @WhsID=ktypeid,@StypeID=Stypeid,@etypeID=etypeid,@BTypeID=DealBTypeID FROM " + (isOrder ? "dbo.OrderIndex" : "dbo.BillIndex") + @" WHERE BillNumberId=@billNumberID
                         SELECT  @CargoID = CargoID FROM dbo.CargoType WHERE KtypeID =@WhsID AND IsDefault = 1
                         ";
-            string tableName = billType == 11 ? "SaleBill" : "SaleBackBill";
+            string tableName = billType == (int)FXBillType.SaleBill ? "SaleBill" : "SaleBackBill";
             if (isOrder)
             {
                 tableName = "OrderBill";
@@ -524,7 +524,7 @@ namespace SellaTix.DAL.Order
                 }
             }
             //生成结果与税一起
-            if (new List<int> { 11, 45,300 }.Contains(billType))
+            if (new List<int> { (int)FXBillType.SaleBill, (int)FXBillType.SaleBackBill, (int)FXBillType.SaleOrder }.Contains(billType))
             {
                 string huosql = string.Empty;
                 string huozhi = "-1";
@@ -1222,7 +1222,7 @@ namespace SellaTix.DAL.Order
         public void SaveAccount(List<long> billIDs, long billNumberID, int billType)
         {
             // Bill types other than 11 are all written against SaleBackBill.
-            string tablename = billType == 11 ? "SaleBill" : "SaleBackBill";
+            string tablename = billType == (int)FXBillType.SaleBill ? "SaleBill" : "SaleBackBill";
             string sql = @"DECLARE @PRiceTypeID VARCHAR(20)='1',@AtypeCount INT=0,@Total DECIMAL(24,10),@ATypeID varchar(50)=''
                         SELECT @PRiceTypeID=PRTypeID FROM Plu_SS_BillCreateCfg WHERE EShopID=(SELECT EShopID FROM Plu_EShopOrderBill WHERE BillID=@billID)
                         IF @billType=36 OR @PRiceTypeID='1'
