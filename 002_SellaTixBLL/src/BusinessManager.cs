@@ -49,8 +49,7 @@ namespace SellaTix.BLL
                 throw new Exception("未实现");
             }
             var name = Enum.GetName(typeof(BusinessType), type);
-            var query = ObjectFactory.GetNamedInstance<IBusiness<QModel>>(name);
-            return query;
+            return ObjectFactory.GetNamedInstance<IBusiness<QModel>>(name);
         }
 
         /// <summary>
@@ -63,8 +62,7 @@ namespace SellaTix.BLL
                 throw new Exception("未实现");
             }
             var name = Enum.GetName(typeof(BusinessType), type);
-            var query = ObjectFactory.GetNamedInstance<ITCBusiness>(name);
-            return query;
+            return ObjectFactory.GetNamedInstance<ITCBusiness>(name);
         }
 
         public static IBusiness<QModel> CreateInstall<QModel>(BusinessType type) where QModel : BaseQueryParams, new()

@@ -50,9 +50,7 @@ namespace SellaTix.BLL
             // The enum member name is the StructureMap instance name, so each registration must be
             // named exactly like its CompanyBindType member.
             string _type = System.Enum.GetName(typeof(Model.Enumeration.CompanyBindType), type);
-            Interface.ICompanyBindBLL<QModel> instance = ObjectFactory.GetNamedInstance<Interface.ICompanyBindBLL<QModel>>(_type);
-
-            return instance;
+            return ObjectFactory.GetNamedInstance<Interface.ICompanyBindBLL<QModel>>(_type);
         }
 
 

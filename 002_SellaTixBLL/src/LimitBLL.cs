@@ -388,8 +388,7 @@ namespace SellaTix.BLL
             var listAll = GetAllLimits();
             if (listAll == null) return false;
 
-            var limit = listAll.Exists(c => c.JurID == jurID);
-            return limit;
+            return listAll.Exists(c => c.JurID == jurID);
         }
         #endregion
 
@@ -795,8 +794,7 @@ namespace SellaTix.BLL
         {
             // A permission is enabled only when its "assist" display attribute is empty. Any text
             // there marks the entry as hidden, both for admins and in the grid.
-            var jurEnable = string.IsNullOrWhiteSpace(jurID.GetFieldAssist());
-            return jurEnable;
+            return string.IsNullOrWhiteSpace(jurID.GetFieldAssist());
         }
         #endregion
 

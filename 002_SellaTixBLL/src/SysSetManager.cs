@@ -44,8 +44,7 @@ namespace SellaTix.BLL
                 throw new Exception("未实现");
             }
             var name = Enum.GetName(typeof(BusinessType), type);
-            var query = ObjectFactory.GetNamedInstance<ISysSetBLL<QModel>>(name);
-            return query;
+            return ObjectFactory.GetNamedInstance<ISysSetBLL<QModel>>(name);
         }
 
         public static ISysSetBLL<QModel> CreateInstall<QModel>(BusinessType type) where QModel : class

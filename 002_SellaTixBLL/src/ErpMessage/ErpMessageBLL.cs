@@ -103,8 +103,7 @@ namespace SellaTix.BLL.ErpMessage
             // The type argument is not used; stock notices go to the stock sync as they are,
             // whatever the operation type.
             var items = JsonConvert.DeserializeObject<IEnumerable<StockMessage>>(jsonParam);
-            var reduction = new StockSyncBLL().ErpGoodsStockMessage(items);
-            return reduction;
+            return new StockSyncBLL().ErpGoodsStockMessage(items);
         }
 
         /// <summary>
@@ -233,8 +232,7 @@ namespace SellaTix.BLL.ErpMessage
         {
             // The type argument is not used; the items go straight to the by-bill stock sync.
             var items = JsonConvert.DeserializeObject<IEnumerable<StockByBillMessage>>(jsonParam);
-            var reduction = new StockSyncBLL().ErpGoodsStockByBillMessage(items);
-            return reduction;
+            return new StockSyncBLL().ErpGoodsStockByBillMessage(items);
         }
 
         /// <summary>

@@ -633,8 +633,7 @@ namespace SellaTix.BLL.Order
             postHandle = ObjectFactory.GetNamedInstance<IBillHandle>(DefaultSetting.Product.ToString());
             if (sync)
             {
-                bool result = postHandle.WMSPost(billdata);
-                return result;
+                return postHandle.WMSPost(billdata);
             }
             else
             {

@@ -32,8 +32,7 @@ namespace SellaTix.BLL.TCBase
         /// </summary>
         public override IPagerDataSource PageDataSource(TCAccountModel queryParams)
         {
-            var returnIPagerDataSource = new GridDbPagerSource<TCAccountModel>(queryParams, QueryListData);
-            return returnIPagerDataSource;
+            return new GridDbPagerSource<TCAccountModel>(queryParams, QueryListData);
         }
 
         /// <summary>

@@ -33,8 +33,7 @@ namespace SellaTix.BLL.TCBase
 
         public override IPagerDataSource PageDataSource(TreeNodeQueryModel queryParams)
         {
-            var returnIPagerDataSource = new GridDbPagerSource<TreeNodeQueryModel>(queryParams, QueryListData);
-            return returnIPagerDataSource;
+            return new GridDbPagerSource<TreeNodeQueryModel>(queryParams, QueryListData);
         }
 
         /// <summary>

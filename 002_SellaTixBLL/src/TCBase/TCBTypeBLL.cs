@@ -25,8 +25,7 @@ namespace SellaTix.BLL.TCBase
 
         public override IPagerDataSource PageDataSource(TCBTypeModel queryParams)
         {
-            var returnIPagerDataSource = new GridDbPagerSource<TCBTypeModel>(queryParams, QueryListData);
-            return returnIPagerDataSource;
+            return new GridDbPagerSource<TCBTypeModel>(queryParams, QueryListData);
         }
 
         /// <summary>

@@ -25,8 +25,7 @@ namespace SellaTix.BLL.TCBase
 
         public override IPagerDataSource PageDataSource(TCBranchModel queryParams)
         {
-            var returnIPagerDataSource = new GridDbPagerSource<TCBranchModel>(queryParams, QueryListData);
-            return returnIPagerDataSource;
+            return new GridDbPagerSource<TCBranchModel>(queryParams, QueryListData);
         }       
 
         /// <summary>

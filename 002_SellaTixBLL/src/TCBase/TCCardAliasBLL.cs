@@ -32,8 +32,7 @@ namespace SellaTix.BLL.TCBase
         /// <returns></returns>
         public override IPagerDataSource PageDataSource(TCCardAliasModel queryParams)
         {
-            var returnIPagerDataSource = new GridDbPagerSource<TCCardAliasModel>(queryParams, QueryListData);
-            return returnIPagerDataSource;
+            return new GridDbPagerSource<TCCardAliasModel>(queryParams, QueryListData);
         }
 
         /// <summary>

@@ -25,8 +25,7 @@ namespace SellaTix.BLL.TCBase
 
         public override IPagerDataSource PageDataSource(TCEmployeeModel queryParams)
         {
-            var returnIPagerDataSource = new GridDbPagerSource<TCEmployeeModel>(queryParams, QueryListData);
-            return returnIPagerDataSource;
+            return new GridDbPagerSource<TCEmployeeModel>(queryParams, QueryListData);
         }
 
         /// <summary>

@@ -26,8 +26,7 @@ namespace SellaTix.BLL.TCBase
 
         public override IPagerDataSource PageDataSource(TCGoodsModel queryParams)
         {
-            var returnIPagerDataSource = new GridDbPagerSource<TCGoodsModel>(queryParams, QueryListData);
-            return returnIPagerDataSource;
+            return new GridDbPagerSource<TCGoodsModel>(queryParams, QueryListData);
         }
 
         public override ResultData QueryListData(TCGoodsModel queryParams, DbHelper db)

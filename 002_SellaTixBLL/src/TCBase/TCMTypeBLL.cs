@@ -25,8 +25,7 @@ namespace SellaTix.BLL.TCBase
 
         public override IPagerDataSource PageDataSource(TCMTypeModel queryParams)
         {
-            var returnIPagerDataSource = new GridDbPagerSource<TCMTypeModel>(queryParams, QueryListData);
-            return returnIPagerDataSource;
+            return new GridDbPagerSource<TCMTypeModel>(queryParams, QueryListData);
         }
 
         /// <summary>

@@ -259,9 +259,7 @@ namespace SellaTix.BLL.Wms.Whs
             var retContent = HttpHelper.DoPost(JsonConvert.SerializeObject(wmsWhsConfigEntity)
                  , "erp.wms.warehouse.synchronize"
                  , LoginHelper.GetCompanyInfo(true));
-            var ret = JsonConvert.DeserializeObject<WmsWhsConfigResponse>(retContent);
-
-            return ret;
+            return JsonConvert.DeserializeObject<WmsWhsConfigResponse>(retContent);
         }
 
         /// <summary>
