@@ -634,20 +634,19 @@ namespace SellaTix.DAL.ExpressPrint
                         Db.AddParameter("@PostCode", postCode);
                         Db.AddParameter("@LinkMan", linkman);
                         Db.AddParameter("@LinkTel", linkTel);
-                        string insertVisbilitySqlSql = insertVisbilitySql;
-                        firstRow = Db.ExecuteFirstRowSQL(insertVisbilitySqlSql);
+                        firstRow = Db.ExecuteFirstRowSQL(insertVisbilitySql);
 
                     }
                     else
                     {
-                        string insertVisbilitySqlSql = orderType == (int)E_OrderType.Sales ? insertOrderSql : insertBillSql;
-                        firstRow = Db.ExecuteFirstRowSQL(insertVisbilitySqlSql);
+                        string sqlOrBill = orderType == (int)E_OrderType.Sales ? insertOrderSql : insertBillSql;
+                        firstRow = Db.ExecuteFirstRowSQL(sqlOrBill);
                     }
                 }
                 else
                 {
-                    string insertVisbilitySqlSql = orderType == (int)E_OrderType.Sales ? insertOrderSql : insertBillSql;
-                    firstRow = Db.ExecuteFirstRowSQL(insertVisbilitySqlSql);
+                    string sqlOrBill = orderType == (int)E_OrderType.Sales ? insertOrderSql : insertBillSql;
+                    firstRow = Db.ExecuteFirstRowSQL(sqlOrBill);
                 }
                 foreach (var insertRow in allList.Rows)
                 {
