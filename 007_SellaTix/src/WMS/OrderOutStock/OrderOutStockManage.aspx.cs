@@ -96,7 +96,7 @@ namespace SellaTix.WMS.OrderOutStock
             data["EndDate"] = EndDate + " 23:59:59";
             data["OrderType"] = 0;
             data["IsSyncWMS"] = 2;
-            data["IsWMSOutStock"] = 2;//默认发送状态查询全部状态 109757
+            data["IsWMSOutStock"] = 2;//默认发送状态查询全部状态
             data["IsPost"] = 0;
             Context["IsPostCSS"] = "CkbDivUnCheck";
             Context["IsPostTag"] = "0";
