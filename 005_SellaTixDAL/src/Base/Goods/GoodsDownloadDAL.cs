@@ -32,7 +32,7 @@ namespace SellaTix.DAL.Base.Goods
             int i = 0;
             foreach (GoodsInfo info in list)
             {
-                aliItems.Add((long)info.GoodsID);
+                aliItems.Add(info.GoodsID);
                 Db.AddParameter("@GoodsID" + i, info.GoodsID);
                 i++;
             }
