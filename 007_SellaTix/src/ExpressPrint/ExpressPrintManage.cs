@@ -90,11 +90,11 @@ namespace SellaTix.ExpressPrint
         public IHashObject QueryDetail(long billNO, string vchcode, int vchType, int draft, string kTypeID)
         {
             IHashObject result = new HashObject();
-            ExpressPrintManageBLL dal = new ExpressPrintManageBLL();
-            result["Details"] = dal.QueryDetail(vchcode, vchType, draft, kTypeID);
-            result["BuyInfo"] = dal.GetBuyInfo(billNO);
-            result["LogistInfo"] = dal.GetLogInfo(billNO);
-            result["PackageInfo"] = dal.GetPackageInfo(billNO);
+            ExpressPrintManageBLL bll = new ExpressPrintManageBLL();
+            result["Details"] = bll.QueryDetail(vchcode, vchType, draft, kTypeID);
+            result["BuyInfo"] = bll.GetBuyInfo(billNO);
+            result["LogistInfo"] = bll.GetLogInfo(billNO);
+            result["PackageInfo"] = bll.GetPackageInfo(billNO);
             return result;
         }
         /// <summary>
@@ -210,8 +210,8 @@ namespace SellaTix.ExpressPrint
         public IHashObject GetPackageInfo(long BillNO)
         {
             IHashObject result = new HashObject();
-            ExpressPrintManageBLL dal = new ExpressPrintManageBLL();
-            result["PackageInfo"] = dal.GetPackageInfo(BillNO);
+            ExpressPrintManageBLL bll = new ExpressPrintManageBLL();
+            result["PackageInfo"] = bll.GetPackageInfo(BillNO);
             return result;
         }
 

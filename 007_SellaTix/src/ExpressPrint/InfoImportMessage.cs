@@ -14,7 +14,7 @@ namespace SellaTix.ExpressPrint
             base.Initialize();
             // The base grid width is 515; each of the optional third and fourth columns adds 300,
             // so four captions give 1115.
-            var exPRintWidth = 515;
+            var gridWidth = 515;
             Context["ErrorData"] = pageParams["ErrorData"]; //错误集合信息
             var gridTitle = pageParams.GetValue<string>("GridTitle", string.Empty);
             // GridTitle is a comma-separated caption list; Split always returns at least one
@@ -42,7 +42,7 @@ namespace SellaTix.ExpressPrint
                 // names them.
                 Context["Caption2"] = column[2];
                 Context["F2Visible"] = true;
-                exPRintWidth += 300;
+                gridWidth += 300;
             }
             else
             {
@@ -54,7 +54,7 @@ namespace SellaTix.ExpressPrint
             {
                 Context["Caption3"] = column[3];
                 Context["F3Visible"] = true;
-                exPRintWidth += 300;
+                gridWidth += 300;
             }
             else
             {
@@ -62,7 +62,7 @@ namespace SellaTix.ExpressPrint
                 Context["F3Visible"] = false;
             }
 
-            Context["GridWidth"] = exPRintWidth;
+            Context["GridWidth"] = gridWidth;
 
         }
     }

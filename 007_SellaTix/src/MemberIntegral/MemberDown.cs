@@ -93,8 +93,8 @@ namespace SellaTix.MemberIntegral
 
         private void ThrowIfEShopIsNotConfigured(int eShopId)
         {
-            var dto = new MemberShipCfgBLL();
-            MemberShipCfgModel config = dto.GetConfig(eShopId);
+            var cfgBll = new MemberShipCfgBLL();
+            MemberShipCfgModel config = cfgBll.GetConfig(eShopId);
             if (config == null)
                 throw new Exception("网店未配置，请先配置后再进行下载");
         }

@@ -87,13 +87,13 @@ namespace SellaTix.MemberIntegral
                 return data;
             }  
             //获取配置信息
-            var dto = new MemberShipCfgBLL();
-            MemberShipCfgModel config = dto.GetConfig(eShopId);
+            var cfgBll = new MemberShipCfgBLL();
+            MemberShipCfgModel config = cfgBll.GetConfig(eShopId);
             if (config == null)
                 throw new Exception("保存失败,网店未配置，请先配置后再进行下载");
 
             //判断机构是否被拆分,如果拆分了那么就无法正常查询
-            if (!dto.CheckShop(config.BranchID))
+            if (!cfgBll.CheckShop(config.BranchID))
             {
                 if (DefaultSetting.Product == ERPProduct.Retail || DefaultSetting.Product == ERPProduct.Branch)
                     throw new Exception("保存失败,网店配置中的分支机构已删除");
@@ -106,13 +106,13 @@ namespace SellaTix.MemberIntegral
             if (DefaultSetting.Product == ERPProduct.Branch)
             {
                 // Only the Branch product checks the branch's parent.
-                if (!dto.CheckShopParent(config?.BranchID))
+                if (!cfgBll.CheckShopParent(config?.BranchID))
                 {
                     throw new Exception("保存失败,网店配置中的分支机构已分类");
                 }
             }
           
-            if (!dto.CheckCardType(config?.CardType))
+            if (!cfgBll.CheckCardType(config?.CardType))
             {
                 throw new Exception("保存失败,网店配置中的会员卡类型已删除");
             }
@@ -120,7 +120,7 @@ namespace SellaTix.MemberIntegral
             //只有分支机构才检测是否停用
             if (DefaultSetting.Product == ERPProduct.Branch)
             {
-                if (!dto.CheckCardTypeStop(config?.CardType))
+                if (!cfgBll.CheckCardTypeStop(config?.CardType))
                 {
                     throw new Exception("保存失败,网店配置中的会员卡类型已停用");
                 }

@@ -27,19 +27,19 @@ namespace SellaTix.MemberIntegral
         {
             MemberUploadModel model = base.GetQueryParams();
             DataTable dt = new MemberShipCfgBLL().GetEShopList();
-            int YouZanIndex = -1;
+            int youZanEShopId = -1;
             for (int i = 0; i < dt.Rows.Count; i++)
             {
                 if (dt.Rows[i]["EShopType"].ToString() == EnumDescription.GetFieldDisplay(EShopType.Youzan))
                 {
                     // The query parameter holds the YouZan shop's EShopID, or -1 when there is no
                     // YouZan shop.
-                    YouZanIndex = dt.Rows[i]["EShopID"].ToInt();
+                    youZanEShopId = dt.Rows[i]["EShopID"].ToInt();
                     break;
                 }
             }
             // This overwrites any EShopID the client sent.
-            model.EShopID = YouZanIndex;
+            model.EShopID = youZanEShopId;
             return model;
         }
 
@@ -78,8 +78,8 @@ namespace SellaTix.MemberIntegral
             {
                 // The upload implementation is resolved by business type and must implement
                 // IMemberUpload.
-                var memberBise = BLL.BusinessManager.CreateInstall<MemberUploadModel>(BusinessType.MemberUpload) as IMemberUpload;
-                return memberBise.Upload(ids, eShopID);
+                var memberUpload = BLL.BusinessManager.CreateInstall<MemberUploadModel>(BusinessType.MemberUpload) as IMemberUpload;
+                return memberUpload.Upload(ids, eShopID);
             }
             else
             {

@@ -172,7 +172,7 @@ namespace SellaTix.QqdMenu
         {
             var pstr = Request.Params["QUERY_STRING"].Split('&');
 
-            var _paramgv = string.Empty;
+            var paramValue = string.Empty;
 
             foreach (var k in pstr)
             {
@@ -181,12 +181,12 @@ namespace SellaTix.QqdMenu
                 //取出原始参数值
                 if (v.Length == 2 && v[0] == paramName)
                 {
-                    _paramgv = v[1];
-                    return _paramgv;
+                    paramValue = v[1];
+                    return paramValue;
                 }
             }
 
-            return _paramgv;
+            return paramValue;
         }
 
         private void DefaultSetttings(ScriptContext context)

@@ -128,8 +128,8 @@ namespace SellaTix.WMS.OrderOutStock
             string SKUCaption = "自由项";
             if (DefaultSetting.Product == ERPProduct.OFFFOOD)
             {
-                var _NeedShow = new OrderOutStockBLL().CheckHHFood();
-                if (_NeedShow)
+                var isHHFood = new OrderOutStockBLL().CheckHHFood();
+                if (isHHFood)
                 {
                     SKUCaption = "口味";
                 }

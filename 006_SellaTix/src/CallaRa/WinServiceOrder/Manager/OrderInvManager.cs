@@ -30,13 +30,13 @@ namespace CallaRa.WinServiceOrder.Manager
                 // ServiceTimer takes seconds here, while stateTimer.Change takes milliseconds;
                 // e.g. 10 minutes is 600 here and 600000 below.
                 timer = new ServiceTimer(HandleType.OrderInv, SysConfig.ConfigData.OrderInvSyncMinutes * 60, 0, true);
-                timer.EvtHandler += new OrderInvManager().OrderDownHandler;
+                timer.EvtHandler += new OrderInvManager().OrderInvHandler;
                 ServiceManager.AddTimer(timer);
             }
             return timer;
         }
 
-        private void OrderDownHandler(object sender, TimerEventArgs e)
+        private void OrderInvHandler(object sender, TimerEventArgs e)
         {
             if (sender is ServiceTimer)
             {
@@ -101,7 +101,7 @@ namespace CallaRa.WinServiceOrder.Manager
                 else
                 {
                     ServiceTimer timer = new ServiceTimer(type, SysConfig.ConfigData.OrderInvSyncMinutes * 60, 0, true);
-                    timer.EvtHandler += new OrderInvManager().OrderDownHandler;
+                    timer.EvtHandler += new OrderInvManager().OrderInvHandler;
                     ServiceManager.AddTimer(timer);
                 }
             }

@@ -87,7 +87,7 @@ namespace SellaTix.AutoService.Manager
                 string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data\\GoodsIxveRixNumber.bat");
 
                 //最后更新时间
-                long LastLookWaTime = 0;
+                long xiWaMaxNumber = 0;
                 // A missing, empty, unparsable or unreadable file leaves the marker at 0, which is
                 // what AutoSync receives on a first run.
                 if (File.Exists(path))
@@ -97,7 +97,7 @@ namespace SellaTix.AutoService.Manager
                         string text = File.ReadAllText(path);
                         if (!string.IsNullOrEmpty(text))
                         {
-                            long.TryParse(text, out LastLookWaTime);
+                            long.TryParse(text, out xiWaMaxNumber);
                         }
                     }
                     catch (Exception ex)
@@ -107,15 +107,15 @@ namespace SellaTix.AutoService.Manager
                 }
 
                 //同步商品
-                LastLookWaTime = new GoodsSyncBLL().AutoSync(LastLookWaTime);
+                xiWaMaxNumber = new GoodsSyncBLL().AutoSync(xiWaMaxNumber);
 
                 // Only a positive result is saved, so a 0 or negative return keeps the previous
                 // marker for the next run.
-                if (LastLookWaTime > 0)
+                if (xiWaMaxNumber > 0)
                 {
                     try
                     {
-                        File.WriteAllText(path, LastLookWaTime.ToString());
+                        File.WriteAllText(path, xiWaMaxNumber.ToString());
                     }
                     catch (Exception ex)
                     {
