@@ -30,18 +30,18 @@ namespace SellaTix.InternalApi.ApiHandle.Order
         {
 
 
-            var jsonParam = UrlParam;
+            var urlParams = UrlParam;
             var gwUrl = "http://localhost:2117/Service/ERPService.asmx/ERPApi";
 
-            var parms = new Dictionary<string, string>(CreateParms(jsonParam));
+            var parms = new Dictionary<string, string>(CreateParms(urlParams));
             // Each value is URL-encoded and joined with '&'.
-            string param = gwUrl + string.Format("?{0}", string.Join("&", parms.Select(c => string.Format("{0}={1}", c.Key, HttpUtility.UrlEncode(c.Value)))).Trim('&'));
+            string requestUrl = gwUrl + string.Format("?{0}", string.Join("&", parms.Select(c => string.Format("{0}={1}", c.Key, HttpUtility.UrlEncode(c.Value)))).Trim('&'));
             GC.Collect();
             //创建请求      
-            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(param);
+            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(requestUrl);
             byte[] payload;
             // The body is the UTF-8 bytes of postParam; a missing key throws before the try block.
-            payload = System.Text.Encoding.UTF8.GetBytes(((IDictionary<string, object>)jsonParam)["postParam"].ToString());
+            payload = System.Text.Encoding.UTF8.GetBytes(((IDictionary<string, object>)urlParams)["postParam"].ToString());
 
             // 1000 * 600000 milliseconds comes to 600000 seconds, about 6.9 days.
             httpWebRequest.Timeout = 1000 * 600000;
