@@ -82,14 +82,14 @@ namespace SellaTix.BLL.ErpMessage
                     break;
             }
 
-            PublicResponse reduction = new PublicResponse()
+            PublicResponse reply = new PublicResponse()
             {
                 Code = result.IsSuccess ? 0 : -1,
                 Message = result.CustomData?.ToString(),
                 ErrorItems = result.Data as List<GoodsInfoResponse>
             };
 
-            return reduction;
+            return reply;
         }
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace SellaTix.BLL.ErpMessage
             var items = JsonConvert.DeserializeObject<IEnumerable<BaseMessage>>(jsonParam);
 
 
-            var reduction = new PublicResponse();
+            var reply = new PublicResponse();
             // whsType is set from the configured ERP product but is not passed to either sync call
             // below.
             var whsType = string.Empty;
@@ -153,14 +153,14 @@ namespace SellaTix.BLL.ErpMessage
                             var result = new WhsSyncBLL().WhsAddOrUpdateSync(whsIdList, "atuo");
                             // The direct cast throws if CustomData holds another type, and yields
                             // null when CustomData is null.
-                            reduction = (PublicResponse)result.CustomData;
+                            reply = (PublicResponse)result.CustomData;
                             break;
                         }
                     case 2:
                         {
                             // The delete result sets the code of the response: 0 on success, -1 on failure.
                             var result = new WhsSyncBLL().WhsDeleteSync(whsIdList, "atuo");
-                            reduction.Code = result.IsSuccess ? 0 : -1;
+                            reply.Code = result.IsSuccess ? 0 : -1;
                             break;
                         }
 
@@ -168,7 +168,7 @@ namespace SellaTix.BLL.ErpMessage
                         break;
                 }
             }
-            return reduction;
+            return reply;
         }
 
         /// <summary>
@@ -185,7 +185,7 @@ namespace SellaTix.BLL.ErpMessage
 
             var items = JsonConvert.DeserializeObject<IEnumerable<SerialMessage>>(jsonParam);
 
-            var reduction = new PublicResponse();
+            var reply = new PublicResponse();
             var whsType = string.Empty;
 
             #region 获取单据商户ID
@@ -217,10 +217,10 @@ namespace SellaTix.BLL.ErpMessage
             {
                 LogUtils.InfoFormat("ErpMessageBLL:{0}", StringHelper.SerializeJson(serialList));
                 var result = new WhsSyncBLL().MessageSerialNumSync(serialList);
-                reduction = (PublicResponse)result.CustomData;
+                reply = (PublicResponse)result.CustomData;
 
             }
-            return reduction;
+            return reply;
         }
 
         /// <summary>
@@ -245,7 +245,7 @@ namespace SellaTix.BLL.ErpMessage
         {
             var items = JsonConvert.DeserializeObject<IEnumerable<BaseMessage>>(jsonParam);
 
-            var reduction = new PublicResponse();
+            var reply = new PublicResponse();
             var whsType = string.Empty;
 
             #region 获取单据商户ID
@@ -274,20 +274,20 @@ namespace SellaTix.BLL.ErpMessage
                             // Add/update and delete share one sync method, told apart only by the
                             // mode string.
                             var result = new WhsSyncBLL().WhsPtAutoSync(whsPtIdList, "addorupdate");
-                            reduction = (PublicResponse)result.CustomData;
+                            reply = (PublicResponse)result.CustomData;
                             break;
                         }
                     case 2:
                         {
                             var result = new WhsSyncBLL().WhsPtAutoSync(whsPtIdList, "delete");
-                            reduction = (PublicResponse)result.CustomData;
+                            reply = (PublicResponse)result.CustomData;
                             break;
                         }
                     default:
                         break;
                 }
             }
-            return reduction;
+            return reply;
         }
 
         /// <summary>
@@ -494,21 +494,21 @@ namespace SellaTix.BLL.ErpMessage
             // 0, 1 or 2.
             ResultData result = new CreateBillBLL().HandelMessage(items, type);
 
-            PublicResponse reduction = new PublicResponse();
+            PublicResponse reply = new PublicResponse();
             if (result.IsSuccess)
             {
-                reduction.Code = 0;
-                reduction.Message = "单据处理成功！";
+                reply.Code = 0;
+                reply.Message = "单据处理成功！";
             }
             else
             {
-                reduction.Code = -1;
+                reply.Code = -1;
                 // On failure the message embeds CustomData, which shows as empty text when
                 // CustomData is null.
-                reduction.Message = string.Format("单据处理处理失败：{0}！", result.CustomData);
+                reply.Message = string.Format("单据处理处理失败：{0}！", result.CustomData);
             }
 
-            return reduction;
+            return reply;
         }
     }
 }

@@ -148,46 +148,46 @@ namespace SellaTix.BLL.ExpressPrint
                     data = DAL.QueryHHDetail(vchcode, vchType, draft, kTypeID);
                     foreach (DataRow dr in data.Rows)
                     {
-                        var sty = string.Empty;
+                        var assUnitQty = string.Empty;
                         // Turns the base quantity into a mixed-unit text, one unit row at a time,
                         // with the remainder carried to the next row.
-                        decimal hbNum = Convert.ToDecimal(dr["BaseQty"]);
+                        decimal remainingQty = Convert.ToDecimal(dr["BaseQty"]);
                         DataTable unit = DAL.QueryHHUnit(dr["GoodsErpID"].ToString());
                         foreach (DataRow drs in unit.Rows)
                         {
-                            decimal str = 0;
+                            decimal unitCount = 0;
                             if (Convert.ToInt32(drs["IsBase"]) == 1)
                             {
                                 // The base unit uses exact decimal division, so whatever is left
                                 // after the larger units is shown in full, fractions included.
-                                str = hbNum / Convert.ToDecimal(drs["URate"]);
+                                unitCount = remainingQty / Convert.ToDecimal(drs["URate"]);
                             }
                             else
                             {
                                 // Other units take only whole multiples. For example, BaseQty 25
                                 // with a box of URate 12 and a base piece of URate 1 gives
                                 // int(25/12)=2 → "2箱", remainder 1, then 1/1=1 → "2箱1个".
-                                str = decimal.Truncate(hbNum / Convert.ToDecimal(drs["URate"]));
+                                unitCount = decimal.Truncate(remainingQty / Convert.ToDecimal(drs["URate"]));
 
                             }
                             // A unit with a zero count is left out of the text, so 5 pieces under
                             // a box of 12 shows only "5个".
-                            if (str != 0)
+                            if (unitCount != 0)
                             {
-                                sty = sty + str + drs["Unit"];
+                                assUnitQty = assUnitQty + unitCount + drs["Unit"];
                             }
-                            decimal remiander = hbNum % Convert.ToDecimal(drs["URate"]);
+                            decimal remiander = remainingQty % Convert.ToDecimal(drs["URate"]);
                             // Stops as soon as the quantity divides evenly, so smaller units after
                             // that point are not listed.
                             if (remiander == 0)
                             {
                                 break;
                             }
-                            hbNum = remiander;
+                            remainingQty = remiander;
                         }
                         // The edition's own detail row is overwritten with the built text; an item
                         // with no unit rows gets an empty string.
-                        dr["AssUnitQty"] = sty;
+                        dr["AssUnitQty"] = assUnitQty;
                     }
                     dt = data;
                 }
@@ -258,12 +258,12 @@ namespace SellaTix.BLL.ExpressPrint
                 // nothing to cancel.
                 if (Convert.ToInt32(hashObjectList[i]["Type"]) != 2)
                 {
-                    var bastSet = new List<DynamicColumnModel>();
-                    bastSet.Add(new DynamicColumnModel
+                    var columns = new List<DynamicColumnModel>();
+                    columns.Add(new DynamicColumnModel
                     {
                         Title = "取消单号"
                     });
-                    hashObjectList[i].Add("Cancel", PageUtils.CreateDynamicColumn(bastSet));
+                    hashObjectList[i].Add("Cancel", PageUtils.CreateDynamicColumn(columns));
                 }
             }
             return hashObjectList;
@@ -997,12 +997,12 @@ namespace SellaTix.BLL.ExpressPrint
                     {
                         item.GoodsPrintCfg = GetGoodsPrintConfig();
                     }
-                    var codet = string.Empty;
-                    codet = new LogisticsNoBLL().GetLogisticsNo(priData, expressParam);
+                    var logisticsCode = string.Empty;
+                    logisticsCode = new LogisticsNoBLL().GetLogisticsNo(priData, expressParam);
                     queryParam.IsMult = expressParam.IsMult;
                     // The next start number is saved under the first row's courier code, so every
                     // bill in one call is taken to use the same courier.
-                    DAL.UpdateLogisticsStartNo(codet, priData[0].LogistBTypeCode);
+                    DAL.UpdateLogisticsStartNo(logisticsCode, priData[0].LogistBTypeCode);
                     DAL.UpdateLogisticsNo(priData, SessionManager.UserID, expressParam.ExpressPrintType, SysConfig.ConfigData, queryParam);
                     re.Data = priData;
                 }

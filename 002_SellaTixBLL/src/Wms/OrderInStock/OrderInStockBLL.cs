@@ -280,11 +280,11 @@ namespace SellaTix.BLL.Wms.OrderInStock
                             if (String.IsNullOrEmpty(dti.OrderLineNo)) continue;
                             // Single quotes are doubled so that a goods code containing a quote
                             // still forms a valid DataTable filter.
-                            System.Data.DataRow[] ccarr = dt.Select("GoodsCode='" + dti.OrderLineNo.Replace("'", "''") + "'");
+                            System.Data.DataRow[] goodsLines = dt.Select("GoodsCode='" + dti.OrderLineNo.Replace("'", "''") + "'");
                             // When the goods code has no ERP row, the line keeps an empty line
                             // number, so it later matches no DetailID and does not count toward
                             // any row.
-                            if (ccarr == null || ccarr.Length == 0 || dti.ActualQty <= 0)
+                            if (goodsLines == null || goodsLines.Length == 0 || dti.ActualQty <= 0)
                             {
                                 dti.OrderLineNo = "";
                             }
@@ -295,26 +295,26 @@ namespace SellaTix.BLL.Wms.OrderInStock
                             // of 4 and 3, the last row takes 6, which is more than its Qty, so
                             // that row later fails the equality check.
                             int surplus = dti.ActualQty;
-                            for (int i = 0; i < ccarr.Length; i++)
+                            for (int i = 0; i < goodsLines.Length; i++)
                             {
-                                var dabind = ccarr[i];
-                                int qty = Convert.ToInt32(dabind["Qty"]);
-                                var ty = i == ccarr.Length - 1 ? surplus : qty >= surplus ? surplus : qty;
-                                var detailId = dabind["DetailID"].ToString();
+                                var detailRow = goodsLines[i];
+                                int qty = Convert.ToInt32(detailRow["Qty"]);
+                                var rowQty = i == goodsLines.Length - 1 ? surplus : qty >= surplus ? surplus : qty;
+                                var detailId = detailRow["DetailID"].ToString();
                                 // The first share reuses the incoming detail object. Later shares
                                 // become new details that are appended only after the loop, so the
                                 // list being enumerated is never modified inside the foreach.
                                 if (i == 0)
                                 {
                                     dti.OrderLineNo = detailId;
-                                    dti.ActualQty = ty;
+                                    dti.ActualQty = rowQty;
                                 }
                                 else
                                 {
                                     newDetails.Add(new OrderDetail
                                     {
                                         OrderLineNo = detailId,
-                                        ActualQty = ty,
+                                        ActualQty = rowQty,
                                     });
                                 }
                                 if (qty >= surplus)

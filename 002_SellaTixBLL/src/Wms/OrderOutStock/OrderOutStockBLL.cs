@@ -498,21 +498,21 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                                     }
                                 }
                                 //生成日志
-                                string ARWKType = string.Empty;
-                                // The log type code depends only on the product family. A product
+                                string operatorID = string.Empty;
+                                // The log operator ID depends only on the product family. A product
                                 // outside both lists leaves it empty.
                                 if (DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.HHyk || DefaultSetting.Product == ERPProduct.QianFang || DefaultSetting.Product == ERPProduct.ValviLixNet || DefaultSetting.Product == ERPProduct.ValviLixS)
                                 {
-                                    ARWKType = "00000";
+                                    operatorID = "00000";
                                 }
                                 if (DefaultSetting.Product == ERPProduct.FenXiao || DefaultSetting.Product == ERPProduct.CaiMao || DefaultSetting.Product == ERPProduct.CMyk)
                                 {
-                                    ARWKType = "00001";
+                                    operatorID = "00001";
                                 }
-                                DAL.SaveWMSLog(draftID, billType, ARWKType, "WMS出库单回传更新明细数量订单状态");
+                                DAL.SaveWMSLog(draftID, billType, operatorID, "WMS出库单回传更新明细数量订单状态");
                                 if (SysConfig.ConfigData.WMSToBillNoSummary == 1)
                                 {
-                                    DAL.WMSCode2BillReamrk(orderStatus.ErpOrderCode, draftID.ToString(), ARWKType, billType);
+                                    DAL.WMSCode2BillReamrk(orderStatus.ErpOrderCode, draftID.ToString(), operatorID, billType);
                                 }
                                 // The commit happens before posting. Posting runs in a separate
                                 // helper after this, so a failed post does not undo the recorded
@@ -533,14 +533,14 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                     CreateDbHelper(db => {
                         if (isSuccess)
                         {
-                            string ARWKType2 = string.Empty;
+                            string operatorID = string.Empty;
                             if (DefaultSetting.Product == ERPProduct.LorveVia || DefaultSetting.Product == ERPProduct.HHyk || DefaultSetting.Product == ERPProduct.QianFang || DefaultSetting.Product == ERPProduct.ValviLixNet || DefaultSetting.Product == ERPProduct.ValviLixS)
                             {
-                                ARWKType2 = "00000";
+                                operatorID = "00000";
                             }
                             if (DefaultSetting.Product == ERPProduct.FenXiao || DefaultSetting.Product == ERPProduct.CaiMao || DefaultSetting.Product == ERPProduct.CMyk)
                             {
-                                ARWKType2 = "00001";
+                                operatorID = "00001";
                             }
                            var res = new SellaTix.BLL.Order.CreateBillBLL().WMSPost(new BillPostData()
                              {
@@ -548,7 +548,7 @@ namespace SellaTix.BLL.Wms.OrderOutStock
                                  DraftID =  draftID
                              }, false);
                             if (res)
-                                DAL.SaveWMSLog(draftID, billType, ARWKType2, "WMS出库单回传更新后自动过账");
+                                DAL.SaveWMSLog(draftID, billType, operatorID, "WMS出库单回传更新后自动过账");
                         }
                     });
 

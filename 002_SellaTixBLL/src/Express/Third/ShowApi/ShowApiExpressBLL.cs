@@ -148,18 +148,18 @@ namespace SellaTix.BLL.Express.Third.ShowApi {
                 // least one entry is reported. Otherwise the call is treated as failed and the
                 // body's Msg becomes the error text, even when the outer Code was 0.
                 if(Body.RetCode == 0 && Body.Flag && 0 < Body.DataSize && Body.Data != null) {
-                    List<object> etls = new List<object>();
+                    List<object> traceEntries = new List<object>();
                     foreach (DeliveryEntry item in Body.Data) {
                         // Each event is split into date text such as "2020-03-05", an abbreviated
                         // weekday in the current culture and a 24-hour time such as "14:07:30".
-                        etls.Add(new {
+                        traceEntries.Add(new {
                             AcceptTime = item.Time.ToString("yyyy-MM-dd"),
                             AcceptDayOfWeek = item.Time.ToString("ddd"),
                             AcceptTimeDespatch = item.Time.ToString("HH:mm:ss"),
                             AcceptStation = item.Context
                         });
                     }
-                    result.Data = etls;
+                    result.Data = traceEntries;
                 } else {
                     result.IsSuccess = false;
                     result.CustomData = Body.Msg;
