@@ -206,16 +206,16 @@ namespace SellaTix.DAL.Order
             // Only 0, 1 and 2 are valid, and any other value throws ArgumentOutOfRangeException.
             // For example, postTypes {0, 2} gives the filter IN(11,36).
             List<int> list = new List<int>() { 11, 45, 36 };
-            List<int> lis2 = new List<int>();
+            List<int> billTypes = new List<int>();
             foreach (var type in postTypes)
             {
-                lis2.Add(list[type]);
+                billTypes.Add(list[type]);
             }
             List<long> ids = new List<long>();
             // Only orders with OrderStatus = 1 that have a positive LCBillNO are read. DISTINCT
             // returns a bill number once even when several orders were merged into it.
             string sql = @"SELECT DISTINCT LCBillNO FROM dbo.Plu_EShopOrderBill b INNER JOIN dbo.Plu_EShopBillRelation r ON r.BillID = b.BillID
-                        WHERE b.OrderStatus=1 AND r.LCBillNO>0 AND r.LCBillType IN(" + string.Join(",", lis2) + ")";
+                        WHERE b.OrderStatus=1 AND r.LCBillNO>0 AND r.LCBillType IN(" + string.Join(",", billTypes) + ")";
             foreach (DataRow dr in Db.ExecuteSQL(sql).Rows)
             {
                 ids.Add(Convert.ToInt64(dr[0]));

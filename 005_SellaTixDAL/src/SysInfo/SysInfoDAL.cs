@@ -24,8 +24,8 @@ namespace SellaTix.DAL.SysInfo
         public string GetInfo(string v)
         {
             Db.AddParameter("@InfoName", v);
-           var lxscan =  Db.ExecuteScalerSQL("SELECT s.InfoValue FROM dbo.Plu_SS_SysInfo AS s WHERE s.InfoName = @InfoName");
-            return lxscan == null ? null : lxscan.ToString();
+           var infoValue =  Db.ExecuteScalerSQL("SELECT s.InfoValue FROM dbo.Plu_SS_SysInfo AS s WHERE s.InfoName = @InfoName");
+            return infoValue == null ? null : infoValue.ToString();
 
         }
 

@@ -38,15 +38,15 @@ namespace SellaTix.DAL.TCBase
             // A fixed tier with ID "0000" is appended after the database rows. It is added only
             // when no search is given or when the search text is a substring of its name. IndexOf
             // here is culture-sensitive and case-sensitive.
-            var tr = "网店商品单价";
+            var eShopPriceName = "网店商品单价";
 
             if ((string.IsNullOrWhiteSpace(model.ExactSearchStr) && string.IsNullOrWhiteSpace(model.SearchStr)) ||
-                (!string.IsNullOrWhiteSpace(model.ExactSearchStr) && tr.IndexOf(model.ExactSearchStr) >= 0) ||
-                (!string.IsNullOrWhiteSpace(model.SearchStr) && tr.IndexOf(model.SearchStr) >= 0))
+                (!string.IsNullOrWhiteSpace(model.ExactSearchStr) && eShopPriceName.IndexOf(model.ExactSearchStr) >= 0) ||
+                (!string.IsNullOrWhiteSpace(model.SearchStr) && eShopPriceName.IndexOf(model.SearchStr) >= 0))
             {
                 var row = dt.NewRow();
                 row["PRTypeID"] = "0000";
-                row["PRDisName"] = tr;
+                row["PRDisName"] = eShopPriceName;
                 dt.Rows.Add(row);
             }
 

@@ -34,12 +34,12 @@ namespace SellaTix.DAL.TCBase
             // Adds a synthetic online-shop unit price row with ID WDJG. It appears when there is
             // no filter, or when a given filter is a substring of its name. Either filter matching
             // is enough.
-            string row = @"网店商品单价";
-            if (((string.IsNullOrWhiteSpace(model.ExactSearchStr) && string.IsNullOrWhiteSpace(model.SearchStr)) || (!string.IsNullOrWhiteSpace(model.ExactSearchStr) && row.IndexOf(model.ExactSearchStr) >= 0) || (!string.IsNullOrWhiteSpace(model.SearchStr) && row.IndexOf(model.SearchStr) >= 0)))
+            string eShopPriceName = @"网店商品单价";
+            if (((string.IsNullOrWhiteSpace(model.ExactSearchStr) && string.IsNullOrWhiteSpace(model.SearchStr)) || (!string.IsNullOrWhiteSpace(model.ExactSearchStr) && eShopPriceName.IndexOf(model.ExactSearchStr) >= 0) || (!string.IsNullOrWhiteSpace(model.SearchStr) && eShopPriceName.IndexOf(model.SearchStr) >= 0)))
             {
                 DataRow dr = dt.NewRow();
                 dr["PRTypeID"] = "WDJG";
-                dr["PRDisName"] = row;
+                dr["PRDisName"] = eShopPriceName;
                 dt.Rows.Add(dr);
             }
             return dt;

@@ -53,10 +53,10 @@ namespace SellaTix.DAL.Base.Goods
             int pageCount = list.Count % 99 == 0 ? list.Count / 99 : (list.Count / 99) + 1;
 
             // pageCount > 0 keeps the loop from running when there are no items.
-            for (int prez = 1; prez <= pageCount && pageCount > 0; prez++)
+            for (int pageIndex = 1; pageIndex <= pageCount && pageCount > 0; pageIndex++)
             {
                 //取出99行的数据
-                var dtt = list.Skip((prez - 1) * 99).Take(99).ToList();
+                var dtt = list.Skip((pageIndex - 1) * 99).Take(99).ToList();
 
                 foreach (var item in dtt)
                 {
@@ -227,10 +227,10 @@ namespace SellaTix.DAL.Base.Goods
             string newCode = parCode + (maxCate++).ToString().PadLeft(5, '0');
             int pageCount = dt.Rows.Count % 99 == 0 ? dt.Rows.Count / 99 : (dt.Rows.Count / 99) + 1;
 
-            for (int prez = 1; prez <= pageCount && pageCount > 0; prez++)
+            for (int pageIndex = 1; pageIndex <= pageCount && pageCount > 0; pageIndex++)
             {
                 //取出99行的数据
-                DataTable dtt = GetPagedTable(dt, prez, 99);
+                DataTable dtt = GetPagedTable(dt, pageIndex, 99);
 
                 foreach (DataRow row in dtt.Rows)
                 {
