@@ -166,7 +166,7 @@ namespace SellaTix.InternalApi.ApiHandle
             {
                 throw new ApiException(StatusCode.Missing_Required_Arguments, string.Format(AbstractERPApiHandle<T>.EMPTY, key));
             }
-            return (Tparam)GetApiParam<Tparam>(key);
+            return GetApiParam<Tparam>(key);
         }
 
         /// <summary>

@@ -41,7 +41,7 @@ namespace SellaTix.InternalApi.ApiHandle.Order
             HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(requestUrl);
             byte[] payload;
             // The body is the UTF-8 bytes of postParam; a missing key throws before the try block.
-            payload = System.Text.Encoding.UTF8.GetBytes(((IDictionary<string, object>)urlParams)["postParam"].ToString());
+            payload = System.Text.Encoding.UTF8.GetBytes(urlParams["postParam"].ToString());
 
             // 1000 * 600000 milliseconds comes to 600000 seconds, about 6.9 days.
             httpWebRequest.Timeout = 1000 * 600000;
@@ -80,12 +80,12 @@ namespace SellaTix.InternalApi.ApiHandle.Order
         private IDictionary<string, string> CreateParms(IHashObject data)
         {
             var dic = new Dictionary<string, string>();
-            dic.Add("method", ((IDictionary<string, object>)data)["method"].ToString());
-            dic.Add("timestamp", ((IDictionary<string, object>)data)["timestamp"].ToString());
-            dic.Add("format", ((IDictionary<string, object>)data)["format"].ToString());
-            dic.Add("app_key", ((IDictionary<string, object>)data)["app_key"].ToString());
-            dic.Add("v", ((IDictionary<string, object>)data)["v"].ToString());
-            dic.Add("sign_method", ((IDictionary<string, object>)data)["sign_method"].ToString());
+            dic.Add("method", data["method"].ToString());
+            dic.Add("timestamp", data["timestamp"].ToString());
+            dic.Add("format", data["format"].ToString());
+            dic.Add("app_key", data["app_key"].ToString());
+            dic.Add("v", data["v"].ToString());
+            dic.Add("sign_method", data["sign_method"].ToString());
             dic.Add("sign", sign);
             return dic;
         }
