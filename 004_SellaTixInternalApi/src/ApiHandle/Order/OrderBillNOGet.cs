@@ -1,5 +1,6 @@
 using SellaTix.Model;
 using SellaTix.Model.Entity.Order;
+using SellaTix.Model.Enumeration;
 using SellaTix.Model.Response.Order;
 using SellaTix.Utils;
 using Carpa.Web.Script;
@@ -70,7 +71,7 @@ namespace SellaTix.InternalApi.ApiHandle.Order
             catch (Exception e)
             {
                 LogUtils.ErrorFormat("生成出库单据编号接口发生错误。提示信息：{0}，详细错误信息：{1}", e.Message, e.ToString());
-                return new OrderBillNOGetResponse { Code = -1008, Message = "程序内部错误。原因：" + e.Message };
+                return new OrderBillNOGetResponse { Code = (int)StatusCode.Program_Inner_Error, Message = "程序内部错误。原因：" + e.Message };
             }
         }
 

@@ -1,6 +1,7 @@
 using SellaTix.BLL;
 using SellaTix.Model;
 using SellaTix.Model.Entity.Order;
+using SellaTix.Model.Enumeration;
 using SellaTix.Model.Response.Order;
 using SellaTix.Utils;
 using StructureMap;
@@ -41,7 +42,7 @@ namespace SellaTix.InternalApi.ApiHandle.Order
             catch (Exception e)
             {
                 LogUtils.ErrorFormat("自提订单查询接口发生错误。提示信息：{0}，详细错误信息：{1}", e.Message, e.ToString());
-                response.Code = -1008;
+                response.Code = (int)StatusCode.Program_Inner_Error;
                 response.Message = "程序内部错误。原因：" + e.Message;
                 // On failure the code is -1008 and OrderList is cleared.
                 response.OrderList = null;

@@ -1,6 +1,7 @@
 using SellaTix.BLL;
 using SellaTix.Model;
 using SellaTix.Model.Entity.Order;
+using SellaTix.Model.Enumeration;
 using SellaTix.Model.Response.Order;
 using SellaTix.Utils;
 using StructureMap;
@@ -37,7 +38,7 @@ namespace SellaTix.InternalApi.ApiHandle.Order
                 // On any exception the code is set to -1008 and OrderCode is cleared, so the
                 // caller gets a failure response rather than an exception.
                 LogUtils.ErrorFormat("自提订单发货确认接口发生错误。提示信息：{0}，详细错误信息：{1}", e.Message, e.ToString());
-                response.Code = -1008;
+                response.Code = (int)StatusCode.Program_Inner_Error;
                 response.Message = "程序内部错误。原因：" + e.Message;
                 response.OrderCode = null;
             }
