@@ -64,8 +64,7 @@ namespace SellaTix.InternalApi.ApiHandle.Order
                     StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream(), System.Text.Encoding.UTF8);
                     var ret = streamReader.ReadToEnd();
 
-                    var retInfo = new OrderBillNOGetResponse();
-                    return retInfo;
+                    return new OrderBillNOGetResponse();
                 }
             }
             catch (Exception e)

@@ -32,11 +32,9 @@ namespace SellaTix.InternalApi.ApiHandle.WMS
             paramNew.LogistInfo = StringHelper.DeserializeJson<List<OrderLogist>>(ApiParam.LogisticsInfo);
             paramNew.DetailInfo = StringHelper.DeserializeJson<List<OrderDetail>>(ApiParam .OrderLine);
             
-            var trueParam=paramNew;
-
-            LogUtils.InfoFormat("WMS出库接口信息（接口自动调用回传）：{0}", StringHelper.SerializeJson(trueParam));
+            LogUtils.InfoFormat("WMS出库接口信息（接口自动调用回传）：{0}", StringHelper.SerializeJson(paramNew));
             // The second argument 1 is passed through as given.
-            var result = new OrderOutStockBLL().OrderOutStock(trueParam,1);
+            var result = new OrderOutStockBLL().OrderOutStock(paramNew,1);
             return new PublicResponse
             {
                 Code = result .IsSuccess? 0 : -1,
