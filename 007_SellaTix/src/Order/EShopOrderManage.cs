@@ -193,7 +193,7 @@ namespace SellaTix.Order
         {
             EShopOrderManageModel q = base.GetQueryParams();
             // IsOrder is true only when the configured sale bill type is 1.
-            q.IsOrder = BLL.SysSet.SysConfig.ConfigData.SaleBillType == 1;
+            q.IsOrder = BLL.SysSet.SysConfig.ConfigData.SaleBillType == (int)SaleBillType.SellOrder;
             return q;
         }
 

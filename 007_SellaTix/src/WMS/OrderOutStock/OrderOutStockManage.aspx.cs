@@ -94,7 +94,7 @@ namespace SellaTix.WMS.OrderOutStock
             var EndDate = DateTime.Now.ToString("yyyy-MM-dd");
             data["StartDate"] = StartDate + " 00:00:00";
             data["EndDate"] = EndDate + " 23:59:59";
-            data["OrderType"] = 0;
+            data["OrderType"] = (int)OrderType.All;
             data["IsSyncWMS"] = 2;
             data["IsWMSOutStock"] = 2;//默认发送状态查询全部状态
             data["IsPost"] = 0;
