@@ -30,24 +30,24 @@ namespace SellaTix.WMS.BType
             base.Initialize();
             // TypeIDList is required: when it is missing or isn't an object array, Distinct
             // throws.
-            object[] typeIDList = ((IDictionary<string, object>)pageParams)["TypeIDList"] as object[];
+            object[] typeIDList = pageParams["TypeIDList"] as object[];
 
             // Duplicates are removed before counting, so Total is the number of distinct IDs.
             IEnumerable<object> result = typeIDList.Distinct();
 
-            Context["AccountInfo"] = ((IDictionary<string, object>)pageParams)["AccountInfo"];
+            Context["AccountInfo"] = pageParams["AccountInfo"];
 
             Context["TypeIDList"] = result;
 
             Context["Total"] = result.Count();
 
-            Context["HandlerType"] = ((IDictionary<string, object>)pageParams)["HandlerType"];
+            Context["HandlerType"] = pageParams["HandlerType"];
 
-            Context["ServiceTypeName"] = ((IDictionary<string, object>)pageParams)["ServiceTypeName"];
+            Context["ServiceTypeName"] = pageParams["ServiceTypeName"];
 
             // When dataSource is absent an empty list is used, so the grid always gets a list
             // rather than null.
-            Context["dataSource"] = ((IDictionary<string, object>)pageParams).Keys.Contains("dataSource") ? StringHelper.DeserializeJson<List<ErrorMessage>>(StringHelper.SerializeJson(((IDictionary<string, object>)pageParams)["dataSource"])) : new List<ErrorMessage>();
+            Context["dataSource"] = pageParams.Keys.Contains("dataSource") ? StringHelper.DeserializeJson<List<ErrorMessage>>(StringHelper.SerializeJson(pageParams["dataSource"])) : new List<ErrorMessage>();
 
             // The client uses this as its batch size, 50 per call.
             Context["BatchHandlerMax"] = 50;

@@ -162,7 +162,7 @@ namespace SellaTix.AutoService.Manager
         {
             // Period of one hour (3600 seconds), first fire after 60 seconds, and isAllowSync
             // false.
-            ServiceTimer serviceTimer = new ServiceTimer(HandleType.Public, (long)(1 * 60 * 60), 60, false);
+            ServiceTimer serviceTimer = new ServiceTimer(HandleType.Public, 1 * 60 * 60, 60, false);
             serviceTimer.EvtHandler += PublicTimerHandler;
             listTimer.Add(serviceTimer);
         }
