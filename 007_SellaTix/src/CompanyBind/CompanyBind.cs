@@ -38,9 +38,7 @@ namespace SellaTix.CompanyBind
         [WebMethod(ReadOnlySession = false)]
         public Model.Model.ResultData Save(Model.Entity.CompanyBind.CompanyBindModel param)
         {
-            var result = new Model.Model.ResultData();
-            result = bll.Save(param);
-            return result;
+            return bll.Save(param);
             
         }
 

@@ -28,9 +28,8 @@ namespace SellaTix.ExpressPrint
             var strictMode = obj.GetValue<bool>("strictMode", false);
             // The custom nodes that AnalyzeReceiver puts out are not returned to the caller.
             CustomNode[] customNodes = null;
-            var result = new ReceiverAnalyzeBLL().AnalyzeReceiver(inAddress, out customNodes, needReceiver, needMTel,
+            return new ReceiverAnalyzeBLL().AnalyzeReceiver(inAddress, out customNodes, needReceiver, needMTel,
                 strictMode);
-            return result;
         }
     }
 }

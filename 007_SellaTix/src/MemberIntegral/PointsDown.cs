@@ -35,8 +35,7 @@ namespace SellaTix.MemberIntegral
             hashObject["CreateEndTime"] = DateTime.Now.ToShortDateString() + " 23:59:59";//结束时间当前时间
             hashObject["CreateStartTime"] = DateTime.Now.AddDays(-6).ToShortDateString(); ; //开始时间推迟6天时间
             //赋值给前台查询条件
-            IHashObject dataSrouce = hashObject;
-            Context["DataSource"] = dataSrouce;
+            Context["DataSource"] = hashObject;
             //网店集合 
             Context["EShopItems"] = new MemberShipCfgBLL().GetEShopList();
 

@@ -38,8 +38,7 @@ namespace SellaTix.SysSet
             RoleModel md = new RoleModel();
             md.IsQueryOperator = true;
             md.Operators = listOper;
-            ResultData result = bll.QueryData(md);
-            return result;
+            return bll.QueryData(md);
         }
     }
 }

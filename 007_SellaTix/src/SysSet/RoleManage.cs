@@ -55,8 +55,7 @@ namespace SellaTix.SysSet
         [WebMethod]
         public ResultData Delete(string pagerId, RoleModel data)
         {
-            ResultData result = null;
-            return result = new RoleBLL().Delete(data);
+            return new RoleBLL().Delete(data);
         }
 
         [WebMethod]

@@ -27,11 +27,10 @@ namespace SellaTix.TCBase
         /// <returns></returns>
         private TCAccountModel GetQueryModel()
         {
-            TCAccountModel model = new TCAccountModel
+            return new TCAccountModel
             {
                 SearchStr = pageParams.GetValue<string>("SearchStr", string.Empty)
             };
-            return model;
         }
     }
 }

@@ -23,11 +23,10 @@ namespace SellaTix.TCBase
         /// <returns></returns>
         private TCBTypeModel GetQueryModel()
         {
-            TCBTypeModel model = new TCBTypeModel
+            return new TCBTypeModel
             {
                 SearchStr = pageParams.GetValue<string>("SearchStr", string.Empty)
             };
-            return model;
         }
     }
 }

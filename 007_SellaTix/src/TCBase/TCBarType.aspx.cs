@@ -22,11 +22,10 @@ namespace SellaTix.TCBase
         /// <returns></returns>
         private TCBarTypeModel GetQueryModel()
         {
-            TCBarTypeModel model = new TCBarTypeModel
+            return new TCBarTypeModel
             {
                 SearchStr = pageParams.GetValue<string>("SearchStr", string.Empty)
             };
-            return model;
         }
     }
 }

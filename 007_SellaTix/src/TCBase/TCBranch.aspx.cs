@@ -24,11 +24,10 @@ namespace SellaTix.TCBase
         /// <returns></returns>
         private TCBranchModel GetQueryModel()
         {
-            TCBranchModel model = new TCBranchModel
+            return new TCBranchModel
             {
                 SearchStr = pageParams.GetValue<string>("SearchStr", string.Empty)
             };
-            return model;
         }
     }
 }

@@ -25,14 +25,13 @@ namespace SellaTix.TCBase
         /// <returns></returns>
         private TCCardAliasModel GetQueryModel()
         {
-            var model = new TCCardAliasModel
+            return new TCCardAliasModel
             {
 
                 SearchStr = pageParams.GetValue<string>("SearchStr", string.Empty),
                 EShopID = pageParams.GetValue<int>("EShopID", 0)
 
             };
-            return model;
         }
     }
 }

@@ -24,11 +24,10 @@ namespace SellaTix.TCBase
         /// <returns></returns>
         private TCEmployeeModel GetQueryModel()
         {
-            TCEmployeeModel model = new TCEmployeeModel
+            return new TCEmployeeModel
             {
                 SearchStr = pageParams.GetValue<string>("SearchStr", string.Empty)
             };
-            return model;
         }
     }
 }

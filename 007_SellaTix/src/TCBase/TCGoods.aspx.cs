@@ -25,12 +25,11 @@ namespace SellaTix.TCBase
         /// <returns></returns>
         private TCGoodsModel GetQueryModel()
         {
-            TCGoodsModel model = new TCGoodsModel
+            return new TCGoodsModel
             {
               SearchStr= pageParams.GetValue<string>("SearchStr", string.Empty),
                 SearchFW = pageParams.GetValue<bool>("SearchFW", false)
             };
-            return model;
         }
     }
 }

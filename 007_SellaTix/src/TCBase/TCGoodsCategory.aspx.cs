@@ -42,13 +42,11 @@ namespace SellaTix.TCBase
         [WebMethod]
         public ResultData ReplaceToGoods(string ptypeId, string parId)
         {
-            ResultData result = new ResultData();
             if (string.IsNullOrEmpty(ptypeId) || string.IsNullOrEmpty(parId))
             {
                 throw new System.Exception("保存失败，原因：参数不合法！");
             }
-            result = this.downBll.ReplaceToGoods(ptypeId, parId);
-            return result;
+            return this.downBll.ReplaceToGoods(ptypeId, parId);
         }
     }
 }

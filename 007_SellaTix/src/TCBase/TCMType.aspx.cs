@@ -23,11 +23,10 @@ namespace SellaTix.TCBase
         /// <returns></returns>
         private TCMTypeModel GetQueryModel()
         {
-            TCMTypeModel model = new TCMTypeModel
+            return new TCMTypeModel
             {
                 SearchStr = pageParams.GetValue<string>("SearchStr", string.Empty)
             };
-            return model;
         }
     }
 }

@@ -23,11 +23,10 @@ namespace SellaTix.TCBase
         /// <returns></returns>
         private TCMenModel GetQueryModel()
         {
-            TCMenModel model = new TCMenModel
+            return new TCMenModel
             {
                 SearchStr = pageParams.GetValue<string>("SearchStr", string.Empty)
             };
-            return model;
         }
     }
 }

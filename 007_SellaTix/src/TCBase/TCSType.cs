@@ -23,11 +23,10 @@ namespace SellaTix.TCBase
         /// </summary>
         private TCSTypeModel GetQueryModel()
         {
-            TCSTypeModel model = new TCSTypeModel()
+            return new TCSTypeModel()
             {
                 SearchStr = this.pageParams.GetValue("SearchStr", string.Empty)
             };
-            return model;
         }
     }
 }

@@ -40,29 +40,19 @@ namespace SellaTix.Base.Goods
         [WebMethod]
         public ResultData Download(int isOk)
         {
-            ResultData data = new ResultData();
-
-            data = bll.Download(isOk);
-
-            return data;
+            return bll.Download(isOk);
         }
 
         [WebMethod]
         public ResultData ReplaceToGoods(string ptypeId,string parId)
         {
-            ResultData result=new ResultData ();
-
-        
-
             // Both IDs are required, and a missing one throws before any replacement happens.
             if (string.IsNullOrEmpty(ptypeId)||string.IsNullOrEmpty(parId))
             {
                 throw new Exception("保存失败，原因：参数不合法！");
             }
 
-            result = bll.ReplaceToGoods(ptypeId, parId);
-
-            return result;
+            return bll.ReplaceToGoods(ptypeId, parId);
         }
     }
 }

@@ -102,15 +102,13 @@ namespace SellaTix.Base.Goods
         [WebMethod]
         public ResultData DoDeleteGoodsSync(List<string> param)
         {
-            ResultData result = goodsBll.DoDeleteSync(param, false);
-            return result;
+            return goodsBll.DoDeleteSync(param, false);
         }
 
         [WebMethod]
         public ResultData DoGoodsSync(List<string> param, int barTypeId)
         {
-            ResultData result = goodsBll.DoSync(param, false, barTypeId);
-            return result;
+            return goodsBll.DoSync(param, false, barTypeId);
         }
 
         public class FileInfo

@@ -34,11 +34,7 @@ namespace SellaTix.Base.Goods
         [WebMethod]
         public ResultData Download(int isOk)
         {
-            ResultData data = new ResultData();
-
-            data = downGoodsBll.Download(isOk);
-
-            return data;
+            return downGoodsBll.Download(isOk);
         }
     }
 }

@@ -49,8 +49,7 @@ namespace SellaTix.WMS.BType
         public ResultData DoBTypeSync(List<string> param, WMSAccountInfo accountInfo)
         {
             // A single call sends every given ID, so batching is up to the caller.
-            ResultData result = btypeBll.DoSync(param, accountInfo);
-            return result;
+            return btypeBll.DoSync(param, accountInfo);
         }
     }
 }

@@ -56,8 +56,7 @@ namespace SellaTix.WMS.BType
         [WebMethod]
         public ResultData DoBTypeSync(List<string> param, WMSAccountInfo accountInfo)
         {
-            ResultData result = bTypeBll.DoSync(param, accountInfo);
-            return result;
+            return bTypeBll.DoSync(param, accountInfo);
         }
 
         private IWmsBTypeSyncBLL bTypeBll = BusinessManager.CreateInstall<WmsBTypeSyncModel>(BusinessType.WmsBTypeSync) as IWmsBTypeSyncBLL;

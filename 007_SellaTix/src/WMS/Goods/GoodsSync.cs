@@ -54,8 +54,7 @@ namespace SellaTix.WMS.Goods
         {
             // A single call sends every given code, so the client has to split its selection into
             // batches.
-            ResultData result = goodsBll.DoSync(param, accountInfo, barTypeId);
-            return result;
+            return goodsBll.DoSync(param, accountInfo, barTypeId);
         }
        
 

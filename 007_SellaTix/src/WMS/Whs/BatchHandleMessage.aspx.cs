@@ -37,9 +37,7 @@ namespace SellaTix.WMS.Whs
         [WebMethod]
         public ResultData DoWhsSync(List<string> param, WMSAccountInfo accountInfo)
         {
-            var rd = whsBll.DoSync(param, accountInfo);
-
-            return rd;
+            return whsBll.DoSync(param, accountInfo);
         }
 
         public class ErrorMessage

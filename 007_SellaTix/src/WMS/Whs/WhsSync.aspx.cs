@@ -65,8 +65,7 @@ namespace SellaTix.WMS.Whs
         [WebMethod]
         public ResultData DoBTypeSync(List<string> param, WMSAccountInfo accountInfo)
         {
-            var result = whsBll.DoSync(param, accountInfo);
-            return result;
+            return whsBll.DoSync(param, accountInfo);
         }
 
     }

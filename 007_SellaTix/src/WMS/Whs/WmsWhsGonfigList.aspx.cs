@@ -29,8 +29,7 @@ namespace SellaTix.WMS.Whs
         [WebMethod]
         public ResultData GetAuthUri(WmsWhsConfigInfo config)
         {
-            ResultData result = new WmsWhsConfigBLL().GetAuthUri(config);
-            return result;
+            return new WmsWhsConfigBLL().GetAuthUri(config);
         }
     }
 }
