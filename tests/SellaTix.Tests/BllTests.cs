@@ -154,5 +154,16 @@ namespace SellaTix.Tests
             var error = Assert.Throws<Exception>(() => new LogisticsNoBLL().GetLogisticsNo(bills, param));
             Assert.Equal("物流单号生成失败：您所填写的起始物流单号不符合规则，请检查起始物流单号的正确性！", error.Message);
         }
+
+        [Fact]
+        public void DescendingSfNumbersEndAtTheStartAndHandOnTheOneAbove()
+        {
+            var bills = new List<PrintData> { new PrintData(), new PrintData() };
+            var param = new ExpressParam { BTypeCode = "SF", StartNo = "123456789012", IsDesc = true };
+            var next = new LogisticsNoBLL().GetLogisticsNo(bills, param);
+            Assert.Equal("123456789012", bills[1].LogistBillCode);
+            Assert.True(string.CompareOrdinal(bills[0].LogistBillCode, bills[1].LogistBillCode) > 0);
+            Assert.True(string.CompareOrdinal(next, bills[0].LogistBillCode) > 0);
+        }
     }
 }

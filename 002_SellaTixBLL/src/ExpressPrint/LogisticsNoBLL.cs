@@ -1,4 +1,4 @@
-using SellaTix.Interface;
+﻿using SellaTix.Interface;
 using SellaTix.Model.ExpressPrint;
 using SellaTix.Utils;
 using System;
@@ -304,14 +304,15 @@ namespace SellaTix.BLL.ExpressPrint
             var logisticsNo = string.Empty;
             List<string> listBillNo = new List<string>();
             // SF numbers are always generated upward one at a time; descending order is produced
-            // only by sorting the ascending list afterwards, so Step is ignored here.
+            // only by sorting the bills' part of the ascending list afterwards, so Step is ignored
+            // here and the extra number above them stays the next free one.
             listBillNo.AddRange(this.CreateSFNo(param.StartNo, billData.Count));
             listBillNo.Insert(0, param.StartNo);
             if (param.IsDesc == true)
             {
                 // Sorting is by string, which matches numeric order only because all entries have
                 // the same length.
-                listBillNo = listBillNo.OrderByDescending(i => i).ToList();
+                listBillNo = listBillNo.Take(billData.Count).OrderByDescending(i => i).Concat(listBillNo.Skip(billData.Count)).ToList();
             }
             for (int i = 0; i < billData.Count + 1; i++)
             {
