@@ -85,9 +85,13 @@ namespace SellaTix.BLL.Wms.BTypeUpload
                 {
                     queryTable = DAL.QueryFXBTypeListData(queryParams, null);
                 }
-                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.ValviLixNet || DefaultSetting.Product == Model.Enumeration.ERPProduct.ValviLixS)
+                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.ValviLixNet)
                 {
                     queryTable = DAL.QueryFZNNETBTypeListData(queryParams, null);
+                }
+                else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.ValviLixS)
+                {
+                    queryTable = DAL.QueryFZSBTypeListData(queryParams, null);
                 }
                 else if (DefaultSetting.Product == Model.Enumeration.ERPProduct.CaiMao || DefaultSetting.Product == Model.Enumeration.ERPProduct.CMSaas)
                 {
