@@ -26,7 +26,9 @@ namespace SellaTix.BLL.Wms.OrderInventory
                 // loss bills, surpluses gain bills.
                 List<SellaTix.Model.Api.WMS.InventoryOrderItem> items = data.Items.FindAll(i => i.DiffQty < 0 && !string.IsNullOrEmpty(i.WhsErpID));
                 List<SellaTix.Model.Api.WMS.InventoryOrderItem> Ritems = data.Items.FindAll(i => i.DiffQty > 0 && !string.IsNullOrEmpty(i.WhsErpID));
-                if (items.Count > 0)
+                // The check is by bill type and WMS order code, so it runs once for all warehouse
+                // groups of a type: a count already booked is skipped as a whole.
+                if (items.Count > 0 && !IsBillCreated(14, data.WmsOrderCode))
                 {
                     // One bill per warehouse: each group holds all lines sharing a WhsErpID.
                     IEnumerable<IGrouping<string, SellaTix.Model.Api.WMS.InventoryOrderItem>> gResult = items.GroupBy(i => i.WhsErpID);
@@ -36,7 +38,7 @@ namespace SellaTix.BLL.Wms.OrderInventory
                         CreateBill(14, data,gItems);
                     }
                 }
-                if (Ritems.Count > 0)
+                if (Ritems.Count > 0 && !IsBillCreated(9, data.WmsOrderCode))
                 {
                     IEnumerable<IGrouping<string, SellaTix.Model.Api.WMS.InventoryOrderItem>> gResult = Ritems.GroupBy(i => i.WhsErpID);
                     foreach (var gItems in gResult)
@@ -48,6 +50,14 @@ namespace SellaTix.BLL.Wms.OrderInventory
             }
         }
 
+        private bool IsBillCreated(int billType, string wmsOrderCode)
+        {
+            using (DbHelper db = new DbHelper(DBManager.ConnectString))
+            {
+                return new OrderInventoryDAL(db).CheckBillCreated(billType, wmsOrderCode);
+            }
+        }
+
         private void CreateBill(int billType, SellaTix.Model.Api.WMS.InventoryOrder data,IGrouping<string, SellaTix.Model.Api.WMS.InventoryOrderItem> gItems)
         {
             using (DbHelper db = new DbHelper(DBManager.ConnectString))
@@ -56,13 +66,6 @@ namespace SellaTix.BLL.Wms.OrderInventory
                 long draftID = 0;
                 try
                 {
-                    // The check is by bill type and WMS order code only, not warehouse, so once
-                    // any warehouse's bill of this type exists for the count, later warehouse
-                    // groups of the same type are skipped too.
-                    if (dal.CheckBillCreated(billType, data.WmsOrderCode))
-                    {
-                        return;
-                    }
                     db.BeginTransaction();
                     draftID = dal.CreateBill(billType, data, gItems);
                     db.CommitTransaction();
