@@ -118,7 +118,7 @@ namespace SellaTix.BLL.Wms.BTypeUpload
         {
             List<WMSBTypeInfo> list = new List<WMSBTypeInfo>();
 
-            var bm = new BTypeSyncDAL();
+            var bm = new BTypeSyncDAL { Db = db };
             // UpFlag is set on the caller's model object, so the object is changed in place.
             queryParams.UpFlag = flag;
 

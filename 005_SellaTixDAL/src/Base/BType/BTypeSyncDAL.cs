@@ -247,15 +247,15 @@ namespace SellaTix.DAL.Base.BType
         public DataTable QueryListDataAgain(BTypeSyncModel queryParams, DbHelper db, int accountId = 0)
         {
             string condition1 = DoWhere(queryParams);
-            // The SQL always references @flag, so DoWhere must have added it, which happens only
-            // when UpFlag > -1. The account join always applies, even with accountId 0.
+            // The flag filter comes from DoWhere, which leaves it out when UpFlag is -1. The
+            // account join always applies, even with accountId 0.
             string sql1 = @"WITH bdata AS(
                             SELECT 0 AS Mult,b.isStop,b.UpFlag,b.btypeid,b.bfullname,b.bname,b.busercode,b.bcomment,b.bnamepy  ,
                             area,telandaddress,person,isnull(rfullname,'') rfullname 
                             FROM BType b   
                             left join AreaType areatype on b.AreaTypeID = areatype.rtypeid  
                            " + string.Format("LEFT JOIN Plu_WMSBTypeInfo WG ON CAST(b.btypeid AS VARCHAR) = WG.BTypeERPID AND WG.WMSAccountID={0}", accountId) + @"
-                           WHERE b.bsonnum = 0 AND b.deleted = 0 AND b.busercode <> ''  AND (WG.UPFLAG=@flag OR WG.UPFLAG IS NULL)   " + condition1 + @"
+                           WHERE b.bsonnum = 0 AND b.deleted = 0 AND b.busercode <> ''   " + condition1 + @"
                            ) 
                            SELECT b.* FROM bdata b   ";
 
