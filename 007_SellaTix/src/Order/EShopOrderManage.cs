@@ -183,8 +183,8 @@ namespace SellaTix.Order
                     msg.Add(new OrderMessage() { ID = data.DraftID, OldID = id });
                 }
             }
-            // The returned ResultData is always the new, unfilled object, and the collected
-            // messages are not put into it.
+            // The collected old and new draft IDs go back in Data.
+            o.Data = msg;
             return o;
         }
 
