@@ -753,13 +753,13 @@ namespace SellaTix.Model.Enumeration
         /// 报损单
         /// </summary>
         [EnumDescription("BS")]
-        LoseBill = 201,
+        LoseBill = 9,
 
         /// <summary>
         /// 报溢单
         /// </summary>
         [EnumDescription("BY")]
-        OverFlowBill = 202,
+        OverFlowBill = 14,
 
         /// <summary>
         /// 其他入库
