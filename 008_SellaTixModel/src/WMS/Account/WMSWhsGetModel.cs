@@ -61,7 +61,7 @@ namespace SellaTix.Model.WMS.Account
         /// </summary>
         [Description("WMS仓库代码")]
         [JsonProperty("wmswhscode", NullValueHandling = NullValueHandling.Ignore)]
-        public int WmsWhsCode { get; set; }
+        public string WmsWhsCode { get; set; }
 
         /// <summary>
         /// 货主名称
