@@ -45,14 +45,16 @@ namespace SellaTix.BLL.Order
         /// </summary>
         public static List<long> CreatingBillIDs
         {
-            // This returns a snapshot of the IDs in progress across all order types. It is read
-            // without taking lockOjb.
+            // This returns a snapshot of the IDs in progress across all order types.
             get 
             {
                 List<long> creatings = new List<long>();
-                foreach (KeyValuePair<int , List<long>> kv in creatingBillIDs)
+                lock (lockOjb)
                 {
-                    creatings.AddRange(kv.Value);
+                    foreach (KeyValuePair<int , List<long>> kv in creatingBillIDs)
+                    {
+                        creatings.AddRange(kv.Value);
+                    }
                 }
                 return creatings;
             }
@@ -122,7 +124,7 @@ namespace SellaTix.BLL.Order
                     if (!notCreatedBills.Exists(c => c == billno))
                     {
                         billIDs.Remove(billno);
-                        creatingBillIDs[orderType].Remove(billno);
+                        lock (lockOjb) creatingBillIDs[orderType].Remove(billno);
                     }
                 }
             }
@@ -143,7 +145,7 @@ namespace SellaTix.BLL.Order
                 noConfigBills.ForEach(b =>
                 {
                     billIDs.Remove(b.BillID);
-                    creatingBillIDs[orderType].Remove(b.BillID);
+                    lock (lockOjb) creatingBillIDs[orderType].Remove(b.BillID);
                     failReasons.Add(new HashObject() { { "OrderCode", b.OrderCode }, { "FailReason", "订单网店没有进行单据生成配置" } });
                 });
                 if (noConfigBills.Count > 0)
@@ -196,7 +198,7 @@ namespace SellaTix.BLL.Order
             // billIDs at this point.
             billIDs.ForEach(b =>
             {
-                creatingBillIDs[orderType].Remove(b);
+                lock (lockOjb) creatingBillIDs[orderType].Remove(b);
             });
 
             if (goPost)
@@ -587,10 +589,10 @@ namespace SellaTix.BLL.Order
         /// <param name="bill">过账的单据</param>
         public bool DirectPost(BillPostData bill)
         {
-            // A bill already queued for the background posting loop or already being posted
-            // directly is refused here. The lock below repeats the direct-post check so that two
-            // callers cannot both add the same bill.
-            if(postBills.Contains(bill) || directdraftIDs.Contains(bill))
+            // A bill already queued for the background posting loop is refused here. The lock
+            // below refuses one already being posted directly, so that two callers cannot both
+            // add the same bill.
+            if(postBills.Contains(bill))
             {
                 return false;
             }
@@ -618,7 +620,7 @@ namespace SellaTix.BLL.Order
             }
             finally
             {
-                directdraftIDs.Remove(bill);
+                lock (directLockObj) directdraftIDs.Remove(bill);
             }
         }
         /// <summary>
