@@ -75,15 +75,16 @@ namespace SellaTix.DAL.Base.Goods
                 sql = "SELECT " + dataField + " FROM dbo.Ptype_CustomColumns WHERE typeid=@TypeID ";
                 var val = Db.ExecuteScalerSQL(sql)?.ToString();
                 // A non-empty TypeName marks a field backed by a self-defined data type. The value
-                // read from Ptype_CustomColumns is then replaced by the first UserCode of that
-                // type, which is the same for every item.
+                // read from Ptype_CustomColumns is then the item's entry of that type, and is
+                // replaced by that entry's UserCode.
                 if (!string.IsNullOrEmpty(typeName))
                 {
                     // Stripping the suffix leaves the data type id. For example, a TypeName of
                     // "X__SelfDataType" gives the id "X".
                     var DataTypeId = typeName.Replace("__SelfDataType", string.Empty);
                     Db.AddParameter("@Id", DataTypeId);
-                    sql = @"SELECT TOP 1 a.UserCode from xw_SelfData a JOIN xw_SelfDataType  b ON a.DataTypeId = b._id  WHERE  partypeid='00000' AND b.Deleted=0 AND a.Deleted = 0 And b._Id=@Id ";
+                    Db.AddParameter("@Val", val);
+                    sql = @"SELECT TOP 1 a.UserCode from xw_SelfData a JOIN xw_SelfDataType  b ON a.DataTypeId = b._id  WHERE  partypeid='00000' AND b.Deleted=0 AND a.Deleted = 0 And b._Id=@Id AND a._Id=@Val ";
                     val = Db.ExecuteScalerSQL(sql)?.ToString();
                 }
                 // Empty or null values leave the property untouched, so any existing value
