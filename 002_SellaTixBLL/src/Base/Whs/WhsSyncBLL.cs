@@ -124,7 +124,8 @@ namespace SellaTix.BLL.Base.Whs
                         {
                             if (msg.Warehouses.Count <= 0)
                             {
-                                messageRe.Code = 0;
+                                // A clean batch keeps the -1 of an earlier batch's rejections.
+                                if (messageErrors.Count == 0) messageRe.Code = 0;
                                 this.DAL.UpdateWhsData(listitem, 1);
                                 // && binds tighter than ||. BY, YST and JDI always sync locations
                                 // here, while KD and XT sync them only when StockType is 3.
@@ -528,7 +529,7 @@ namespace SellaTix.BLL.Base.Whs
                             if (msg.Positons.Count <= 0)
                             {
                                 this.DAL.UpdateWhsPtData(listitem, type == "delete" ? 0 : 1);
-                                messageRe.Code = 0;
+                                if (messageErrors.Count == 0 && !batchFailed) messageRe.Code = 0;
                                 re.IsSuccess = true;
                             }
                             else
