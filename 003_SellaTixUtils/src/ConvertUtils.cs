@@ -227,8 +227,7 @@ namespace SellaTix.Utils
             foreach (DataRow dr in dt.Rows)
             {
                 T model = DataRowToEntiy<T>(dr);
-                // Rows whose conversion failed come back as null and are dropped, so the list can
-                // be shorter than the table.
+                // A property that cannot be converted keeps its default, so every row is kept.
                 if (model != null)
                 {
                     list.Add(model);
@@ -327,9 +326,8 @@ namespace SellaTix.Utils
                 }
                 catch
                 {
-                    // One property that cannot be converted drops the whole row: the caller gets
-                    // default(T).
-                    return default(T);
+                    // A property that cannot be converted keeps its default; the rest still fill.
+                    continue;
                 }
             }
             return model;

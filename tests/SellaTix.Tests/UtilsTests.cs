@@ -14,6 +14,7 @@ namespace SellaTix.Tests
             public int ID { get; set; }
             public bool Stop { get; set; }
             public string Created { get; set; }
+            public DayOfWeek Day { get; set; }
         }
 
         [Fact]
@@ -63,8 +64,10 @@ namespace SellaTix.Tests
             dt.Columns.Add("ID", typeof(int));
             dt.Columns.Add("Stop", typeof(int));
             dt.Columns.Add("Created", typeof(DateTime));
-            dt.Rows.Add(3, 1, new DateTime(2024, 1, 2, 3, 4, 5));
-            dt.Rows.Add(4, 0, DBNull.Value);
+            // A wider integer does not convert into the enum: that property keeps its default.
+            dt.Columns.Add("Day", typeof(long));
+            dt.Rows.Add(3, 1, new DateTime(2024, 1, 2, 3, 4, 5), 2L);
+            dt.Rows.Add(4, 0, DBNull.Value, DBNull.Value);
             var list = ConvertUtils.DataTableToList<Row>(dt);
             Assert.Equal(2, list.Count);
             Assert.True(list[0].Stop);
