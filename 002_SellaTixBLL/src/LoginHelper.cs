@@ -185,7 +185,7 @@ namespace SellaTix.BLL
                     u = dal.GetUserInfo(x.GetValue<string>("UserCode", string.Empty), false);
                 }
                 return u;
-            }).FirstOrDefault(x => x != null && ((DefaultSetting.Product == Model.Enumeration.ERPProduct.LorveVia || DefaultSetting.Product == Model.Enumeration.ERPProduct.Carpa || DefaultSetting.Product == Model.Enumeration.ERPProduct.FoolShare || DefaultSetting.Product == Model.Enumeration.ERPProduct.华旺) && x.GetValue<string>("leveal") == "0" || (DefaultSetting.Product == Model.Enumeration.ERPProduct.仓妹 || DefaultSetting.Product == Model.Enumeration.ERPProduct.仓妹欧朋瑞) && x.GetValue<string>("ismanager") == "1" || (DefaultSetting.Product == Model.Enumeration.ERPProduct.亿达ERP && new string[] { "1" }.Contains(x.GetValue<string>("leveal"))))
+            }).FirstOrDefault(x => x != null && ((DefaultSetting.Product == Model.Enumeration.ERPProduct.LorveVia || DefaultSetting.Product == Model.Enumeration.ERPProduct.Carpa || DefaultSetting.Product == Model.Enumeration.ERPProduct.FoolShare || DefaultSetting.Product == Model.Enumeration.ERPProduct.华旺 || DefaultSetting.Product == Model.Enumeration.ERPProduct.千丰定制) && x.GetValue<string>("leveal") == "0" || (DefaultSetting.Product == Model.Enumeration.ERPProduct.仓妹 || DefaultSetting.Product == Model.Enumeration.ERPProduct.仓妹欧朋瑞) && x.GetValue<string>("ismanager") == "1" || (DefaultSetting.Product == Model.Enumeration.ERPProduct.亿达ERP && new string[] { "1" }.Contains(x.GetValue<string>("leveal"))))
             );
             return managerUser;
         }
