@@ -339,14 +339,19 @@ namespace SellaTix.DAL
             }
             StringBuilder sbPro = new StringBuilder();
             PropertyInfo[] propertyInfoArr = typeof(T).GetProperties();
+            int columnCount = 0;
             foreach (PropertyInfo pro in propertyInfoArr)
             {
                 // A null removeFields here means every public property becomes a column.
                 if (removeFields==null || !removeFields.Contains(pro.Name))
                 {
                     sbPro.AppendFormat("{0} ,",pro.Name);
+                    columnCount++;
                 }
             }
+            // SQL Server takes fewer than 2100 parameters in one command and 1000 rows in one
+            // VALUES list, so longer lists are inserted in several commands.
+            int rowsPerInsert = Math.Min(1000, 2000 / Math.Max(columnCount, 1));
             StringBuilder sbValue = new StringBuilder();
             for (int i = 0; i < list.Count; i++)
             {
@@ -364,6 +369,11 @@ namespace SellaTix.DAL
                 }
                 sbValue.Append(oneSb.ToString().TrimEnd(','));
                 sbValue.Append("),");
+                if ((i + 1) % rowsPerInsert == 0 && i + 1 < list.Count)
+                {
+                    dal.Db.ExecuteNonQuerySQL(string.Format("INSERT INTO {0}({1})  VALUES {2} ", tableName, sbPro.ToString().TrimEnd(','), sbValue.ToString().TrimEnd(',')));
+                    sbValue.Clear();
+                }
             }
             string sql = string.Format("INSERT INTO {0}({1})  VALUES {2} ", tableName, sbPro.ToString().TrimEnd(','), sbValue.ToString().TrimEnd(','));
             dal.Db.ExecuteNonQuerySQL(sql);
