@@ -1,4 +1,4 @@
-﻿using SellaTix.Interface;
+using SellaTix.Interface;
 using SellaTix.Model.ExpressPrint;
 using SellaTix.Utils;
 using System;
